@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace VelsaVel.ServiceControl.Views;
+
+public partial class ConfigurationItem : UserControl
+{
+	/// <summary>
+	/// Only loads the XAML; all behaviour comes from the bound view model.
+	/// </summary>
+	public ConfigurationItem()
+	{
+		InitializeComponent();
+	}
+}

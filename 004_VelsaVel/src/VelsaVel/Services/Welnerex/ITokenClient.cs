@@ -1,0 +1,15 @@
+using System.Threading;
+using System.Threading.Tasks;
+using Dalrevo.Welnerex.Dtos;
+
+namespace VelsaVel.Services.Welnerex
+{
+    /// <summary>
+    /// Supplies a fresh token along with the time it expires.
+    /// </summary>
+    public interface ITokenClient
+    {
+        Task<(WelnerexBearerToken Token, Sfcd.Utility.UtcDateTime ExpDate)>
+            RequestNewBearerTokenAsync(CancellationToken cancellationToken = default);
+    }
+}

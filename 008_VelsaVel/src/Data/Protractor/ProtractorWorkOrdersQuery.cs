@@ -1,0 +1,11 @@
+namespace VelsaVel.Data.Protractor
+{
+    /// <summary>
+    /// Selects the work order query to run.
+    /// </summary>
+    internal enum ProtractorWorkOrdersQuery : int
+    {
+        InProgress,
+        Scheduled,
+    }
+}

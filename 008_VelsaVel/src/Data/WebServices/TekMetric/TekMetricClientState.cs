@@ -1,0 +1,9 @@
+namespace VelsaVel.Data.WebServices.TekMetric;
+
+public enum TekMetricClientState
+{
+  Unauthenticated,
+  Authenticating,
+  Authenticated,
+  AuthenticationFailed,
+}

@@ -1,0 +1,9 @@
+namespace VelsaVel.Services.Reporting;
+
+public enum ProgressStatus
+{
+  Running,
+  SucessfullyCompleted,
+  Cancelled,
+  Failed,
+}

@@ -1,0 +1,8 @@
+namespace VelsaVel.Services.UpdateChecker;
+
+public enum DalrevoUpdateImportance
+{
+  All,
+  OnlyAffected,
+  Low,
+}
