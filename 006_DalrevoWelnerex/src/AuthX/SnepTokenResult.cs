@@ -54,11 +54,11 @@ public abstract class SnepTokenResult
         private static readonly IReadOnlyDictionary<string,JToken>   _empty = new Dictionary<string, JToken>(StringComparer.Ordinal);
 
         /// <summary>
-        /// Status becomes OkWithExtensionData only when extra claims are present.
+        /// Status becomes OKWithExtraData only when extra claims are present.
         /// </summary>
         public OK(int shopId, ShopDbId shopDbId, DateTimeOffset issuedAt, DateTimeOffset expires, IReadOnlyDictionary<string,JToken>? extensionData = null)
-                : base(extensionData?.Count > 0  ? SnepTokenError.OkWithExtensionData
-                                                 : SnepTokenError.Ok)
+                : base(extensionData?.Count > 0  ? SnepTokenError.OKWithExtraData
+                                                 : SnepTokenError.OK)
         {
             this.ShopId        = shopId;
             this.ShopDbId      = shopDbId;
