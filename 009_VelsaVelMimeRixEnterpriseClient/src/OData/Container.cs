@@ -5,6 +5,58 @@ using Microsoft.OData.Client;
 namespace VelsaVel.MimeRixEnterpriseClient.OData
 {
     /// <summary>
+    /// The TRACS OData service: its entity sets and functions.
+    /// </summary>
+    [Microsoft.OData.Client.OriginalNameAttribute("Container")]
+    public class Container : Microsoft.OData.Client.DataServiceContext
+    {
+        public Container(Uri serviceRoot)
+            : base(serviceRoot)
+        {
+        }
+
+        /// <summary>
+        /// Sales: one row per work order with its customer and vehicle.
+        /// </summary>
+        [Microsoft.OData.Client.OriginalNameAttribute("Sales")]
+        public Microsoft.OData.Client.DataServiceQuery<SaleInfo> Sales
+        {
+            get
+            {
+                if ((this._Sales == null))
+                {
+                    this._Sales = base.CreateQuery<SaleInfo>("Sales");
+                }
+                return this._Sales;
+            }
+        }
+        private Microsoft.OData.Client.DataServiceQuery<SaleInfo> _Sales;
+
+        [Microsoft.OData.Client.OriginalNameAttribute("WorkOrders")]
+        public Microsoft.OData.Client.DataServiceQuery<WorkOrder> WorkOrders
+        {
+            get
+            {
+                if ((this._WorkOrders == null))
+                {
+                    this._WorkOrders = base.CreateQuery<WorkOrder>("WorkOrders");
+                }
+                return this._WorkOrders;
+            }
+        }
+        private Microsoft.OData.Client.DataServiceQuery<WorkOrder> _WorkOrders;
+
+        /// <summary>
+        /// Function: the count of sales per work-order status of one shop.
+        /// </summary>
+        [Microsoft.OData.Client.OriginalNameAttribute("Sales_Counts_By_Status")]
+        public Microsoft.OData.Client.DataServiceQuery<WoStat> Sales_Counts_By_Status(int ShopId)
+        {
+            return this.CreateQuery<WoStat>(string.Format(System.Globalization.CultureInfo.InvariantCulture, "Sales_Counts_By_Status(ShopId={0})", ShopId));
+        }
+    }
+
+    /// <summary>
     /// There are no comments for CustomerSingle in the schema.
     /// </summary>
     [Microsoft.OData.Client.OriginalNameAttribute("CustomerSingle")]
