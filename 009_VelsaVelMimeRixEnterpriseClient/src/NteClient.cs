@@ -35,7 +35,7 @@ namespace VelsaVel.MimeRixEnterpriseClient
         public NteClient(string hostName, string userName, string password)
         {
             httpClient = new HttpClient();
-            httpClient.BaseAddress = new Uri($"http://{hostName}:429");
+            httpClient.BaseAddress = CreateBaseUri(hostName);
             httpClient.DefaultRequestHeaders.Add("OData-MaxVersion", "4.0");
             httpClient.DefaultRequestHeaders.Add("OData-Version", "4.0");
             httpClient.DefaultRequestHeaders.Add("Accept", "application/json;odata-metadeta=minimal");
@@ -172,7 +172,17 @@ namespace VelsaVel.MimeRixEnterpriseClient
                 throw new ArgumentNullException("hostName");
             }
 
-            return new Uri($"http://{hostName}:429/TracsServices/odata/");
+            return new Uri(CreateBaseUri(hostName), "TracsServices/odata/");
+        }
+
+        /// <summary>
+        /// A host name is served on its port 429; an absolute http(s) URI names the server itself.
+        /// </summary>
+        private static Uri CreateBaseUri(string hostName)
+        {
+            return Uri.TryCreate(hostName, UriKind.Absolute, out Uri uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps)
+                ? new Uri(uri.AbsoluteUri.TrimEnd('/') + "/")
+                : new Uri($"http://{hostName}:429");
         }
 
         private static AuthenticationHeaderValue CreateAuthorizationHeader(string userName, string password)
