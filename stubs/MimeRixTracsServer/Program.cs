@@ -2,7 +2,6 @@
 // NteClient calls, answered from a JSON data file (--data FILE; its shape is that of tracs-data.json beside this file).
 // Every request needs Basic credentials of one of the file's users, else 401 with a Basic challenge.
 // OData sets are server-paged (--pageSize, default 100) with @odata.nextLink; $filter takes eq/ne joined by and/or.
-using System.Globalization;
 using System.Text;
 using System.Text.Json.Nodes;
 using MimeRixTracsServer;
