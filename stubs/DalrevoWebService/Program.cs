@@ -19,6 +19,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 
 var port = 0;
 var companyKeys = Array.Empty<string>();
@@ -36,6 +37,7 @@ if (port <= 0 || companyKeys.Length == 0)
 var store = new Store(companyKeys);
 var builder = WebApplication.CreateBuilder();
 builder.WebHost.ConfigureKestrel(o => o.Listen(IPAddress.Loopback, port));
+builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
 builder.Services.AddSingleton(store);
 builder.Services.AddSignalR();
 var app = builder.Build();
