@@ -16,12 +16,12 @@ namespace VelsaVel
         /// map to NoDatabase and so are not production. Throws for values GetDatabaseType does not
         /// recognize.
         /// </summary>
-        public static bool IsProductionTargetSystem(this TargetSystem value)
+        public static bool IsProductionTargetSystem(TargetSystem value)
         {
             return value.GetDatabaseType() != DatabaseType.NoDatabase;
         }
 
-        public static bool HasTargetSystem(this TargetSystems targetSystems, TargetSystem targetSystem)
+        public static bool HasTargetSystem(TargetSystems targetSystems, TargetSystem targetSystem)
         {
             // Each TargetSystem value is a bit position in the TargetSystems flags, so value 3
             // tests bit 0x8. The shift is done on a 32-bit int before widening to long, so only
@@ -36,7 +36,7 @@ namespace VelsaVel
         /// Check that ServiceActualConfig isn't null and that at least one required piece of data 
         /// has been configured. It doesn't check whether the setting are valid.
         /// </summary>
-        public static bool HasAtLeastOneRequiredConfigurationItemSet(this ServiceActualConfig sac)
+        public static bool HasAtLeastOneRequiredConfigurationItemSet(ServiceActualConfig sac)
         {
             // A null configuration is treated as not configured rather than throwing.
             if (sac == null) return false;
@@ -121,7 +121,7 @@ namespace VelsaVel
         /// Every TargetSystem member must be listed here; a new member that is missing throws
         /// ArgumentOutOfRangeException, which also makes IsProductionTargetSystem throw.
         /// </summary>
-        public static DatabaseType GetDatabaseType(this TargetSystem value)
+        public static DatabaseType GetDatabaseType(TargetSystem value)
         {
             switch (value)
             {
@@ -173,7 +173,7 @@ namespace VelsaVel
         /// Must stay in step with the TargetSystem enum; an unlisted member throws instead of
         /// returning text.
         /// </summary>
-        public static string GetLocalizedMessage(this TargetSystem value)
+        public static string GetLocalizedMessage(TargetSystem value)
         {
             switch (value)
             {
@@ -251,7 +251,7 @@ namespace VelsaVel
         /// Must stay in step with the DatabaseType enum; an unlisted member throws instead of
         /// returning text.
         /// </summary>
-        public static string GetLocalizedMessage(this DatabaseType value)
+        public static string GetLocalizedMessage(DatabaseType value)
         {
             switch (value)
             {
@@ -292,12 +292,12 @@ namespace VelsaVel
 
         #region Int Ranges
         /// <summary>
-        /// Groups integers whose spacing is within maxGap; the grouping rules are those of
-        /// Range.GetRanges.
+        /// Groups integers into ranges spanning at most maxChunkSize values; the grouping rules
+        /// are those of Range.GetRanges.
         /// </summary>
-        public static IEnumerable<Range> GetRanges(this IEnumerable<int> source, int maxGap)
+        public static IEnumerable<Range> GetRanges(this IEnumerable<int> source, int maxChunkSize)
         {
-            return Range.GetRanges(source, maxGap);
+            return Range.GetRanges(source, maxChunkSize);
         }
         #endregion
     }

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace VelsaVel
 {
-	public static class MiscExtensions
+	public static partial class MiscExtensions
 	{
 		/// <summary>
 		/// Shared inlining hint for the trivial wrappers in this file.

@@ -8,7 +8,7 @@ namespace VelsaVel {
 	/// <summary>
 	/// Some extension methods used internally by the library only.
 	/// </summary>
-	internal static class MiscExtensions {
+	static partial class MiscExtensions {
 
 		/// <summary>
 		/// Polyfill for the <c>ReadAsStringAsync</c> overload that accepts a cancellation token.&#32;

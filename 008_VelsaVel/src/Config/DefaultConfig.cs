@@ -1,5 +1,4 @@
 using System;
-using Dbf.Dbf;
 
 namespace VelsaVel.Config
     {

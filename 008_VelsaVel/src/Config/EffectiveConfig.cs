@@ -1,5 +1,4 @@
 using System;
-using Dbf.Dbf;
 using VelsaVel.Services.Welnerex;
 using VelsaVel.Services.DalrevoWebServices;
 using VelsaVel.Services.DalrevoWebServices.SignalR;

@@ -103,7 +103,7 @@ public class ServiceActualConfig
             throw new InvalidOperationException($"{nameof(ConfigurationName)} is not set.");
         }
 
-        return new ActualConfig(logMissingConfig: false, ConfigurationName)
+        return new ActualConfig(useRegistry: false, ConfigurationName)
         {
             AutoRefreshEnabled = AutoRefreshEnabled,
             AutoRefreshInterval = AutoRefreshInterval,

@@ -247,7 +247,7 @@ public static class ServiceConfigUtility
     /// </summary>
     public static ServiceActualConfig? LoadServiceActualConfigFromLegacyAppConfig(string exePath)
     {
-        var config = ActualConfig.LoadFromExe(exePath, logMissingConfig: false);
+        var config = ActualConfig.LoadFromExe(exePath, allowRegistry: false);
 
         if (config.LastLoadInfo?.AppConfigFileExists == true)
         {

@@ -67,6 +67,7 @@ public static class DataSourceUtility
             // config.
             DataSourceDefaultConfig current = new(
                 prototype,
+                discoveryWasSuccessful: true,
                 connectionString: connectionString
             );
 

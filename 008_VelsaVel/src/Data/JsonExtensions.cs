@@ -5,6 +5,7 @@ using System.Globalization;
 using Newtonsoft.Json.Linq;
 
 using Meldanor.Utility;
+using OneOf;
 
 #nullable enable
 

@@ -5,7 +5,7 @@ using VelsaVel.Config;
 using VelsaVel.Model;
 using Sfcd.Utility;
 
-namespace VelsaVel.Data.None
+namespace VelsaVel.Data.NoDb
 {
     /// <summary>
     /// Stands in when no shop database is configured: data requests fail with a readable message
@@ -36,6 +36,8 @@ namespace VelsaVel.Data.None
         /// Callers must handle a null shop source.
         /// </summary>
         public IMultipleShopDataSource Shops => null;
+
+        IDataSourceSignalRHttpRequestOptions IDataSource.SignalRHttpRequestOptions => null;
 
         private readonly string errorMessage = DataResources.Error_NoData;
 

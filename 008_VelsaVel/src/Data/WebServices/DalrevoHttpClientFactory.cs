@@ -23,6 +23,17 @@ public static partial class DalrevoHttpClientFactory<TTag> where TTag : struct, 
     private static readonly DalrevoHttpClientHandler _longLifeHandler = CreateHandler();
     private static bool _hasSetServicePoint = false;
 
+    /// <summary>
+    /// The tag's per-request hook over a handler that accepts compressed responses.
+    /// </summary>
+    internal static DalrevoHttpClientHandler CreateHandler()
+    {
+        var tag = default(TTag);
+        return new DalrevoHttpClientHandler(
+            new HttpClientHandler { AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate },
+            request => tag.ConfigureHttpRequest(request));
+    }
+
     public static HttpClient CreateHttpClient(Uri? baseAddress = null, Action<HttpClient>? configureHttpClient = null)
     {
         // TTag is a struct, so this yields its default value and never fails for lack of a

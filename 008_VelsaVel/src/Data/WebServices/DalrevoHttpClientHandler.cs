@@ -38,7 +38,7 @@ public class DalrevoHttpClientHandler : DelegatingHandler
         // Runs before the base send on every request, so the lease cap applies even to hosts the
         // tag never listed. 60_000 ms means a pooled connection is closed after a minute and the
         // next request opens a new one.
-        ServicePointManager2.SetServicePointConnectionLeaseTimeout(request.RequestUri, persistentConnection: false, 60_000);
+        ServicePointManager2.SetServicePointConnectionLeaseTimeout(request.RequestUri, force: false, 60_000);
 
         return base.SendAsync(request, cancellationToken);
     }

@@ -30,7 +30,7 @@ namespace VelsaVel.Data.WebServices
             return aggregateTrackers.GetOrAdd(dataSourceName, name =>
             {
                 // Always pass resourceType as "AGGREGATE" for aggregate instances
-                return new WebServiceApiMetrics(name, "AGGREGATE", disableFileLogging: true, forceBackOffMinutes: 1);
+                return new WebServiceApiMetrics(name, "AGGREGATE", enableFileLogging: false, loggingIntervalMinutes: 1);
             });
         }
 

@@ -1,0 +1,42 @@
+// Stands in for Meldanor.Utility's string extensions: the members this project's files call.
+using System.Globalization;
+
+namespace Meldanor.Utility
+{
+    public static class StringExtensions
+    {
+        /// <summary>True when the text is neither null, empty nor only white space.</summary>
+        public static bool IsSet(this string? value) => !string.IsNullOrWhiteSpace(value);
+
+        public static bool IsNullOrWhiteSpace(this string? value) => string.IsNullOrWhiteSpace(value);
+
+        /// <summary>The string's hash code under the given comparison (net48 has no such overload).</summary>
+        public static int GetHashCode(this string value, StringComparison comparison) => (comparison switch
+        {
+            StringComparison.Ordinal => StringComparer.Ordinal,
+            StringComparison.OrdinalIgnoreCase => StringComparer.OrdinalIgnoreCase,
+            StringComparison.CurrentCulture => StringComparer.CurrentCulture,
+            StringComparison.CurrentCultureIgnoreCase => StringComparer.CurrentCultureIgnoreCase,
+            StringComparison.InvariantCulture => StringComparer.InvariantCulture,
+            _ => StringComparer.InvariantCultureIgnoreCase,
+        }).GetHashCode(value);
+
+        /// <summary>string.Format with the current culture.</summary>
+        public static string Fmt(this string format, params object?[] args) => string.Format(CultureInfo.CurrentCulture, format, args);
+
+        /// <summary>string.Format with the invariant culture.</summary>
+        public static string FmtInv(this string format, params object?[] args) => string.Format(CultureInfo.InvariantCulture, format, args);
+
+        public static bool EqualsIns(this string? value, string? other) => string.Equals(value, other, StringComparison.OrdinalIgnoreCase);
+
+        public static bool EqualsOrdinalCI(this string? value, string? other) => string.Equals(value, other, StringComparison.OrdinalIgnoreCase);
+
+        public static bool ContainsIns(this string value, string part) => value.IndexOf(part, StringComparison.OrdinalIgnoreCase) >= 0;
+
+        public static bool StartsWithOrd(this string value, string prefix) => value.StartsWith(prefix, StringComparison.Ordinal);
+
+        public static bool StartsWithOrd(this string value, char prefix) => value.Length > 0 && value[0] == prefix;
+
+        public static bool EndsWithOrd(this string value, string suffix) => value.EndsWith(suffix, StringComparison.Ordinal);
+    }
+}

@@ -1,0 +1,14 @@
+// Stands in for Sfcd.Utility's IDataRecord extensions: typed reads where DBNull gives null.
+using System.Data;
+
+namespace Sfcd.Utility
+{
+    public static class DataRecordExtensions
+    {
+        public static bool? GetNullableBoolean(this IDataRecord record, int i) => record.IsDBNull(i) ? null : record.GetBoolean(i);
+        public static byte? GetNullableByte(this IDataRecord record, int i) => record.IsDBNull(i) ? null : record.GetByte(i);
+        public static short? GetNullableInt16(this IDataRecord record, int i) => record.IsDBNull(i) ? null : record.GetInt16(i);
+        public static int? GetNullableInt32(this IDataRecord record, int i) => record.IsDBNull(i) ? null : record.GetInt32(i);
+        public static long? GetNullableInt64(this IDataRecord record, int i) => record.IsDBNull(i) ? null : record.GetInt64(i);
+    }
+}
