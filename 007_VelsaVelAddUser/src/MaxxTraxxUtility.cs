@@ -14,7 +14,7 @@ namespace VelsaVel.AddUser
 		{
 			return c.ExecuteSql( databaseName, delegate( SqlCommand cmd )
 			{
-				cmd.CommandText = @"
+				cmd.CommandText = String.Format( @"
 USE [{0}];
 
 DECLARE @countBadStatus int
@@ -70,7 +70,7 @@ UPDATE Schedule SET [Status]      = 'None' WHERE [Status]      IS NULL OR LEN([S
 SELECT
 	@countBadStatus AS BadStatus,
 	@countBadSchedule AS BadSchedule;
-";
+", databaseName.Replace( "]", "]]" ) );
 
 				// Only the final SELECT yields a result set, since variable assignments and
 				// UPDATEs return none, so the first row read holds the two counts.

@@ -110,7 +110,7 @@ namespace VelsaVel.AddUser
             var selectedDbName = this.databaseName.SelectedItem as SqlServerDatabase;
             if (selectedDbName == null) { return; }
 
-            this.PopulateStatusDetails(selectedDbName);
+            this.RepairMaxxTraxxStatus(selectedDbName);
         }
 
         private void PopulateStatusDetails(SqlServerDatabase selectedDbName)

@@ -1,0 +1,15 @@
+// Stand-in for Sfcd.Utility's StringFormatExtensions (the Sfcd.Utility library is not served by any registry):
+// only the members this project's files call.
+using System.Globalization;
+
+namespace Sfcd.Utility
+{
+	public static class StringFormatExtensions
+	{
+		/// <summary><see cref="String.Format(IFormatProvider, String, Object[])"/> in the current culture.</summary>
+		public static String Fmt( this String format, params Object?[] args ) => String.Format( CultureInfo.CurrentCulture, format, args );
+
+		/// <summary><see cref="String.Format(IFormatProvider, String, Object[])"/> in the invariant culture.</summary>
+		public static String FmtInv( this String format, params Object?[] args ) => String.Format( CultureInfo.InvariantCulture, format, args );
+	}
+}
