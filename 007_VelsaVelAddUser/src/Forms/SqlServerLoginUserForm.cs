@@ -33,7 +33,7 @@ namespace VelsaVel.AddUser.Forms
             this.inst = inst;
 
             // Populate info controls.
-            this.serverTxt.Text = inst.InstanceFullName;
+            this.serverTxt.Text = inst.ConnectionString;
             // The version string arrives tab-separated, and each tab becomes a line break in the
             // multiline box, so "A\tB" shows as two lines.
             this.versionTxt.Text = inst.InstanceVersion.Replace("\t", "\r\n");

@@ -205,7 +205,7 @@ public class SqlServersListForm : Form
                 cred = new NetworkCredential( this.loginNameTxt.Text, this.loginPasswordTxt.Text );
             }
 
-            SqlConnectionStringBuilder csb = inst.GetConnectionString( cred );
+            SqlConnectionStringBuilder csb = inst.GetConnectionString( cred, trustCert: false );
             OneOf<ConnectedSqlServerInstance,String> result = await ConnectedSqlServerInstance.TryConnectAsync( csb, inst.Comment, cancellationToken );
 
             // T0 is the live connection. Otherwise errMsg holds the reason the connection failed.
