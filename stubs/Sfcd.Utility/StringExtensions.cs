@@ -19,6 +19,13 @@ namespace Sfcd.Utility
 		public static Boolean EndsWith( this String value, Char c ) => value.EndsWithOrd( c );
 
 		/// <summary>The first <paramref name="length"/> characters (all of a shorter string).</summary>
+		/// <summary>Cuts the string to at most <paramref name="maxLength"/> characters, the last of them being <paramref name="ellipsis"/> when it is cut.</summary>
+		public static String Ellipsis2( this String value, Int32 maxLength, String ellipsis )
+		{
+			if( value.Length <= maxLength ) return value;
+			return value.Substring( 0, Math.Max( 0, maxLength - ellipsis.Length ) ) + ellipsis;
+		}
+
 		public static String Left( this String value, Int32 length ) => value.Length <= length ? value : value.Substring( 0, Math.Max( 0, length ) );
 
 		/// <summary>The last <paramref name="length"/> characters (all of a shorter string).</summary>

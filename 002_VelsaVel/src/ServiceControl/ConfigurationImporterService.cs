@@ -30,7 +30,7 @@ namespace VelsaVel.ServiceControl
 
             // Loading is attempted even if the exe file does not exist; the outcome is judged only
             // from LastLoadInfo below.
-            ActualConfig config = ActualConfig.LoadFromExe( existingInstallation.VelsaVelExe.FullName, useLegacyInSingleFileApplication: true );
+            ActualConfig config = ActualConfig.LoadFromExe( existingInstallation.VelsaVelExe.FullName, allowRegistry: true );
 
             // A null LastLoadInfo counts the same as a missing .config file, so the import yields
             // no config.

@@ -7,6 +7,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Sfcd.Utility;
+using VelsaVel.Services.WindowsEventLog;
+using EventLevel = VelsaVel.Services.WindowsEventLog.EventLevel;
 
 namespace VelsaVel.ServiceControl
 {
@@ -180,14 +182,27 @@ namespace VelsaVel.ServiceControl
         public static EventViewerItem CreateEventViewerItem( String logName, EventLogEntry entry )
         {
             return new EventViewerItem(
-                category: entry.Category,
-                eventInstanceId: entry.InstanceId,
-                severity: entry.EntryType,
+                machine: entry.MachineName,
+                logName: logName,
                 source: entry.Source,
-                message: entry.Message,
-                dateTime: entry.TimeGenerated,
-                logName: logName
+                taskCategory: entry.Category,
+                eventId: entry.InstanceId,
+                recordId: entry.Index,
+                level: ToEventLevel( entry.EntryType ),
+                formattedMessage: entry.Message,
+                created: entry.TimeGenerated
             );
+        }
+
+        /// <summary>Audit entries and any value outside the defined ones show as Informational.</summary>
+        private static EventLevel ToEventLevel( EventLogEntryType entryType )
+        {
+            switch( entryType )
+            {
+                case EventLogEntryType.Error:   return EventLevel.Error;
+                case EventLogEntryType.Warning: return EventLevel.Warning;
+                default:                        return EventLevel.Informational;
+            }
         }
     }
 }

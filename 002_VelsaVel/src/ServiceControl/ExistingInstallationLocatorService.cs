@@ -17,7 +17,7 @@ namespace VelsaVel.ServiceControl
             // throws instead.
             if( entry.EntryStatus == WindowsServiceRegistryEntryStatus.NotFound )
                 return null;
-            if( entry.EntryStatus != WindowsServiceRegistryEntryStatus.FoundAndLoaded )
+            if( entry.EntryStatus != WindowsServiceRegistryEntryStatus.OK )
                 throw new InvalidOperationException( $"Could not load the \"{serviceName}\" service registration: EntryStatus == {entry.EntryStatus}" );
 
             return new ExistingInstallationInfo( entry.ImagePath.Directory );

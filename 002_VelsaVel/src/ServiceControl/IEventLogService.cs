@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ServiceProcess;
 using System.Threading;
 using System.Threading.Tasks;
+using VelsaVel.Services.WindowsEventLog;
 
 namespace VelsaVel.ServiceControl
 {

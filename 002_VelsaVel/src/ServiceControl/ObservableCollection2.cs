@@ -80,8 +80,7 @@ public sealed class ObservableCollection2<T> : ObservableCollection<T>
         {
             if (Items[i] is IUpdatingRelativeTime d)
             {
-                // The result is discarded, so the refresh is not awaited here.
-                _ = d.EnsureDateTimeAgoRefresh(default);
+                d.EnsureDateTimeAgoRefresh(default);
             }
         }
     }
@@ -97,7 +96,7 @@ public sealed class ObservableCollection2<T> : ObservableCollection<T>
         {
             if (item is IUpdatingRelativeTime d)
             {
-                _ = d.EnsureDateTimeAgoRefresh(default);
+                d.EnsureDateTimeAgoRefresh(default);
             }
         }
     }
@@ -128,7 +127,7 @@ public sealed class ObservableCollection2<T> : ObservableCollection<T>
     {
         if (isIUpdatingRelativeTime && item is IUpdatingRelativeTime d)
         {
-            _ = d.EnsureDateTimeAgoRefresh(default);
+            d.EnsureDateTimeAgoRefresh(default);
         }
 
         base.InsertItem(index, item);
@@ -169,7 +168,7 @@ public sealed class ObservableCollection2<T> : ObservableCollection<T>
 
         if (item is IUpdatingRelativeTime nw)
         {
-            _ = nw.EnsureDateTimeAgoRefresh(default);
+            nw.EnsureDateTimeAgoRefresh(default);
         }
     }
 
