@@ -1,10 +1,7 @@
 using VelsaVel.Services;
-using Dalrevo.Data.Models;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
-using ViewModel;
-using VelsaVel.Engines;
 using System.Windows.Threading;
 
 namespace VelsaVel.ServiceControl
