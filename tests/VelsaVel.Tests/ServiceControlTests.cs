@@ -1,0 +1,61 @@
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using VelsaVel.ServiceControl;
+using VelsaVel.Services.WindowsEventLog;
+using Xunit;
+using EventLogPredicate = VelsaVel.ServiceControl.EventLogPredicate;
+
+namespace VelsaVel.Tests;
+
+/// <summary>
+/// The service-control app's rules that run without WPF and Windows. Event logs are Mono's local
+/// ones (MONO_EVENTLOG_TYPE=local:DIR), which EventLog reads back as real entries.
+/// </summary>
+public class ServiceControlTests
+{
+    private static void UseLocalEventLogs()
+    {
+        var dir = Path.Combine(Path.GetTempPath(), "VelsaVelServiceControlTests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + dir);
+    }
+
+    private static void Write(string logName, string source, string message, EventLogEntryType type, byte[]? data = null)
+    {
+        if (!EventLog.SourceExists(source))
+            EventLog.CreateEventSource(source, logName);
+        EventLog.WriteEntry(source, message, type, 1, 0, data);
+    }
+
+    [Fact]
+    public async Task Event_log_view_lists_the_products_entries_from_the_known_logs()
+    {
+        UseLocalEventLogs();
+        Write("Application", "OtherApp", "Disk cleanup finished", EventLogEntryType.Information);
+        Write("Application", "OtherApp", "velsavel service failed to read", EventLogEntryType.Error);
+        Write("Application", "OtherApp", "Backup done", EventLogEntryType.Information, Encoding.UTF8.GetBytes("from DALREVO Connector Service"));
+        Write("DALREVO Connector", "VelsaVelService", "Pushed 3 repair orders", EventLogEntryType.Warning);
+
+        var items = await new EventLogService().GetEventsAsync(EventLogPredicate.KnownPredicates, DateTime.Today.AddDays(-2), DateTime.Today.AddDays(1), CancellationToken.None);
+
+        Assert.Equal(
+            new[] { "Application|Backup done|Informational", "Application|velsavel service failed to read|Error", "DALREVO Connector|Pushed 3 repair orders|Warning" },
+            items.Select(i => $"{i.LogName}|{i.FormattedMessage}|{i.Level}").OrderBy(s => s, StringComparer.Ordinal).ToArray());
+        Assert.True(items.Single(i => i.Level == EventLevel.Error).IsError);
+    }
+
+    [Fact]
+    public void Predicate_with_sources_takes_only_those_sources_ignoring_case()
+    {
+        UseLocalEventLogs();
+        Write("Application", "VelsaVelService", "Started", EventLogEntryType.Information);
+        Write("Application", "OtherApp", "VelsaVel mentioned", EventLogEntryType.Information);
+        var predicate = new EventLogPredicate("Application", new[] { "velsavelservice" }, substrings: null);
+
+        using var log = new EventLog("Application");
+        var matched = log.Entries.Cast<EventLogEntry>().Where(predicate.Match).Select(e => e.Source).ToArray();
+
+        Assert.Equal(new[] { "VelsaVelService" }, matched);
+    }
+}
