@@ -6,10 +6,9 @@ using CommunityToolkit.Mvvm.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
 
 using VelsaVel.Data;
-using VelsaVel.Services.Configuration;
 using VelsaVel.Services.ErrorLogging;
 using VelsaVel.Services.InstallationLocator;
-using VelsaVel.Services.ServiceControl;
+using VelsaVel.ServiceControl.WindowsServices;
 using VelsaVel.Services.WindowsEventLog;
 using VelsaVel.ServiceControl.Views;
 
@@ -28,7 +27,7 @@ public class ViewModelLocator
 
         var services = new ServiceCollection();
 
-        Connector.ViewModelLocator.RegisterCommon(services);
+        VelsaVel.ViewModelLocator.RegisterCommon(services);
 
         _ = services.AddSingleton<IDataSourceFactory, DataSourceFactory>()
                     .AddSingleton<IDataService, DefaultDataService>()

@@ -70,11 +70,33 @@ partial class ConfigurationAreaViewModel
 	private void AddNewEmptyConfigurationItem()
 	{
 		var nameNum = Interlocked.Increment( ref this.configurationNameSeed );
-		var actualConfig = new ActualConfig( CompanyKeySource : false, ConfigurationName : $"New configuration {nameNum}" );
+		var actualConfig = new ActualConfig( useRegistry : false, configurationName : $"New configuration {nameNum}" );
 
 		var item = AddConfigurationItem( actualConfig );
 
 		item.IsExpanded = true;
+	}
+
+	public RelayCommand ImportFromVelsaVelUserCommand { get; }
+
+	private void ImportFromVelsaVelUser() => this.AddImportedConfiguration( this.configurationImporter.ImportFromVelsaVelDesktop() );
+
+	public RelayCommand ImportFromVelsaVelServiceLegacyAppConfigCommand { get; }
+
+	private void ImportFromVelsaVelServiceLegacyAppConfig() => this.AddImportedConfiguration( this.configurationImporter.ImportFromVelsaVelServiceXml() );
+
+	/// <summary>
+	/// The import's message shows either way; an imported configuration joins the list as a new,
+	/// expanded item, to be saved with the others.
+	/// </summary>
+	private void AddImportedConfiguration( ActualConfigWithLoadMessage imported )
+	{
+		this.ConfigurationLoadStatus = imported.Message;
+
+		if( imported.Config != null )
+		{
+			this.AddConfigurationItem( imported.Config ).IsExpanded = true;
+		}
 	}
 
 	public RelayCommand SaveCommand { get; }

@@ -32,6 +32,7 @@ public partial class ConfigurationAreaViewModel: MasterBusyViewModel
 	private readonly ISqlServerTester                                  sqlServerTester                 ;
 	private readonly IErrorLoggerService                               errorLogger                     ;
 	private readonly VelsaVel.Data.IDataService                   dataService                     ;
+	private readonly IConfigurationImporterService                     configurationImporter           ;
 	private readonly FileInfo                                          windowsServiceConfigurationFile ;
 
 		  /// <summary>
@@ -55,7 +56,8 @@ public partial class ConfigurationAreaViewModel: MasterBusyViewModel
             ISqlServerUtilityService sqlServerUtility,
             ISqlServerTester sqlServerTester,
             IErrorLoggerService errorLogger,
-            VelsaVel.Data.IDataService dataService)
+            VelsaVel.Data.IDataService dataService,
+            IConfigurationImporterService configurationImporter)
 		: this(default(Private))
 	{
 		this.main               = main               ?? throw new ArgumentNullException(nameof(main             ));
@@ -65,6 +67,7 @@ public partial class ConfigurationAreaViewModel: MasterBusyViewModel
 		this.sqlServerTester    = sqlServerTester    ?? throw new ArgumentNullException(nameof(sqlServerTester   ));
 		this.errorLogger        = errorLogger        ?? throw new ArgumentNullException(nameof(errorLogger       ));
 		this.dataService        = dataService        ?? throw new ArgumentNullException(nameof(dataService       ));
+		this.configurationImporter = configurationImporter ?? throw new ArgumentNullException(nameof(configurationImporter));
 
 		ConfigurationItems.CollectionChanged += ConfigurationItems_CollectionChanged;
 
@@ -349,47 +352,49 @@ public partial class ConfigurationAreaViewModel: MasterBusyViewModel
 		this.ClosingCommand                      = new RelayCommand(this.Closing);
 		this.AddNewEmptyConfigurationItemCommand = new RelayCommand(this.AddNewEmptyConfigurationItem);
 		this.SaveCommand                         = new RelayCommand(this.Save);
+		this.ImportFromVelsaVelUserCommand       = new RelayCommand(this.ImportFromVelsaVelUser);
+		this.ImportFromVelsaVelServiceLegacyAppConfigCommand = new RelayCommand(this.ImportFromVelsaVelServiceLegacyAppConfig);
 	}
 
     public bool ConfigurationAreaEnabled
 	{
 		get => this.configurationAreaEnabled;
-        set => base.Set( ref this.configurationAreaEnabled, value );
+        set => base.Set( nameof( ConfigurationAreaEnabled ), ref this.configurationAreaEnabled, value );
 	}
 
 	public String ConfigurationFileName
 	{
 		get => this.configurationFileName;
-        set => base.Set( ref this.configurationFileName, value );
+        set => base.Set( nameof( ConfigurationFileName ), ref this.configurationFileName, value );
 	}
 
 	public String ServiceName
 	{
 		get => this.serviceName;
-        set => base.Set( ref this.serviceName, value );
+        set => base.Set( nameof( ServiceName ), ref this.serviceName, value );
 	}
 
 	public String ConfigurationLoadStatus
 	{
 		get => this.configurationLoadStatus;
-        set => base.Set( ref this.configurationLoadStatus, value );
+        set => base.Set( nameof( ConfigurationLoadStatus ), ref this.configurationLoadStatus, value );
 	}
 
 	public String ConfigurationFileStatus
 	{
 		get => this.configurationFileStatus;
-        set => base.Set( ref this.configurationFileStatus, value );
+        set => base.Set( nameof( ConfigurationFileStatus ), ref this.configurationFileStatus, value );
 	}
 
 	public String? SaveStatus
 	{
 		get => this.saveStatus;
-        set => base.Set( ref this.saveStatus, value );
+        set => base.Set( nameof( SaveStatus ), ref this.saveStatus, value );
 	}
 
 	public Boolean SaveEnabled
 	{
 		get => this.saveEnabled;
-        set => base.Set(ref this.saveEnabled, value);
+        set => base.Set( nameof( SaveEnabled ), ref this.saveEnabled, value );
 	}
 }

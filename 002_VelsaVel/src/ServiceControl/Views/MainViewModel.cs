@@ -36,7 +36,8 @@ namespace VelsaVel.ServiceControl.Views
                              IEventLogService eventLogService,
                              ISqlServerUtilityService sqlServerUtility,
                              ISqlServerTester sqlServerTester,
-                             IErrorLoggerService errorLogger)
+                             IErrorLoggerService errorLogger,
+                             IConfigurationImporterService configurationImporter)
             : this(privateCtor: default)
         {
             if (dataSvc is null)
@@ -53,6 +54,8 @@ namespace VelsaVel.ServiceControl.Views
                 throw new ArgumentNullException(nameof(sqlServerTester));
             if (errorLogger is null)
                 throw new ArgumentNullException(nameof(errorLogger));
+            if (configurationImporter is null)
+                throw new ArgumentNullException(nameof(configurationImporter));
 
             this.dialogService = dialogService;
             this.serviceControl = serviceControl;
@@ -60,7 +63,7 @@ namespace VelsaVel.ServiceControl.Views
             this.WindowTitle = GetWindowTitleText() + " Loading...";
 
             this.StatusAreaVM = new StatusAreaViewModel(eventLogService);
-            this.ConfigurationAreaVM = new ConfigurationAreaViewModel(this, dialogService, serviceControl, sqlServerUtility, sqlServerTester, errorLogger, dataSvc);
+            this.ConfigurationAreaVM = new ConfigurationAreaViewModel(this, dialogService, serviceControl, sqlServerUtility, sqlServerTester, errorLogger, dataSvc, configurationImporter);
             this.ServiceControlVM = new ServiceControlViewModel(serviceControl);
         }
 
