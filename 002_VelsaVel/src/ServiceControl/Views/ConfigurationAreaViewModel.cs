@@ -359,42 +359,42 @@ public partial class ConfigurationAreaViewModel: MasterBusyViewModel
     public bool ConfigurationAreaEnabled
 	{
 		get => this.configurationAreaEnabled;
-        set => base.Set( nameof( ConfigurationAreaEnabled ), ref this.configurationAreaEnabled, value );
+        set => base.Set( ref this.configurationAreaEnabled, value );
 	}
 
 	public String ConfigurationFileName
 	{
 		get => this.configurationFileName;
-        set => base.Set( nameof( ConfigurationFileName ), ref this.configurationFileName, value );
+        set => base.Set( ref this.configurationFileName, value );
 	}
 
 	public String ServiceName
 	{
 		get => this.serviceName;
-        set => base.Set( nameof( ServiceName ), ref this.serviceName, value );
+        set => base.Set( ref this.serviceName, value );
 	}
 
 	public String ConfigurationLoadStatus
 	{
 		get => this.configurationLoadStatus;
-        set => base.Set( nameof( ConfigurationLoadStatus ), ref this.configurationLoadStatus, value );
+        set => base.Set( ref this.configurationLoadStatus, value );
 	}
 
 	public String ConfigurationFileStatus
 	{
 		get => this.configurationFileStatus;
-        set => base.Set( nameof( ConfigurationFileStatus ), ref this.configurationFileStatus, value );
+        set => base.Set( ref this.configurationFileStatus, value );
 	}
 
 	public String? SaveStatus
 	{
 		get => this.saveStatus;
-        set => base.Set( nameof( SaveStatus ), ref this.saveStatus, value );
+        set => base.Set( ref this.saveStatus, value );
 	}
 
 	public Boolean SaveEnabled
 	{
 		get => this.saveEnabled;
-        set => base.Set( nameof( SaveEnabled ), ref this.saveEnabled, value );
+        set => base.Set(ref this.saveEnabled, value);
 	}
 }
