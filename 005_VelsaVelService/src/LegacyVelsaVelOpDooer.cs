@@ -97,13 +97,13 @@ namespace VelsaVel.Service
                 {
                     progressScope.Failed(ex, "Unexpected exception caught in DoOpAsync");
 
-                    // LogAndContinue swallows the error so the loop goes on to the next op;
-                    // Rethrow and any unknown policy pass the exception to the caller.
+                    // LogOnly swallows the error so the loop goes on to the next op;
+                    // Throw and any unknown policy pass the exception to the caller.
                     switch (context.OpErrPolicy)
                     {
-                        case OpErrPolicy.LogAndContinue: return;
-                        case OpErrPolicy.CrashMe: Environment.FailFast("Unexpected exception", ex); break;
-                        case OpErrPolicy.Rethrow: throw;
+                        case OpErrPolicy.LogOnly: return;
+                        case OpErrPolicy.FailFast: Environment.FailFast("Unexpected exception", ex); break;
+                        case OpErrPolicy.Throw: throw;
                         default: throw;
                     }
                 }

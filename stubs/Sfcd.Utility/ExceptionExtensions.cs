@@ -31,5 +31,15 @@ namespace Sfcd.Utility
 			}
 			return sb.ToString();
 		}
+
+		/// <summary>Writes the exception's full text (<see cref="Exception.ToString"/>, which covers inner exceptions) and its <see cref="Exception.Data"/> entries.</summary>
+		public static void WriteTo( this Exception exception, System.IO.TextWriter writer )
+		{
+			writer.WriteLine( exception.ToString() );
+			foreach( DictionaryEntry entry in exception.Data )
+			{
+				writer.WriteLine( "Data[{0}] = {1}", entry.Key, entry.Value );
+			}
+		}
 	}
 }

@@ -12,6 +12,9 @@ namespace Sfcd.Utility
 		/// <summary><see cref="String.Format(IFormatProvider, String, Object[])"/> in the invariant culture.</summary>
 		public static String FmtInv( this String format, params Object?[] args ) => String.Format( CultureInfo.InvariantCulture, format, args );
 
+		/// <summary>The value formatted in the current culture.</summary>
+		public static String Fmt<T>( this T value, String format ) where T : IFormattable => value.ToString( format, CultureInfo.CurrentCulture );
+
 		/// <summary>The value formatted in the invariant culture.</summary>
 		public static String FmtInv<T>( this T value, String? format = null ) where T : IFormattable => value.ToString( format, CultureInfo.InvariantCulture );
 	}

@@ -71,7 +71,7 @@ namespace VelsaVel.Services.Reporting
         /// </summary>
         public void LogEvent(string subject, string message) => this.LogEvent(subject, null, message);
 
-        public void LogEvent(string subject, (TimeSpan total, TimeSpan delta)? time, string message)
+        public void LogEvent(string subject, (TimeSpan executionTime, TimeSpan totalTime)? time, string message)
         {
             lock( ConsoleLock.LockObj )
             {
@@ -92,7 +92,7 @@ namespace VelsaVel.Services.Reporting
                     // Prints the total elapsed and the delta, each padded to 7, for example "[
                     // 1,234ms    +56ms] ". Values over seven characters push the columns out of
                     // line.
-                    Console.Write("[{0,7:N0}ms {1,7}ms] ", time.Value.total.TotalMilliseconds, "+" + time.Value.delta.TotalMilliseconds.Fmt("N0"));
+                    Console.Write("[{0,7:N0}ms {1,7}ms] ", time.Value.totalTime.TotalMilliseconds, "+" + time.Value.executionTime.TotalMilliseconds.Fmt("N0"));
                     Console.ResetColor();
                 }
                 else
@@ -202,7 +202,7 @@ namespace VelsaVel.Services.Reporting
         public void LogFatal(String message)                                => this.root.LogFatal(message);
         public void LogFatal(String message, Exception? exception)          => this.root.LogFatal(message, exception);
 
-        public void LogEvent(String subject, (TimeSpan total, TimeSpan delta)? time, String message) => this.root.LogEvent(subject, time, message);
+        public void LogEvent(String subject, (TimeSpan executionTime, TimeSpan totalTime)? time, String message) => this.root.LogEvent(subject, time, message);
 
         public IReportingService WithLabel(String label)
         {
@@ -217,5 +217,25 @@ namespace VelsaVel.Services.Reporting
         /// callback, so they also carry this instance's labels.
         /// </summary>
         public IScopedProgress<String> CreateProgressLogger(String name) => this.root.CreateProgressLogger(name);
+    }
+
+    /// <summary>Writes a scope's messages to the console, each with the time since the last message and since the scope began.</summary>
+    internal sealed class ConsoleProgress : ScopedProgressBase
+    {
+        private readonly ConsoleReportingService parent;
+
+        public ConsoleProgress(ConsoleReportingService parent, String name)
+            : base(name)
+        {
+            this.parent = parent ?? throw new ArgumentNullException(nameof(parent));
+        }
+
+        protected override void Write(ProgressStatus status, String message, Exception? exception)
+        {
+            if(status == ProgressStatus.Failed)
+                this.parent.LogFatal("<" + this.ScopeName + "> " + message, exception);
+            else
+                this.parent.LogEvent(this.ScopeName, this.Lap(), message);
+        }
     }
 }
