@@ -33,6 +33,8 @@ namespace Meldanor.Utility
 
         public static bool ContainsIns(this string value, string part) => value.IndexOf(part, StringComparison.OrdinalIgnoreCase) >= 0;
 
+        public static bool StartsWithIns(this string value, string prefix) => value.StartsWith(prefix, StringComparison.OrdinalIgnoreCase);
+
         public static bool StartsWithOrd(this string value, string prefix) => value.StartsWith(prefix, StringComparison.Ordinal);
 
         public static bool StartsWithOrd(this string value, char prefix) => value.Length > 0 && value[0] == prefix;

@@ -17,6 +17,8 @@ namespace Sfcd.Utility
 
         public static UtcDateTime Now => new UtcDateTime(DateTime.UtcNow);
 
+        public UtcDateTime AddMinutes(double minutes) => new UtcDateTime(Value.AddMinutes(minutes));
+
         public static implicit operator DateTime(UtcDateTime self) => self.Value;
 
         public static TimeSpan operator -(UtcDateTime left, UtcDateTime right) => left.Value - right.Value;

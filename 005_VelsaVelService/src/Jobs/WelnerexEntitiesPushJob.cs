@@ -76,9 +76,9 @@ namespace VelsaVel.Service.Jobs {
                 var identicalResponse = await welnerexClient.PostEntitiesAsync(uploadDataNull, cancellationToken).ConfigureAwait(false);
                 progress?.ReportFmt((LOG_INDENT + "Uploaded identical-data request. Response: {0}.").FmtInv(identicalResponse));
 
-                // Any response other than Success leads to the full upload below, not only an
+                // Any response other than Accepted leads to the full upload below, not only an
                 // explicit rejection. A rejection therefore costs two requests in this run.
-                if (identicalResponse == WelnerexEntitiesIdenticalResponse.Success) {
+                if (identicalResponse == WelnerexEntitiesIdenticalResponse.Accepted) {
                     progress?.ReportFmt((LOG_INDENT + "Uploaded {0:N0} expanded WorkOrder tuples").FmtInv(latestGraph.CountAll));
                 } else {
                     // The data was rejected because it is no longer identical. Upload the data then.

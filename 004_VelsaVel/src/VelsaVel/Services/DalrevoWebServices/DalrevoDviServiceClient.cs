@@ -83,7 +83,7 @@ namespace VelsaVel.Services.DalrevoWebServices {
 
 			// NOTE: Step 1/3&#58; Map domain models to web service DTOs (for request body serialization)
 
-			var body = new Kanban.Dtos.PushRepairOrdersRequestBody(
+			var body = new Dalrevo.Kanban.Dtos.PushRepairOrdersRequestBody(
 					dalrevoCompanyKey
 				,	statusFilterText
 				,	repairOrders
@@ -143,7 +143,7 @@ namespace VelsaVel.Services.DalrevoWebServices {
 
 			// NOTE: Step 1/3&#58; Map domain models to web service DTOs (for request body serialization)
 
-			var body = new Kanban.Dtos.PushRepairOrdersRequestBody(
+			var body = new Dalrevo.Kanban.Dtos.PushRepairOrdersRequestBody(
 					dalrevoCompanyKey
 				,	statusFilterText
 				,	new[] { Dtos.DtoMapping.From_ROModel_to_RepairOrderDto(repairOrder) }
@@ -180,7 +180,7 @@ namespace VelsaVel.Services.DalrevoWebServices {
 		/// Uses the camel case serializer, so this body's property names differ in casing from
 		/// those built by SerializeToJson.
 		/// </summary>
-		private static StringContent CreateRequestBody(Kanban.Dtos.PushRepairOrdersRequestBody body)
+		private static StringContent CreateRequestBody(Dalrevo.Kanban.Dtos.PushRepairOrdersRequestBody body)
 		{
 			string bodyJson;
 			using (var stringWriter = new StringWriter()) {

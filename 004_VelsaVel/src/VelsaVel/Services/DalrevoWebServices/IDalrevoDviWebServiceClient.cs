@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using VelsaVel.Dtos.Welnerex;
 using VelsaVel.Model;
 using Dalrevo.Welnerex.Dtos;
 

@@ -9,7 +9,7 @@ namespace VelsaVel.Services.Welnerex
     /// </summary>
     public interface ITokenClient
     {
-        Task<(WelnerexBearerToken Token, Sfcd.Utility.UtcDateTime ExpDate)>
+        Task<(WelnerexBearerToken Token, Sfcd.Utility.UtcDateTime Expires)>
             RequestNewBearerTokenAsync(CancellationToken cancellationToken = default);
     }
 }

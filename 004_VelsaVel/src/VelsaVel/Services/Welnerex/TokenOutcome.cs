@@ -2,7 +2,7 @@ namespace VelsaVel.Services.Welnerex
 {
     using System;
     using Dalrevo.Welnerex.Dtos;
-    using Meldanor.Utility;
+    using Sfcd.Utility;
 
     /// <summary>
     /// Closed result type: the private constructor means only the nested Success and

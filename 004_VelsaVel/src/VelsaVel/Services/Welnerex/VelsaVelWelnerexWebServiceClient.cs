@@ -107,14 +107,14 @@ namespace VelsaVel.Services.Welnerex
             {
                 // Only network-level failures become NetworkError; other HttpRequestExceptions
                 // propagate to the caller.
-                var ex2 = ex.AddHttpRequestData(req, includeStackTrace: true);
+                var ex2 = ex.AddHttpRequestData(req);
                 return new DalrevoWelnerexAuthenticateResult.NetworkError(ex2);
             }
             catch (TaskCanceledException ex) when (IsHttpClientTimeoutError(ex))
             {
                 // Only a timeout counts as a network error; a cancellation requested by the caller
                 // still propagates.
-                var httpEx = ex.AddHttpRequestData(req, includeStackTrace: true);
+                var httpEx = ex.AddHttpRequestData(req);
                 return new DalrevoWelnerexAuthenticateResult.NetworkError(httpEx);
             }
 
@@ -206,14 +206,14 @@ namespace VelsaVel.Services.Welnerex
                     return WelnerexEntitiesIdenticalResponse.Accepted;
                 
                 case System.Net.HttpStatusCode.Conflict: 
-                    return WelnerexEntitiesIdenticalResponse.AlreadyExists;
+                    return WelnerexEntitiesIdenticalResponse.UnexpectedPreviousToken;
                 
                 case System.Net.HttpStatusCode.BadRequest: 
-                    return WelnerexEntitiesIdenticalResponse.Incomplete;
+                    return WelnerexEntitiesIdenticalResponse.ClientMustSendFullData;
 
                 default: 
                     throw new HttpRequestException("Unexpected response status: " + response.StatusCode + ". Expected 204, 409, or 400.").
-                        AddHttpResponseData(response, body: resBody, includeStackTrace: true, logResponse: true);
+                        AddHttpResponseData(response, resBody);
             }
         }
 

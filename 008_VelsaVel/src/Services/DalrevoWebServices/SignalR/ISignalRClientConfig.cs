@@ -15,4 +15,9 @@ public interface ISignalRClientConfig
   /// Chooses between the ASP.NET Core SignalR client and the other client.
   /// </summary>
   bool UseAspNetCoreSignalRClient { get; }
+
+  /// <summary>
+  /// Whether the classic client appends its default path (/signalr) to <see cref="HubConnectionUri"/>.
+  /// </summary>
+  bool UseDefaultUriPath { get; }
 }

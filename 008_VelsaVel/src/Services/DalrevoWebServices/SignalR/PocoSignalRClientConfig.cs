@@ -23,5 +23,11 @@ namespace VelsaVel.Services.DalrevoWebServices.SignalR
         public Uri    HubConnectionUri             { get; }
         public string DalrevoCompanyKey                { get; }
         public bool   UseAspNetCoreSignalRClient   { get; }
+
+        /// <summary>
+        /// The hub URI is the service's base URI (SignalRBaseUri), so the classic client appends
+        /// its default path, as DalrevoSignalRClient does.
+        /// </summary>
+        public bool   UseDefaultUriPath            => true;
     }
 }

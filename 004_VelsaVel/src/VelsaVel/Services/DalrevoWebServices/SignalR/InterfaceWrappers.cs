@@ -8,8 +8,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 using VelsaVel.Data;
-using VelsaVel.Services.Debugging;
-using VelsaVel.Services.Logging;
 using VelsaVel.Services.Reporting;
 using Dalrevo.Welnerex.SignalR;
 
