@@ -1,5 +1,6 @@
 // Stands in for Sfcd.Utility's ReflectedField: reads a private instance field by reflection. The field is named by
-// the marker type TName: its name without the leading underscore and with a lower-case first letter (_Count -> count).
+// the marker type TName (_Count): its name with or without the leading underscore, in any case, so both .NET
+// Framework's "count" and Mono's "_count" are found.
 using System.Reflection;
 
 namespace Sfcd.Utility.Reflection
@@ -11,8 +12,9 @@ namespace Sfcd.Utility.Reflection
         private static FieldInfo GetField()
         {
             string name = typeof(TName).Name.TrimStart('_');
-            name = char.ToLowerInvariant(name[0]) + name.Substring(1);
-            return typeof(TOwner).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+            return typeof(TOwner)
+                .GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
+                .FirstOrDefault(f => f.Name.TrimStart('_').Equals(name, StringComparison.OrdinalIgnoreCase))
                 ?? throw new MissingFieldException(typeof(TOwner).FullName, name);
         }
 
