@@ -27,7 +27,7 @@ public sealed class DefaultDataService : IDataService
     public Task<IReadOnlyList<DataSourceDefaultConfig>> AutodiscoverAsync(bool networkDiscovery, CancellationToken cancellationToken = default)
         => DiscoverAsync(factory.Discovery, networkDiscovery, cancellationToken);
 
-    public Task<IReadOnlyList<DataSourceDefaultConfig>> AutodiscoverAsync(TargetSystem targetSystem, bool networkDiscovery, CancellationToken cancellationToken = default)
+    public Task<IReadOnlyList<DataSourceDefaultConfig>> AutodiscoverAsync(TargetSystem targetSystem, bool networkDiscovery = false, CancellationToken cancellationToken = default)
         => DiscoverAsync(factory.GetDiscoveryServicesForTargetSystem(targetSystem), networkDiscovery, cancellationToken);
 
     private async Task<IReadOnlyList<DataSourceDefaultConfig>> DiscoverAsync(IEnumerable<IDataSourceDiscovery> discoveries, bool networkDiscovery, CancellationToken cancellationToken)

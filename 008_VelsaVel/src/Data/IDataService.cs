@@ -14,7 +14,7 @@ public interface IDataService
     /// </summary>
     Task<IReadOnlyList<DataSourceDefaultConfig>> AutodiscoverAsync(bool networkDiscovery, CancellationToken cancellationToken = default);
 
-    Task<IReadOnlyList<DataSourceDefaultConfig>> AutodiscoverAsync(TargetSystem targetSystem, bool networkDiscovery, CancellationToken cancellationToken = default);
+    Task<IReadOnlyList<DataSourceDefaultConfig>> AutodiscoverAsync(TargetSystem targetSystem, bool networkDiscovery = false, CancellationToken cancellationToken = default);
 
     /// <summary>
     /// The connection string may be invalid. Validity is checked by TestDataSourceAsync, not here.
