@@ -82,13 +82,13 @@ namespace VelsaVel.Service
             if (itemType.EqualsIns("WorkOrder"))
             {
                 // itemId is parsed as an identifier, not as id text.
-                var dalrevoId = DalrevoIdentifier.FromText(itemId, isIdText: false);
+                var dalrevoId = DalrevoIdentifier.FromText(itemId, allowZero: false);
                 var singlePushOp = new PushLegacyRepairOrderOp(dalrevoId);
                 mainOpLoop.TryEnqueue(singlePushOp, reporting);
             }
             else if (itemType.EqualsIns("Contact"))
             {
-                var dalrevoId = DalrevoIdentifier.FromText(itemId, isIdText: false);
+                var dalrevoId = DalrevoIdentifier.FromText(itemId, allowZero: false);
                 // A contact or service item can belong to several orders, so all matching orders
                 // are pushed rather than one.
                 var multiPushOp = new PushMatchingLegacyRepairOrdersOp(TargetSystem.RepairrLight, "Contact", dalrevoId);
@@ -96,7 +96,7 @@ namespace VelsaVel.Service
             }
             else if (itemType.EqualsIns("ServiceItem"))
             {
-                var dalrevoId = DalrevoIdentifier.FromText(itemId, isIdText: false);
+                var dalrevoId = DalrevoIdentifier.FromText(itemId, allowZero: false);
                 var multiPushOp = new PushMatchingLegacyRepairOrdersOp(TargetSystem.RepairrLight, "ServiceItem", dalrevoId);
                 mainOpLoop.TryEnqueue(multiPushOp, reporting);
             }
@@ -114,21 +114,21 @@ namespace VelsaVel.Service
 
             if (itemType.EqualsIns("order"))
             {
-                var dalrevoId = DalrevoIdentifier.FromText(itemId, isIdText: false);
+                var dalrevoId = DalrevoIdentifier.FromText(itemId, allowZero: false);
                 var singlePushOp = new PushLegacyRepairOrderOp(dalrevoId);
                 mainOpLoop.TryEnqueue(singlePushOp, reporting);
             }
             else if (itemType.EqualsIns("customer"))
             {
                 // Send all of the customer's WOs
-                var dalrevoId = DalrevoIdentifier.FromText(itemId, isIdText: false);
+                var dalrevoId = DalrevoIdentifier.FromText(itemId, allowZero: false);
                 var multiPushOp = new PushMatchingLegacyRepairOrdersOp(TargetSystem.ShopMonkey, "customer", dalrevoId);
                 mainOpLoop.TryEnqueue(multiPushOp, reporting);
             }
             else if (itemType.EqualsIns("vehicle"))
             {
                 // Send all WOs for the vehicle
-                var dalrevoId = DalrevoIdentifier.FromText(itemId, isIdText: false);
+                var dalrevoId = DalrevoIdentifier.FromText(itemId, allowZero: false);
                 var multiPushOp = new PushMatchingLegacyRepairOrdersOp(TargetSystem.ShopMonkey, "vehicle", dalrevoId);
                 mainOpLoop.TryEnqueue(multiPushOp, reporting);
             }

@@ -346,7 +346,7 @@ namespace VelsaVel.Service.Jobs
 		}
 
 		/// <summary>
-		/// Pushes a batch under one status, with pushAllNoItems set to true for every push from
+		/// Pushes a batch under one status, with isService set to true for every push from
 		/// this job.
 		/// </summary>
 		private static async Task TryPushRepairOrdersAsync(
@@ -362,9 +362,9 @@ namespace VelsaVel.Service.Jobs
 				await dalrevoWebService
 					.PushRepairOrdersAsync(
 						dalrevoCompanyKey: dalrevoCompanyKey,
-						status: status.Description,
+						statusFilterText: status.Description,
 						repairOrders: repairOrders,
-						pushAllNoItems: true,
+						isService: true,
 						listGroupKey: status.ListGroupKey,
 						cancellationToken: cancellationToken)
 					.ConfigureAwait(false);
@@ -393,9 +393,9 @@ namespace VelsaVel.Service.Jobs
 				await dalrevoWebService
 					.PushRepairOrderAsync(
 						dalrevoCompanyKey: dalrevoCompanyKey,
-						status: status,
+						statusFilterText: status,
 						repairOrder: repairOrder,
-						pushAllNoItems: true,
+						isService: true,
 						listGroupKey: listGroupKey,
 						cancellationToken: cancellationToken)
 					.ConfigureAwait(false);
