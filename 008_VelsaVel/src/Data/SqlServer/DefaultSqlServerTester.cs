@@ -40,7 +40,7 @@ namespace VelsaVel.Data.SqlServer
 				/// A null login selects Windows authentication; both paths connect to master so
 				/// listing databases does not depend on any user database existing.
 				/// </summary>
-				public async Task<SqlServerTestResult> TestSqlServerConnectionAsync( String dataSource, (String Username, String Password)? login, CancellationToken cancellationToken )
+				public async Task<SqlServerTestResult> TestSqlServerConnectionAsync( String dataSource, (String UserId, String Password)? login, CancellationToken cancellationToken )
 				{
 						SqlConnectionParams csb;
 						if( login is not null )
