@@ -38,5 +38,14 @@ namespace Meldanor.Utility
         public static bool StartsWithOrd(this string value, char prefix) => value.Length > 0 && value[0] == prefix;
 
         public static bool EndsWithOrd(this string value, string suffix) => value.EndsWith(suffix, StringComparison.Ordinal);
+
+        /// <summary>string.Format with the invariant culture.</summary>
+        public static string FormatInvariant(this string format, params object?[] args) => string.Format(CultureInfo.InvariantCulture, format, args);
+
+        /// <summary>string.Format with the current culture.</summary>
+        public static string FormatCurrent(this string format, params object?[] args) => string.Format(CultureInfo.CurrentCulture, format, args);
+
+        /// <summary>The value when it holds text, else null.</summary>
+        public static string? IsSetOrNull(this string? value) => string.IsNullOrWhiteSpace(value) ? null : value;
     }
 }

@@ -10,5 +10,6 @@ namespace Sfcd.Utility
         public static short? GetNullableInt16(this IDataRecord record, int i) => record.IsDBNull(i) ? null : record.GetInt16(i);
         public static int? GetNullableInt32(this IDataRecord record, int i) => record.IsDBNull(i) ? null : record.GetInt32(i);
         public static long? GetNullableInt64(this IDataRecord record, int i) => record.IsDBNull(i) ? null : record.GetInt64(i);
+        public static DateTime? GetNullableDateTime(this IDataRecord record, int i) => record.IsDBNull(i) ? null : record.GetDateTime(i);
     }
 }

@@ -4,7 +4,9 @@ using System.Linq;
 using System.Net.Http;
 
 using VelsaVel.Config;
+using VelsaVel.Data.Advantage.FreedomsoftTraction;
 using VelsaVel.Data.NoDb;
+using VelsaVel.Data.XBase.FreedomsoftTraction;
 
 namespace VelsaVel.Data;
 
@@ -20,7 +22,11 @@ public sealed class DataSourceFactory : IDataSourceFactory
     {
         this.hcf = hcf ?? throw new ArgumentNullException(nameof(hcf));
 
-        Discovery = Array.Empty<IDataSourceDiscovery>();
+        Discovery = new IDataSourceDiscovery[]
+        {
+            new TractionDiscovery(),
+            new TractionAdvantageDiscovery(),
+        };
     }
 
     public IReadOnlyList<IDataSourceDiscovery> Discovery { get; }
@@ -31,6 +37,21 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return new NoDataSource();
+
+            case TargetSystem.MimeRix:
+                return new MimeRixDataSource { ConnectionString = potentiallyInvalidConnectionString };
+
+            case TargetSystem.JancoStockTrac:
+                return new JancoStockTracDataSource { ConnectionString = potentiallyInvalidConnectionString };
+
+            case TargetSystem.GenesisFourServiceShop:
+                return new GenesisFourServiceShopDataSource { ConnectionString = potentiallyInvalidConnectionString };
+
+            case TargetSystem.Traction:
+                return new TractionDataSource(potentiallyInvalidConnectionString ?? string.Empty);
+
+            case TargetSystem.TractionAdvantage:
+                return new TractionAdvantageDataSource(potentiallyInvalidConnectionString ?? string.Empty);
 
             default:
                 return new NotSupportedDataSource(type);
@@ -57,6 +78,12 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return NoDataSource.PrototypeConfig;
+
+            case TargetSystem.Traction:
+                return TractionDataSource.PrototypeConfig;
+
+            case TargetSystem.TractionAdvantage:
+                return TractionAdvantageDataSource.PrototypeConfig;
 
             default:
                 return new DataSourceDefaultConfig(targetSystem);

@@ -23,7 +23,7 @@ namespace VelsaVel.Data
 			null, null, null, null, null, null, null, null,
 			null, null,
 			null, null,
-			_defaultConnectionString
+			connectionString: _defaultConnectionString
 		);
 		
 		/// <summary>
@@ -42,6 +42,8 @@ namespace VelsaVel.Data
 		public IDueItemsDataSource   DueItems    => null;
 		public IRepairOrdersDataSource RepairOrders => this;
 		public IMultipleShopDataSource  Shops        => null;
+
+		IDataSourceSignalRHttpRequestOptions IDataSource.SignalRHttpRequestOptions => null;
 
 		public System.Threading.Tasks.Task<IReadOnlyList<DataSourceDefaultConfig>> GetConfigDefaultsAsync( Int64 token, Boolean networkDiscovery, System.Threading.CancellationToken cancellationToken )
 		{
@@ -85,7 +87,7 @@ namespace VelsaVel.Data
 		
 		#region IRepairOrdersDataSource
 
-		public async System.Threading.Tasks.Task< IList<RepairOrderStatus> > GetStatusValuesAsync( System.Threading.CancellationToken cancellationToken )
+		public async System.Threading.Tasks.Task< IReadOnlyList<RepairOrderStatus> > GetStatusValuesAsync( System.Threading.CancellationToken cancellationToken )
 		{
 			using( OdbcConnection conn = new OdbcConnection( this.ConnectionString ) )
 			using( OdbcCommand    cmd  = conn.CreateCommand() )
@@ -168,13 +170,13 @@ ORDER BY
 			return pattern.Replace( sql, String.Empty );
 		}
 
-		public IList<RepairOrder> GetCachedRepairOrders( RepairOrderStatus status )
+		public IReadOnlyList<RepairOrder> GetCachedRepairOrders( RepairOrderStatus status )
 		{
 			// This source keeps no cache, so it always returns null.
 			return null;
 		}
 
-		public async System.Threading.Tasks.Task< IList<RepairOrder> > GetRepairOrdersAsync( RepairOrderStatus status, System.Threading.CancellationToken cancellationToken )
+		public async System.Threading.Tasks.Task< IReadOnlyList<RepairOrder> > GetRepairOrdersAsync( RepairOrderStatus status, System.Threading.CancellationToken cancellationToken )
 		{
 			using( OdbcConnection conn = new OdbcConnection( this.ConnectionString ) )
 			using( OdbcCommand    cmd  = conn.CreateCommand() )
@@ -215,28 +217,26 @@ ORDER BY
 							PhoneNumber.FromNullableStringWithOverriddenLabel( rdr.GetNullableString(20), "Business  Fax" ),
 						}.Where( pn => pn != null ).ToList();
 						
-						// The ordinals must match the SELECT list above. The VIN column goes to
-						// the override-plate parameter while vehicleVin is null.
+						// The ordinals must match the SELECT list above.
 						RepairOrder rd = new RepairOrder(
-							primaryKey            : new DalrevoIdentifier( rdr.GetNullableInt32( 0 ) ),
+							primaryKey            : DalrevoIdentifier.FromNumber( rdr.GetNullableInt32( 0 ) ),
 							primaryKeyPrefix      : "ServiceShop/",
-							repairOrderNumber     : new DalrevoIdentifier( rdr.GetNullableInt32( 4 ) ),
-							invoiceNumber         : new DalrevoIdentifier( rdr.GetNullableInt32( 5 ) ),
-							estimateNumber        : new DalrevoIdentifier( rdr.GetNullableInt32( 6 ) ),
-							appointmentAt         : rdr.GetNullableDateTime( 3 ),
+							repairOrderNumber     : DalrevoIdentifier.FromNumber( rdr.GetNullableInt32( 4 ) ),
+							invoiceNumber         : DalrevoIdentifier.FromNumber( rdr.GetNullableInt32( 5 ) ),
+							estimateNumber        : DalrevoIdentifier.FromNumber( rdr.GetNullableInt32( 6 ) ),
+							dateAppointment       : rdr.GetNullableDateTime( 3 ),
 							status                : rdr.GetNullableString( 2 ),
-							customerId            : new DalrevoIdentifier( rdr.GetNullableInt32( 7 ) ),
+							customerId            : DalrevoIdentifier.FromNumber( rdr.GetNullableInt32( 7 ) ),
 							customerBusiness      : rdr.GetNullableString( 15 ),
 							customerFirstName     : rdr.GetNullableString( 13 ),
 							customerLastName      : rdr.GetNullableString( 14 ),
 							customerEmail         : rdr.GetNullableString( 16 ),
-							locationId            : new DalrevoIdentifier( locationCompositeString, isString: false ),
+							vehicleId             : DalrevoIdentifier.FromText( locationCompositeString ),
 							vehicleMake           : rdr.GetNullableString( 21 ),
 							vehicleModel          : rdr.GetNullableString( 22 ),
 							vehicleYear           : rdr.GetNullableInt32 ( 23 ),
-							vehicleVin            : null,
+							vehicleVin            : rdr.GetNullableString( 24 ),
 							vehiclePlate          : rdr.GetNullableString( 25 ),
-							vehicleVinOverridePlate: rdr.GetNullableString( 24 ),
 							vehicleMileage        : rdr.GetNullableInt32 ( 26 ),
 							customerPhones        : phones
 							);

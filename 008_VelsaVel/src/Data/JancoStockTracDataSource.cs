@@ -1,10 +1,9 @@
 using Elevate.ElevateDB.Data;
 using VelsaVel.Config;
-using VelsaVel.Data.JancoStockTrac;
+using VelsaVel.Data.ElevateDB.Janco;
 using VelsaVel.ElevateDb;
 using VelsaVel.Model;
 using Meldanor.Utility;
-using Meldanor.Utility.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,6 +33,8 @@ namespace VelsaVel.Data {
 
 		public IMultipleShopDataSource Shops { get { return this; } }
 
+		IDataSourceSignalRHttpRequestOptions IDataSource.SignalRHttpRequestOptions { get { return null; } }
+
 		/// <summary>
 		/// Throws a user-readable error when no shop is chosen, instead of opening a connection
 		/// with no database.
@@ -48,8 +49,24 @@ namespace VelsaVel.Data {
 			);
 		}
 
+		/// <summary>
+		/// The configured connection string, with the fixed StockTrac credentials and encryption
+		/// password where it names none.
+		/// </summary>
+		private String GetConnectionString() {
+			System.Data.Common.DbConnectionStringBuilder csb = new System.Data.Common.DbConnectionStringBuilder { ConnectionString = this.ConnectionString };
+			if (!csb.ContainsKey("UID")) {
+				csb["UID"] = JancoStockTracUserName;
+				csb["PWD"] = JancoStockTracPassword;
+			}
+			if (!csb.ContainsKey("ENCRYPTIONPASSWORD")) {
+				csb["ENCRYPTIONPASSWORD"] = JancoStockTracEncryption;
+			}
+			return csb.ConnectionString;
+		}
+
 		public Task<IReadOnlyList<DataSourceDefaultConfig>> GetConfigDefaultsAsync(Int64 token, Boolean networkDiscovery, CancellationToken cancellationToken) {
-			return DataSourceUtility.CreateDefaultConfigResult();
+			return DataSourceUtility.CreateDefaultConfigResultAsTask(DataSourceFactory.GetDefaultConfig(TargetSystem.JancoStockTrac));
 		}
 
 		public String ConnectionString { get; set; }
@@ -87,7 +104,7 @@ namespace VelsaVel.Data {
 			return DatabaseTestResult.Success;
 		}
 
-		public IList<RepairOrder> GetCachedRepairOrders(RepairOrderStatus status) {
+		public IReadOnlyList<RepairOrder> GetCachedRepairOrders(RepairOrderStatus status) {
 			return null;
 		}
 
@@ -95,12 +112,12 @@ namespace VelsaVel.Data {
 		/// Runs synchronously on the caller's thread and ignores cancellation. The status must be a
 		/// JstRepairOrderStatus, or the cast throws.
 		/// </summary>
-		public Task<IList<RepairOrder>> GetRepairOrdersAsync(RepairOrderStatus status, CancellationToken cancellationToken) {
+		public Task<IReadOnlyList<RepairOrder>> GetRepairOrdersAsync(RepairOrderStatus status, CancellationToken cancellationToken) {
 			JstRepairOrderStatus jst = (JstRepairOrderStatus)status;
 			return Task.FromResult( this.GetRepairOrdersImpl(jst) );
 		}
 
-		private IList<RepairOrder> GetRepairOrdersImpl(JstRepairOrderStatus status) {
+		private IReadOnlyList<RepairOrder> GetRepairOrdersImpl(JstRepairOrderStatus status) {
 			using (EDbConnection2 conn = this.CreateConnection())
 			using (EDbCommand2 cmd = conn.CreateCommand()) {
 				conn.Open();
@@ -119,25 +136,18 @@ namespace VelsaVel.Data {
 		}
 
 		/// <summary>
-		/// Reads columns by the fixed positions of _repairOrdersSqlFormat. GetFirstString pairs a
+		/// Reads columns by the fixed positions of JancoStockTracSql's repair-order query. GetFirstString pairs a
 		/// document-header column with the joined customer or vehicle column, with the header
 		/// column listed first.
 		/// </summary>
 		private static RepairOrder ReadRepairOrder(EDBDataReader rdr) {
 			String tableName = rdr.GetString(0);
 
-			DalrevoIdentifier docNum  = new DalrevoIdentifier( rdr.GetInt32(1) );
+			DalrevoIdentifier docNum  = DalrevoIdentifier.FromNumber( rdr.GetInt32(1) );
 
-			DalrevoIdentifier invNum  = new DalrevoIdentifier( rdr.GetInt32(2) );
-			DalrevoIdentifier estNum  = new DalrevoIdentifier( rdr.GetInt32(3) );
-
-			// A zero number is stored as Empty, so callers never see 0 as a document number.
-			if (invNum.Number == 0) {
-				invNum = DalrevoIdentifier.Empty;
-			}
-			if (estNum.Number == 0) {
-				estNum = DalrevoIdentifier.Empty;
-			}
+			// A zero number gives Empty, so callers never see 0 as a document number.
+			DalrevoIdentifier invNum  = DalrevoIdentifier.FromNumber( rdr.GetInt32(2) );
+			DalrevoIdentifier estNum  = DalrevoIdentifier.FromNumber( rdr.GetInt32(3) );
 
 			// The prefix includes the table name, so estimates and invoices with the same DocNum
 			// keep distinct keys. The estimate number also serves as the repair-order number.
@@ -152,39 +162,39 @@ namespace VelsaVel.Data {
 
 				AppointmentAt     = rdr.GetNullableDateTime(4),
 
-				Status            = ((JstEstimateStatus)rdr.GetInt32(8)).ToLocalizedString(),
+				Status            = ((JstEstimateStatus)rdr.GetInt32(8)).GetROStatusText(),
 
-				CustomerId        = new DalrevoIdentifier( rdr.GetString(9).ToStringInvariant() + "/" + rdr.GetInt32(10).ToStringInvariant() ),
-				CustomerFirstName = rdr.GetFirstString( 11, 14),
-				CustomerLastName  = rdr.GetFirstString( 12, 15),
-				CustomerBusiness  = rdr.GetNullableString( 13 ),
-				CustomerEmail     = rdr.GetFirstString( 16, 17),
+				CustomerId        = DalrevoIdentifier.FromText( rdr.GetString(9) + "/" + rdr.GetInt32(10).ToStringInvariant() ),
+				CustomerFirstName = rdr.GetFirstString( 11, 15),
+				CustomerLastName  = rdr.GetFirstString( 12, 16),
+				CustomerBusiness  = rdr.GetNullableString( 14 ),
+				CustomerEmail     = rdr.GetFirstString( 17, 18),
 
-				VehicleMake       = rdr.GetFirstString(18, 25),
-				VehicleModel      = rdr.GetFirstString(19, 26),
-				VehicleYear       = rdr.GetFirstStringAsInt32( 20, 27),
-				VehiclePlate      = rdr.GetFirstString(21, 28),
-				VehiclePlateIssuer= rdr.GetNullableString( 29 ),
-				VehicleVin        = rdr.GetFirstString(22, 30),
-				VehicleMileage    = rdr.GetNullableInt32( 23 ) ?? rdr.GetNullableInt32( 24 ),
+				VehicleMake       = rdr.GetFirstString(22, 27),
+				VehicleModel      = rdr.GetFirstString(23, 28),
+				VehicleYear       = rdr.GetFirstStringAsInt32( 24, 29),
+				VehiclePlate      = rdr.GetFirstString(25, 30),
+				VehiclePlateIssuer= rdr.GetNullableString( 31 ),
+				VehicleVin        = rdr.GetFirstString(26, 32),
+				VehicleMileage    = rdr.GetNullableInt32( 20 ) ?? rdr.GetNullableInt32( 21 ),
 			};
 
 			PhoneNumber p1 = PhoneNumber.FromNullableString(
-				GetPhoneKind( rdr, 31 ),
-				rdr.GetNullableString( 32 ),
-				rdr.GetNullableString( 33 )
+				GetPhoneKind( rdr, 33 ),
+				rdr.GetNullableString( 34 ),
+				rdr.GetNullableString( 35 )
 			);
 
 			PhoneNumber p2 = PhoneNumber.FromNullableString(
-				GetPhoneKind( rdr, 34 ),
-				rdr.GetNullableString( 35 ),
-				rdr.GetNullableString( 36 )
+				GetPhoneKind( rdr, 36 ),
+				rdr.GetNullableString( 37 ),
+				rdr.GetNullableString( 38 )
 			);
 
 			PhoneNumber p3 = PhoneNumber.FromNullableString(
-				GetPhoneKind( rdr, 37 ),
-				rdr.GetNullableString( 38 ),
-				rdr.GetNullableString( 39 )
+				GetPhoneKind( rdr, 39 ),
+				rdr.GetNullableString( 40 ),
+				rdr.GetNullableString( 41 )
 			);
 
 			// Only phone slots that produced a number are added, in slot order 1 to 3.
@@ -218,7 +228,7 @@ namespace VelsaVel.Data {
 			}
 		}
 
-		public Task<IList<RepairOrderStatus>> GetStatusValuesAsync(CancellationToken cancellationToken) {
+		public Task<IReadOnlyList<RepairOrderStatus>> GetStatusValuesAsync(CancellationToken cancellationToken) {
 			return Task.FromResult( this.GetStatusValuesImpl() );
 		}
 
@@ -227,7 +237,7 @@ namespace VelsaVel.Data {
 		/// extra row throws. Estimates report today, week, month and all. Invoices report today,
 		/// week, month and year.
 		/// </summary>
-		private IList<RepairOrderStatus> GetStatusValuesImpl() {
+		private IReadOnlyList<RepairOrderStatus> GetStatusValuesImpl() {
 			using (EDbConnection2 conn = this.CreateConnection())
 			using (EDbCommand2 cmd = conn.CreateCommand())
 			{
@@ -264,7 +274,7 @@ namespace VelsaVel.Data {
 
 		public DalrevoIdentifier CurrentShopId { get; set; }
 
-		public Task<IList<Shop>> GetShopsAsync(CancellationToken cancellationToken) {
+		public Task<IReadOnlyList<Shop>> GetShopsAsync(CancellationToken cancellationToken) {
 			return Task.FromResult( this.GetShopsImpl() );
 		}
 
@@ -272,7 +282,7 @@ namespace VelsaVel.Data {
 		/// The connection string must point at the CONFIGURATION database, because the database
 		/// list is read from Configuration.Databases.
 		/// </summary>
-		private IList<Shop> GetShopsImpl() {
+		private IReadOnlyList<Shop> GetShopsImpl() {
 			ElevateDbConnectionParameters p = ElevateDbConnectionParameters.Parse( this.GetConnectionString() );
 
 			if (!String.Equals(p.DatabaseName, "CONFIGURATION", StringComparison.OrdinalIgnoreCase)) {
@@ -321,7 +331,7 @@ namespace VelsaVel.Data {
 						Boolean hasVehicles      = tableNames.Contains("CUSTOVehicle");
 
 						if (hasEstimates && hasRepairOrders && hasCustomers && hasVehicles) {
-							output.Add( new Shop( new DalrevoIdentifier( databaseName ), databaseName ) );
+							output.Add( new Shop( DalrevoIdentifier.FromText( databaseName ), databaseName ) );
 						}
 					}
 				}

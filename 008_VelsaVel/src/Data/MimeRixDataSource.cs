@@ -39,6 +39,23 @@ namespace VelsaVel.Data
             get { return null; }
         }
 
+        IDataSourceSignalRHttpRequestOptions IDataSource.SignalRHttpRequestOptions => null;
+
+        /// <summary>
+        /// The configured connection string, with the fixed MimeRix credentials where it names no user.
+        /// </summary>
+        private string GetConnectionString()
+        {
+            var csb = new FbConnectionStringBuilder(this.ConnectionString);
+            if (string.IsNullOrWhiteSpace(csb.UserID))
+            {
+                csb.UserID = MimeRixUserName;
+                csb.Password = MimeRixPassword;
+            }
+
+            return csb.ToString();
+        }
+
         /// <summary>
         /// No defaults are given, because this source has no automatic server or file discovery.
         /// </summary>
@@ -46,20 +63,20 @@ namespace VelsaVel.Data
         {
             // Default configuration is typically only returned for data sources that can automatically
             // spawn a database server, or that can automatically find a local or unique database file.
-            return DataSourceUtility.CreateDefaultConfigResult();
+            return DataSourceUtility.CreateDefaultConfigResultAsTask(DataSourceFactory.GetDefaultConfig(TargetSystem.MimeRix));
         }
 
         /// <summary>
         /// Repair orders are never cached here; callers get null and must use GetRepairOrdersAsync.
         /// </summary>
-        public IList<RepairOrder> GetCachedRepairOrders(RepairOrderStatus status)
+        public IReadOnlyList<RepairOrder> GetCachedRepairOrders(RepairOrderStatus status)
         {
             return null;
         }
 
         private static readonly string[] _requiredTables = new[] { "CUSTOMER", "ROH", "VEH" };
 
-        public async Task<IList<RepairOrder>> GetRepairOrdersAsync(RepairOrderStatus status, CancellationToken cancellationToken)
+        public async Task<IReadOnlyList<RepairOrder>> GetRepairOrdersAsync(RepairOrderStatus status, CancellationToken cancellationToken)
         {
             if (status == null)
             {
@@ -136,7 +153,7 @@ ORDER BY
                             // check. It serves as both primary key and order number, and the
                             // "NAPA/" prefix tells these keys apart from other data sources.
                             var rawRoid = rdr.GetInt32(0);
-                            var dalrevoId = new DalrevoIdentifier(rawRoid);
+                            var dalrevoId = DalrevoIdentifier.FromNumber(rawRoid);
                             var rot = new RepairOrderTemp()
                             {
                                 PrimaryKeyPrefix = "NAPA/",
@@ -192,7 +209,7 @@ ORDER BY
             }
         }
 
-        public async Task<IList<RepairOrderStatus>> GetStatusValuesAsync(CancellationToken cancellationToken)
+        public async Task<IReadOnlyList<RepairOrderStatus>> GetStatusValuesAsync(CancellationToken cancellationToken)
         {
             using (FbConnection c = new FbConnection(this.GetConnectionString()))
             {
@@ -228,7 +245,7 @@ ORDER BY
                             // Only the exact text "Repair Order" counts as open. The comparison is
                             // case-sensitive and ordinal, so a value differing only in case or
                             // spacing is treated as closed.
-                            ret.Add(RepairOrderStatus.FromHumanReadableDatabaseText(dbVal, count, isOpen: dbVal == "Repair Order"));
+                            ret.Add(RepairOrderStatus.FromHumanReadableDatabaseText(dbVal, count, isDefault: dbVal == "Repair Order"));
                         }
 
                         // This runs after the loop so that, when no row has the "Repair Order"
@@ -262,9 +279,8 @@ WHERE
 	AND
 	rdb$relation_name IN ( 'ROH', 'VEH', 'CUSTOMER' )
 ";
-            // COUNT(*) is cast straight to int, so this relies on the provider returning an Int32
-            // for it; a differently typed scalar would make the cast throw rather than convert.
-            var numFoundTables = (int) await cmd.ExecuteScalarAsync(cancellationToken).ConfigureAwait(false);
+            // Firebird 3 returns COUNT(*) as a BIGINT, so the scalar is converted rather than unboxed.
+            var numFoundTables = Convert.ToInt32(await cmd.ExecuteScalarAsync(cancellationToken).ConfigureAwait(false));
             // Fewer matches than the three names means at least one required table is missing. The
             // query hard-codes the same names as _requiredTables, so the two lists must change
             // together.

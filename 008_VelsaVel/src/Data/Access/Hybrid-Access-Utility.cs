@@ -15,6 +15,9 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 
+using OneOf;
+using OneOf.Types;
+
 namespace VelsaVel.Data.Access;
 
 using Meldanor.Utility;

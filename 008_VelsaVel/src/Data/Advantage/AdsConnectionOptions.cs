@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using Advantage.Data.Provider;
 
 namespace VelsaVel.Data.Advantage
 {

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
+using OneOf;
+
 using Sfcd.Utility;
 
 namespace VelsaVel.Data.XBase

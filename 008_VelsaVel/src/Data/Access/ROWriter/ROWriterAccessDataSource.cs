@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Data.OleDb;
 using System.Threading;
 using System.Threading.Tasks;
-using ErrorId = Meldanor.Utility.MessageCodedException.ErrorIdPair;
 
 namespace VelsaVel.Data.Access.ROWriter
 {

@@ -10,7 +10,7 @@ namespace VelsaVel.Data.Access.ROWriter
 {
 	public class ROWriterAccessDiscovery : IDataSourceDiscovery
 	{
-		public TargetSystem DataSource => TargetSystem.ROWriterAccess;
+		public TargetSystem ForTargetSystem => TargetSystem.ROWriterAccess;
 
 		/// <summary>
 		/// Checks two registry locations and adds one detected config for each that yields a

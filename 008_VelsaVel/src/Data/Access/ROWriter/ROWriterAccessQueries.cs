@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
 using System.Linq;
-using ErrorId = Meldanor.Utility.MessageCodedException.ErrorIdPair;
 
 namespace VelsaVel.Data.Access.ROWriter
 {

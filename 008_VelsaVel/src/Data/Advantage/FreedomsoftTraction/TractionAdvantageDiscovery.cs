@@ -34,7 +34,7 @@ namespace VelsaVel.Data.Advantage.FreedomsoftTraction
 
                 ret.Add( new DataSourceDefaultConfig(
                     TractionAdvantageDataSource.PrototypeConfig,
-                    clearShopIdWithOverriddenValue: true,
+                    discoveryWasSuccessful: true,
                     connectionString: cs
                 ) );
             }

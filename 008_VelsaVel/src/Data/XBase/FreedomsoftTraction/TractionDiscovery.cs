@@ -24,17 +24,16 @@ namespace VelsaVel.Data.XBase.FreedomsoftTraction
             // Create a suggestion for each discovered database
             foreach (var dbfPath in dbfPaths)
             {
-                // Each discovered path becomes the server of its own connection string, with code
-                // page 1252 forced so the Dbf driver does not reject the Clipper code page.
+                // Each discovered path becomes the data directory of its own connection string.
                 var suggestedCs = XBaseConnectionParameters.CreateConnectionString(
-                    server: dbfPath,
-                    useCompanyInZeroFolder: false,
-                    forceCodePage1252: true);
+                    dataDirectoryPath: dbfPath,
+                    useAsync: false,
+                    useCdx: false);
 
                 suggestions.Add(new DataSourceDefaultConfig(
-                    prototypeDataSourceConfig: TractionDataSource.PrototypeConfig,
-                    overrideModelSummary: true,
-                    overrideConnectionString: suggestedCs));
+                    TractionDataSource.PrototypeConfig,
+                    discoveryWasSuccessful: true,
+                    connectionString: suggestedCs));
             }
             
             // If nothing was found, at least return the prototype with default connection string

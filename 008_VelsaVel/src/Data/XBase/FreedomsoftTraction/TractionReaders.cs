@@ -70,10 +70,9 @@ namespace VelsaVel.Data.XBase.FreedomsoftTraction
             // the text itself is discarded.
             string? phoneMobileText = rdr.GetString(24);
 
-            // Keys are compared as text with the length check off, so zero-padded values such as
-            // "0000000002" keep their padding.
+            // Zero-padded keys such as "0000000002" keep their padding in the identifier's text.
             return new TractionCustomer(
-                DalrevoIdentifier.FromText(orgKey, checkLength: false),
+                DalrevoIdentifier.FromText(orgKey, allowZero: false),
                 company, fn, ln, email,
                 PhoneNumber.FromNullableString("Home", phoneHome),
                 PhoneNumber.FromNullableString("Work", phoneWorkWithExt, phoneWorkExt),
@@ -124,8 +123,8 @@ namespace VelsaVel.Data.XBase.FreedomsoftTraction
             // Make and model are passed with the null-forgiving operator, so a blank column can
             // still reach the constructor as null.
             return new TractionVehicle(
-                key: DalrevoIdentifier.FromText(vehKey, checkLength: false),
-                customerKey: DalrevoIdentifier.FromText(customerKey, checkLength: false),
+                key: DalrevoIdentifier.FromText(vehKey, allowZero: false),
+                customerKey: DalrevoIdentifier.FromText(customerKey, allowZero: false),
                 year: RepairOrder.GetVehicleYear(year),         // E.g., "BMW 316i (1991)" or "Lincoln Continental 4.6 V8 (2000)"
                 make: make!,        // E.g., "BMW", "Lincoln" or "Ford"
                 model: model!,      // E.g., "316i", "Continental 4.6 V8" or "F-150 XLT 7"
@@ -194,13 +193,13 @@ namespace VelsaVel.Data.XBase.FreedomsoftTraction
             decimal? vehOdo = rdr.GetNullableDecimal(9);
 
             return new TractionOrder(
-                key: DalrevoIdentifier.FromText(orderedKey, checkLength: false),
-                invoice: DalrevoIdentifier.FromText(invoice, checkLength: false),
+                key: DalrevoIdentifier.FromText(orderedKey, allowZero: false),
+                invoice: DalrevoIdentifier.FromText(invoice, allowZero: false),
                 customerName: customerName.Trim(),
                 dateAdded: orderDate.SpecifyLocalKind(),
                 status: status[0],
-                customerKey: DalrevoIdentifier.FromText(customerKey, checkLength: false),
-                vehKey: DalrevoIdentifier.FromText(vehKey, checkLength: false),
+                customerKey: DalrevoIdentifier.FromText(customerKey, allowZero: false),
+                vehKey: DalrevoIdentifier.FromText(vehKey, allowZero: false),
                 vehMake: vehMake,
                 vehModel: vehModel,
                 vehYear: RepairOrder.GetVehicleYear(vehYear),
