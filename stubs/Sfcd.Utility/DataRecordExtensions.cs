@@ -11,5 +11,11 @@ namespace Sfcd.Utility
         public static int? GetNullableInt32(this IDataRecord record, int i) => record.IsDBNull(i) ? null : record.GetInt32(i);
         public static long? GetNullableInt64(this IDataRecord record, int i) => record.IsDBNull(i) ? null : record.GetInt64(i);
         public static DateTime? GetNullableDateTime(this IDataRecord record, int i) => record.IsDBNull(i) ? null : record.GetDateTime(i);
+
+        // The same reads by column name.
+        public static string? GetNullableString(this IDataRecord record, string name) => record.IsDBNull(record.GetOrdinal(name)) ? null : record.GetString(record.GetOrdinal(name));
+        public static DateTime? GetNullableDateTime(this IDataRecord record, string name) => record.GetNullableDateTime(record.GetOrdinal(name));
+        public static string GetString(this IDataRecord record, string name) => record.GetString(record.GetOrdinal(name));
+        public static int GetInt32(this IDataRecord record, string name) => record.GetInt32(record.GetOrdinal(name));
     }
 }

@@ -130,6 +130,15 @@ namespace VelsaVel.Tests
             Assert.IsType<Advantage.Data.Provider.AdsException>(result.Exception);
         }
 
+        [Fact]
+        public async Task GenesisFourTestReportsTheDriverErrorAsAResult()
+        {
+            DatabaseTestResult result = await _dataService.TestDataSourceAsync(TargetSystem.GenesisFourServiceShop, "Driver={No Such Progress Driver};HOST=127.0.0.1;PORT=1;DB=s2k");
+
+            Assert.False(result.IsSuccess);
+            Assert.NotNull(result.Exception);
+        }
+
         // --- Firebird: a database with the tables and columns MimeRixDataSource reads, and its fixed user. ---
 
         private static string MimeRixConnectionString(string database) => "DataSource=127.0.0.1;Port=3050;Database=" + database;

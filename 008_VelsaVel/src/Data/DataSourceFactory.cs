@@ -4,6 +4,9 @@ using System.Linq;
 using System.Net.Http;
 
 using VelsaVel.Config;
+using VelsaVel.Data.Access.Mitchell;
+using VelsaVel.Data.Access.ROWriter;
+using VelsaVel.Data.Access.WinWorksAutoShop;
 using VelsaVel.Data.Advantage.FreedomsoftTraction;
 using VelsaVel.Data.NoDb;
 using VelsaVel.Data.XBase.FreedomsoftTraction;
@@ -26,6 +29,7 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             new TractionDiscovery(),
             new TractionAdvantageDiscovery(),
+            new ROWriterAccessDiscovery(),
         };
     }
 
@@ -37,6 +41,15 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return new NoDataSource();
+
+            case TargetSystem.MitchellAccess:
+                return new MitchellAccessDataSource(potentiallyInvalidConnectionString);
+
+            case TargetSystem.ROWriterAccess:
+                return new ROWriterAccessDataSource(potentiallyInvalidConnectionString);
+
+            case TargetSystem.WinworksAutoShop:
+                return new WinworksAutoShopDataSource(potentiallyInvalidConnectionString);
 
             case TargetSystem.MimeRix:
                 return new MimeRixDataSource { ConnectionString = potentiallyInvalidConnectionString };
@@ -78,6 +91,15 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return NoDataSource.PrototypeConfig;
+
+            case TargetSystem.MitchellAccess:
+                return MitchellAccessDataSource.PrototypeConfig;
+
+            case TargetSystem.ROWriterAccess:
+                return ROWriterAccessDataSource.PrototypeConfig;
+
+            case TargetSystem.WinworksAutoShop:
+                return WinworksAutoShopDataSource.PrototypeConfig;
 
             case TargetSystem.Traction:
                 return TractionDataSource.PrototypeConfig;

@@ -95,7 +95,7 @@ public static class HybridAccessUtility
 		}
 		else
 		{
-			return detect;
+			return detect.Match<OneOf<None, OleDbConnectionStringBuilder, OdbcConnectionStringBuilder>>(oleDb => oleDb, odbc => odbc);
 		}
 	}
 

@@ -22,7 +22,7 @@ namespace VelsaVel.Data.Access.Mitchell
 		internal static DataSourceDefaultConfig PrototypeConfig { get; } = new DataSourceDefaultConfig(
 			TargetSystem.MitchellAccess,
 			false,
-			null, null, null, null, null, null, null, null, null, null,
+			null, null, null, null, null, null, null, null, null, null, null,
 			false, false, false, false, false, false, false, false, false,
 			null, null, null, null, null, null, null, null, null,
 			null
@@ -84,7 +84,7 @@ namespace VelsaVel.Data.Access.Mitchell
 				{
 					// Lineno and CustId are non-null here because the orders query filters out a
 					// null lineno and the inner join on cust_ID rules out a null CustId.
-					var roHoursRow = hoursStaging.TryGetValueOrDefault( ro.Lineno.Value );
+					var roHoursRow = hoursStaging.TryGetValueOrNull( ro.Lineno.Value );
 
 					var phoneNumbers = phonesStaging.TryGetValueOrEmpty( ro.CustId.Value );
 

@@ -28,7 +28,7 @@ namespace VelsaVel.Data.Access.Mitchell
 		public static CustomerPhonesRow ReadCustomerPhonesRow( OleDbDataReader rdr ) => new CustomerPhonesRow(
 			custId: rdr.GetNullableInt32( 0 ),
 			description: rdr.GetNullableString( 1 ),
-			phoneNoRaw: rdr.GetNullableString( 2 ),
+			phoneNo: rdr.GetNullableString( 2 ),
 			ext: rdr.GetNullableString( 3 )
 		);
 

@@ -19,31 +19,31 @@ namespace VelsaVel.Data.Access.Mitchell
 		/// </summary>
 		public RepairOrder ToRepairOrder( IReadOnlyList<PhoneNumber> customerPhones, RepairOrderHoursRow hoursRowOrNull ) =>
 			new RepairOrder(
-				id: Lineno.ToDalrevoIdentifier(),
-				eroPrefix: "MITACC/",
+				primaryKey: Lineno.ToDalrevoIdentifier(),
+				primaryKeyPrefix: "MITACC/",
 
-				roNumber: Recno.ToDalrevoIdentifier(),
-				statusText: Type,
+				repairOrderNumber: Recno.ToDalrevoIdentifier(),
+				status: Type,
 				customerId: CustId.ToDalrevoIdentifier(),
 				customerFirstName: FirstName,
 				customerLastName: LastName,
-				customerAccountName: Company,
+				customerBusiness: Company,
 				vehicleId: VehicleId.ToDalrevoIdentifier(),
 				vehicleMake: Make,
 				vehicleModel: Model,
-				vehicleModelYear: Year.ToVehicleModelYear(),
-				vehicleOdometer: new[] { OdomIn, OdomOut, Odometer1, Odometer2 }.Max(),
+				vehicleYear: Year.ToVehicleModelYear(),
+				vehicleMileage: new[] { OdomIn, OdomOut, Odometer1, Odometer2 }.Max(),
 				customerPhones: customerPhones,
 				customerEmail: EmailAddress,
-				totalCost: hoursRowOrNull?.SumHoursActual.ToDecimal(),
-				totalPrice: hoursRowOrNull?.SumHoursCharged.ToDecimal(),
+				timeActualHours: hoursRowOrNull?.SumHoursActual.ToDecimal(),
+				timeBilledHours: hoursRowOrNull?.SumHoursCharged.ToDecimal(),
 				dateCreated: null,
 				dateDue: Promised.IgnoreOldValues(),
-				dateOpened: Sched.IgnoreOldValues(),
-				dateIn: Timein.IgnoreOldValues(),
-				dateOut: Timeout.IgnoreOldValues(),
-				license: License,
-				vin: Vin
+				dateAppointment: Sched.IgnoreOldValues(),
+				dateArrived: Timein.IgnoreOldValues(),
+				dateFinished: Timeout.IgnoreOldValues(),
+				vehiclePlate: License,
+				vehicleVin: Vin
 			);
 
 

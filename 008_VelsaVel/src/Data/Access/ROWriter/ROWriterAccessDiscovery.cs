@@ -27,7 +27,7 @@ namespace VelsaVel.Data.Access.ROWriter
 					string connectionString = await AccessUtility.CreateBestConnectionStringAsync(mdbPath, password: null).ConfigureAwait(false);
 					if (connectionString != null)
 					{
-						result.Add(new DataSourceDefaultConfig(ROWriterAccessDataSource.PrototypeConfig, isDetected: true, connectionString: connectionString));
+						result.Add(new DataSourceDefaultConfig(ROWriterAccessDataSource.PrototypeConfig, discoveryWasSuccessful: true, connectionString: connectionString));
 					}
 				}
 			}
@@ -37,7 +37,7 @@ namespace VelsaVel.Data.Access.ROWriter
 				{
 					string connectionString = await AccessUtility.CreateBestConnectionStringAsync(mdbPath, password: null).ConfigureAwait(false);
 					if (connectionString != null)
-						result.Add(new DataSourceDefaultConfig(ROWriterAccessDataSource.PrototypeConfig, isDetected: true, connectionString: connectionString));
+						result.Add(new DataSourceDefaultConfig(ROWriterAccessDataSource.PrototypeConfig, discoveryWasSuccessful: true, connectionString: connectionString));
 				}
 			}
 			{

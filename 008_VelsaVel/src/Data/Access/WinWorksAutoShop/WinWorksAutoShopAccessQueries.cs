@@ -121,7 +121,7 @@ ORDER BY
 		{
 			var dto = new StatusValuesRow(
 				rdr.GetNullableString(0),
-				rdr.GetNullableInt32(1));
+				rdr.GetNullableInt32(1) ?? 0);
 			return dto;
 		}
 	}

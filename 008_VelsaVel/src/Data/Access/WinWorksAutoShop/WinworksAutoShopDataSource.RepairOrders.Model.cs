@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.OleDb;
 using VelsaVel.Model;
+using Meldanor.Utility;
 
 namespace VelsaVel.Data.Access.WinWorksAutoShop
 {
@@ -85,9 +86,8 @@ namespace VelsaVel.Data.Access.WinWorksAutoShop
 
 		public RepairOrder ToRepairOrder()
 		{
-			// The order number is parsed expecting a prefix here, but passed without one further
-			// down.
-			var dalrevoId = DalrevoIdentifier.FromText( this.OrderNumber, expectPrefix: true );
+			// The order number allows zero here, but not where it is passed again further down.
+			var dalrevoId = DalrevoIdentifier.FromText( this.OrderNumber, allowZero: true );
 
 			//The `Name` in the database is last name first.
 			string firstName;
@@ -146,12 +146,12 @@ namespace VelsaVel.Data.Access.WinWorksAutoShop
 			return new RepairOrder(
 				dalrevoId,
 				"WINWORKS/",
-				OrderNumber.ToTextDalrevoIdentifier( expectPrefix: false ),
+				OrderNumber.ToTextDalrevoIdentifier( allowZero: false ),
 				Status ?? String.Empty,
-				CustID.ToTextDalrevoIdentifier( expectPrefix: false ),
+				CustID.ToTextDalrevoIdentifier( allowZero: false ),
 				firstName,
 				lastName,
-				AutoID.ToTextDalrevoIdentifier( expectPrefix: false ),
+				AutoID.ToTextDalrevoIdentifier( allowZero: false ),
 				AutoMake,
 				AutoModel,
 				AutoYear.ToVehicleModelYear(),

@@ -70,11 +70,11 @@ public partial class WinworksAutoShopDataSource
 		foreach (StatusValuesRow row in rows)
 		{
 			RepairOrderStatus rowResult = new RepairOrderStatus(
-				id					: row.Status,
-				name				: GetStatusName(row.Status),
-				count				: row.Count,
 				databaseIdentifier	: row.Status,
-				isSyntheticAll		: false
+				description			: GetStatusName(row.Status),
+				count				: row.Count,
+				configIdentifier	: row.Status,
+				isDataSourceDefault	: false
 			);
 
 			if (IsStatusOpen(row.Status))
@@ -86,11 +86,11 @@ public partial class WinworksAutoShopDataSource
 		}
 
 		RepairOrderStatus allRow = new RepairOrderStatus(
-			id					: _openStatusId,
-			name				: "Open",
-			count				: totalOpen,
 			databaseIdentifier	: _openStatusId,
-			isSyntheticAll		: true
+			description			: "Open",
+			count				: totalOpen,
+			configIdentifier	: _openStatusId,
+			isDataSourceDefault	: true
 		);
 
 
