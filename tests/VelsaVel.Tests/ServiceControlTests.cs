@@ -58,4 +58,29 @@ public class ServiceControlTests
 
         Assert.Equal(new[] { "VelsaVelService" }, matched);
     }
+
+    [Fact]
+    public void Import_from_the_legacy_service_app_config_beside_this_program_gives_its_settings_as_a_configuration()
+    {
+        // No service is registered here, so the locator falls back to this program's own folder,
+        // where the installed service and its legacy app.config are laid down.
+        var serviceExe = Path.Combine(Path.GetDirectoryName(typeof(ConfigurationImporterService).Assembly.Location)!, "VelsaVel.Service.exe");
+        File.WriteAllText(serviceExe, string.Empty);
+        File.WriteAllText(serviceExe + ".config",
+            "<configuration><appSettings><add key=\"DalrevoCompanyKey\" value=\"KEY1\" /><add key=\"ShopId\" value=\"7\" /></appSettings></configuration>");
+        try
+        {
+            var imported = new ConfigurationImporterService(new ExistingInstallationLocatorService()).ImportFromVelsaVelServiceXml();
+
+            Assert.Equal(("Legacy XML Configuration", "KEY1", "7"), (imported.Config.ConfigurationName, imported.Config.DalrevoCompanyKey, imported.Config.ShopId));
+            Assert.Contains(serviceExe, imported.Message);
+        }
+        finally
+        {
+            File.Delete(serviceExe + ".config");
+            File.Delete(serviceExe);
+        }
+
+        Assert.Null(new ConfigurationImporterService(new ExistingInstallationLocatorService()).ImportFromVelsaVelServiceXml().Config);
+    }
 }
