@@ -224,4 +224,9 @@ public static class VelsaVelDataExtensions
         };
     }
 
+
+    /// <summary>
+    /// The value, or the fallback when the value is null.
+    /// </summary>
+    public static string? Coalesce(this string? value, string? fallback) => value ?? fallback;
 }

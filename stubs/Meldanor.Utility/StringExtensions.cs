@@ -40,5 +40,7 @@ namespace Meldanor.Utility
         public static bool StartsWithOrd(this string value, char prefix) => value.Length > 0 && value[0] == prefix;
 
         public static bool EndsWithOrd(this string value, string suffix) => value.EndsWith(suffix, StringComparison.Ordinal);
+
+        public static bool ContainsOrd(this string value, string part) => value.IndexOf(part, StringComparison.Ordinal) >= 0;
     }
 }

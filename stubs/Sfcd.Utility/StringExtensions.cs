@@ -42,5 +42,20 @@ namespace Sfcd.Utility
 			Int32 to = end == null ? -1 : value.IndexOf( end, from, comparison );
 			return to < 0 ? value.Substring( from ) : value.Substring( from, to - from );
 		}
+
+		public static Boolean EqualsOrd( this String? value, String? other ) => String.Equals( value, other, StringComparison.Ordinal );
+
+		public static Boolean StartsWithOrd( this String value, String prefix ) => value.StartsWith( prefix, StringComparison.Ordinal );
+
+		public static Boolean EndsWithOrd( this String value, String suffix ) => value.EndsWith( suffix, StringComparison.Ordinal );
+
+		/// <summary>The value without the prefix when it starts with it, else the value unchanged.</summary>
+		public static String TrimPrefix( this String value, String prefix, StringComparison comparison ) => value.StartsWith( prefix, comparison ) ? value.Substring( prefix.Length ) : value;
+
+		/// <summary>The value without the suffix when it ends with it, else the value unchanged.</summary>
+		public static String TrimSuffix( this String value, String suffix, StringComparison comparison ) => value.EndsWith( suffix, comparison ) ? value.Substring( 0, value.Length - suffix.Length ) : value;
+
+		/// <summary>The value with its first character in lower case: "CreatedDate" gives "createdDate".</summary>
+		public static String ToCamelCase( this String value ) => value.Length == 0 ? value : Char.ToLowerInvariant( value[0] ) + value.Substring( 1 );
 	}
 }

@@ -2,7 +2,8 @@
 // both vendors' routes (TekMetric under /api/v1, ShopMonkey under /v3) from one JSON data file:
 //   dotnet VendorApis.dll --port 5081 --data vendors.json
 // The file holds { "tekMetric": {...}, "shopMonkey": {...} }; see TekMetricApi.cs and ShopMonkeyApi.cs
-// for what each part reads from it.
+// for what each part reads from it. With --port 0 a free port is taken; the "Now listening on:" line
+// that the server prints names it.
 using System.Text.Json.Nodes;
 using VendorApis;
 

@@ -55,8 +55,9 @@ static class ShopMonkeyApi
                 .Where(o => statusIds == null || statusIds.Contains(Text(o, "workflowStatusId") ?? ""))
                 .Where(o => customer == null || Text(o, "customerId") == customer)
                 .Where(o => InRange(o, "createdDate", from, to));
-            // orderBy is { "field": "asc" | "desc" }; the first of orderBy and orderby that is sent wins.
-            var orderBy = (string?)q["orderBy"] ?? q["orderby"];
+            // orderBy is { "field": "asc" | "desc" }; the query's keys ignore case, so orderBy and orderby
+            // come as one list, and the first sort sent wins.
+            var orderBy = q["orderBy"].FirstOrDefault();
             var sort = string.IsNullOrEmpty(orderBy) ? default : JsonNode.Parse(orderBy)!.AsObject().FirstOrDefault();
             var sorted = SortBy(orders, sort.Key, sort.Value?.GetValue<string>() == "desc");
             return List(sorted.Select(o => Joined(data, o)).ToList(), q["limit"], q["page"]);

@@ -5,6 +5,8 @@ using System.Net.Http;
 
 using VelsaVel.Config;
 using VelsaVel.Data.NoDb;
+using VelsaVel.Data.WebServices.ShopMonkey;
+using VelsaVel.Data.WebServices.TekMetric;
 
 namespace VelsaVel.Data;
 
@@ -32,6 +34,12 @@ public sealed class DataSourceFactory : IDataSourceFactory
             case TargetSystem.NoData:
                 return new NoDataSource();
 
+            case TargetSystem.TekMetric:
+                return new TekMetricDataSource(hcf, potentiallyInvalidConnectionString);
+
+            case TargetSystem.ShopMonkey:
+                return new ShopMonkeyDataSource(hcf, potentiallyInvalidConnectionString);
+
             default:
                 return new NotSupportedDataSource(type);
         }
@@ -57,6 +65,12 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return NoDataSource.PrototypeConfig;
+
+            case TargetSystem.TekMetric:
+                return TekMetricDataSource.PrototypeConfig;
+
+            case TargetSystem.ShopMonkey:
+                return ShopMonkeyDataSource.PrototypeConfig;
 
             default:
                 return new DataSourceDefaultConfig(targetSystem);

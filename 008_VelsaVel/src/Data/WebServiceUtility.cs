@@ -47,6 +47,16 @@ namespace VelsaVel.Data
 			return sequence.Count > 0;
 		}
 
+		/// <summary>
+		/// The value under the key, or null when the key is missing, such as an absent connection-string
+		/// parameter.
+		/// </summary>
+		public static TValue? GetValueOrNull<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dict, TKey key)
+			where TValue : class
+		{
+			return dict.TryGetValue(key, out var value) ? value : null;
+		}
+
 		public static bool TryParseQueryStringToDictionary(
 			[NotNullWhen(true)] string connectionString,
 			[NotNullWhen(true)] out Dictionary<string, string> dict)

@@ -3,6 +3,8 @@ using System.Net.Http;
 
 using Microsoft.Extensions.DependencyInjection;
 
+using VelsaVel.Data.WebServices.ShopMonkey;
+using VelsaVel.Data.WebServices.TekMetric;
 using VelsaVel.Services.DalrevoWebServices;
 using VelsaVel.Services.UpdateChecker;
 using VelsaVel.Services.Welnerex;
@@ -20,6 +22,14 @@ public static class VelsaVelHttpClientsServiceCollectionExtensions
         services.AddHttpClient(DalrevoDviServiceClient.HttpClientName, c => c.AddDefaultRequestHeaders());
         services.AddHttpClient(VelsaVelWelnerexWebServiceClient.HttpClientName, c => c.AddDefaultRequestHeaders());
         services.AddHttpClient(AzureBlobStorageUpdateCheckerClient.HttpClientName, c => c.AddDefaultRequestHeaders());
+
+        // The vendors' clients: requests go through the vendor's rate limiter, sign-ins do not.
+        services.AddTaggedHttpClient<TekMetricTag>(TekMetricClient.MainHttpClientName)
+            .AddHttpMessageHandler(() => new TekmetricRateLimitHandler(TekmetricRateLimitConfig.Load()));
+        services.AddTaggedHttpClient<TekMetricTag>(TekMetricClient.TokenHttpClientName);
+        services.AddTaggedHttpClient<ShopMonkeyTag>(ShopMonkeyClient.MainHttpClientName)
+            .AddHttpMessageHandler(() => new ShopMonkeyRateLimitHandler(ShopMonkeyRateLimitConfig.Load()));
+        services.AddTaggedHttpClient<ShopMonkeyTag>(ShopMonkeyClient.TokenHttpClientName);
 
         return services;
     }

@@ -6,11 +6,16 @@ using Newtonsoft.Json.Linq;
 namespace VelsaVel.Data.WebServices.ShopMonkey
 {
     /// <summary>
-    /// A readonly struct with no constructor, so JsonToken is always null here. Calling it on a
-    /// default instance leads to the failure path or a NullReferenceException.
+    /// Deserializes the JSON token it was made with; a default instance has no token, and calling it
+    /// then leads to a NullReferenceException.
     /// </summary>
     public readonly struct Deserializer<TJson, TData> where TJson : JToken where TData : class
     {
+        public Deserializer(TJson jsonToken)
+        {
+            JsonToken = jsonToken;
+        }
+
         public TJson JsonToken { get; }
 
         public bool TryDeserializeNonNullObject([NotNullWhen(true)] out TData? data, [NotNullWhen(false)] out Exception? ex)

@@ -5,7 +5,8 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using VelsaVel.Data.WebServices.ShopMonkey.Dtos;
 using Sfcd.Utility;
-using static VelsaVel.Data.WebServices.ShopMonkey.JsonExtensions;
+using OneOf;
+using static VelsaVel.Data.JsonExtensions;
 using static Sfcd.Utility.StringExtensions;
 
 #nullable enable

@@ -107,7 +107,7 @@ namespace VelsaVel.Data.WebServices.ShopMonkey
 				if (full != null) orders.Add(full);
 			}
 			// Paging metadata and status come from the list response, not from the detail calls.
-			return new ShopMonkeyResponse<SMRepairOrder>.ListSuccess(orders, result.ListMeta, result.RequestUri, result.ResponseStatus);
+			return new ShopMonkeyResponse<SMRepairOrder>.ListSuccess(orders, result.ListMeta, result.RequestUri, result.ResponseStatus, result.JsonResponseBody!);
 		}
 
 		public async Task<SMRepairOrder> GetRepairOrderAsync(

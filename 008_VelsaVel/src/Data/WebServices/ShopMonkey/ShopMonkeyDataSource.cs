@@ -353,6 +353,7 @@ namespace VelsaVel.Data.WebServices.ShopMonkey
           LocationId = locationId,
           Limit = 1
         };
+       sMQueryDto.Status.Add(status.WorkflowStatusId);
 
       var result = await client.GetRepairOrdersAsync(locationId, sMQueryDto, cancellationToken).ConfigureAwait(false);
 

@@ -30,8 +30,8 @@ namespace VelsaVel.Data.WebServices.ShopMonkey
             if ( locInfo == null ) throw new ArgumentNullException(nameof(locInfo));
 
             return new Shop(
-                        locationNumber: DalrevoIdentifier.FromText( locInfo.LocationId!, interpretZeroLengthAsNull: false ),
-                        displayName: locInfo.Name!
+                        shopId: DalrevoIdentifier.FromText( locInfo.LocationId!, allowZero: false ),
+                        name: locInfo.Name!
                     );
         }
 
@@ -40,8 +40,8 @@ namespace VelsaVel.Data.WebServices.ShopMonkey
             if ( dto == null ) throw new ArgumentNullException(nameof(dto));
 
             return new Shop(
-                        locationNumber: DalrevoIdentifier.FromText( dto.LocationId!, interpretZeroLengthAsNull: false ),
-                        displayName: dto.Name!
+                        shopId: DalrevoIdentifier.FromText( dto.LocationId!, allowZero: false ),
+                        name: dto.Name!
                     );
         }
 
@@ -103,27 +103,26 @@ namespace VelsaVel.Data.WebServices.ShopMonkey
             // The owner and vehicle IDs are read from roDto, not from the customer and vehicle
             // arguments, so they are filled even when those arguments are null.
             var retval = new RepairOrder(
-                             id: roDto.OrderId.Value.ToTextDalrevoIdentifier( trimAndNullifyZeroLengthString: false ),
-                             metadata: "ShopMonkey/",
-                             repairOrderNo: DalrevoIdentifier.FromText( roDto.Number!, interpretZeroLengthAsNull: false ),
+                             primaryKey: roDto.OrderId.Value.ToTextDalrevoIdentifier( allowZero: false ),
+                             primaryKeyPrefix: "ShopMonkey/",
+                             repairOrderNumber: DalrevoIdentifier.FromText( roDto.Number!, allowZero: false ),
                              status: roDto.WorkflowStatus.Name!,
-                             vehicleOwnerId: roDto.Customer?.CustomerId?.Value?.ToTextDalrevoIdentifier(trimAndNullifyZeroLengthString: false),
-                             vehicleOwner_FirstName: customer?.FirstName!,
-                             vehicleOwner_LastName: customer?.LastName!,
-                             vehicleId: roDto.Vehicle?.VehicleId?.Value?.ToTextDalrevoIdentifier(trimAndNullifyZeroLengthString: false),
-                             vehicle_Make: vehicle?.Make!,
-                             vehicle_Model: vehicle?.Model!,
-                             vehicle_Year: vehicle?.Year,
-                             vehicle_Mileage: mileage,
-                             vehicleOwner_PhoneNumbers: vehicleOwner_PhoneNumbers,
-                             movedToDoneListAt: null,
-                             vehicleLicenseState: vehicle?.LicensePlateState,
-                             vehicleLicenseNo: vehicle?.LicensePlate,
-                             vehicle_Vin: vehicle?.Vin,
-                             repairOrderOpenedAt: roDto.CreatedDate,
-                             invoicedAtUtc: invoicedAtUtc,
-                             totalCost: roDto.TotalCostCents / 100m,
-                             vehicleOwner_Email: customer?.Emails?.FirstOrDefault2()?.Email
+                             customerId: roDto.Customer?.CustomerId?.Value?.ToTextDalrevoIdentifier(allowZero: false),
+                             customerFirstName: customer?.FirstName!,
+                             customerLastName: customer?.LastName!,
+                             vehicleId: roDto.Vehicle?.VehicleId?.Value?.ToTextDalrevoIdentifier(allowZero: false),
+                             vehicleMake: vehicle?.Make!,
+                             vehicleModel: vehicle?.Model!,
+                             vehicleYear: vehicle?.Year,
+                             vehicleMileage: mileage,
+                             customerPhones: vehicleOwner_PhoneNumbers,
+                             vehiclePlateIssuer: vehicle?.LicensePlateState,
+                             vehiclePlate: vehicle?.LicensePlate,
+                             vehicleVin: vehicle?.Vin,
+                             dateCreated: roDto.CreatedDate,
+                             dateFinished: invoicedAtUtc,
+                             amountBilled: roDto.TotalCostCents / 100m,
+                             customerEmail: customer?.Emails?.FirstOrDefault2()?.Email
                          );
             
             // The notes are added after construction because they go into the Notes collection of

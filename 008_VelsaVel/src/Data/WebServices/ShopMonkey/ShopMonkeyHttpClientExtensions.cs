@@ -71,14 +71,14 @@ namespace VelsaVel.Data.WebServices.ShopMonkey {
 			HttpMethod method,
 			string path,
 			RequestQueryParameters parameters,
-			bool useRequestBody,
+			bool useEntityQueryOr,
 			System.Threading.CancellationToken cancellationToken = default
 		) where TExpected : class => DoShopMonkeyRequestImplAsync<TExpected>(
 			c,
 			method,
 			path,
 			parameters,
-			useRequestBody,
+			useEntityQueryOr,
 			allowNotFound: true,
 			cancellationToken
 		);
