@@ -40,5 +40,13 @@ namespace Sfcd.Utility
 			Int32 to = end == null ? -1 : value.IndexOf( end, from, comparison );
 			return to < 0 ? value.Substring( from ) : value.Substring( from, to - from );
 		}
+
+		public static Int32 IndexOfOrd( this String value, Char c ) => value.IndexOf( c );
+
+		public static Boolean ContainsOrd( this String value, Char c ) => value.IndexOf( c ) >= 0;
+
+		/// <summary>The value without <paramref name="prefix"/> when it starts with it, otherwise the value unchanged.</summary>
+		public static String TrimPrefix( this String value, String prefix, StringComparison comparison )
+			=> value.StartsWith( prefix, comparison ) ? value.Substring( prefix.Length ) : value;
 	}
 }

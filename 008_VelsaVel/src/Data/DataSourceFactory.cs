@@ -5,6 +5,7 @@ using System.Net.Http;
 
 using VelsaVel.Config;
 using VelsaVel.Data.NoDb;
+using VelsaVel.Data.WebServices.Omnique;
 
 namespace VelsaVel.Data;
 
@@ -32,6 +33,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
             case TargetSystem.NoData:
                 return new NoDataSource();
 
+            case TargetSystem.Omnique:
+                return new OmniqueDataSource(hcf, potentiallyInvalidConnectionString);
+
             default:
                 return new NotSupportedDataSource(type);
         }
@@ -57,6 +61,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return NoDataSource.PrototypeConfig;
+
+            case TargetSystem.Omnique:
+                return OmniqueDataSource.PrototypeConfig;
 
             default:
                 return new DataSourceDefaultConfig(targetSystem);

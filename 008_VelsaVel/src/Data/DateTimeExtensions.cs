@@ -26,6 +26,15 @@ namespace VelsaVel.Data
             return DateTime.SpecifyKind( value, DateTimeKind.Local );
         }
 
+        /// <summary>
+        /// Midnight, at the value's own offset, of the last <paramref name="firstDayOfWeek"/> on or before the value.
+        /// </summary>
+        public static DateTimeOffset GetStartOfWeek( this DateTimeOffset value, DayOfWeek firstDayOfWeek = DayOfWeek.Sunday )
+        {
+            int daysSinceStart = ( 7 + ( value.DayOfWeek - firstDayOfWeek ) ) % 7;
+            return new DateTimeOffset( value.Date.AddDays( -daysSinceStart ), value.Offset );
+        }
+
         public static TimeSpan Abs( this TimeSpan value )
         {
             if( value < TimeSpan.Zero ) return value.Negate();

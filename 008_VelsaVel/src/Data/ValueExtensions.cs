@@ -52,7 +52,7 @@ namespace VelsaVel.Data
 					: default;
 		}
 
-		public static TValue? TryGetValueOrNull<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dict, TKey key)
+		public static TValue? GetValueOrNull<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dict, TKey key)
 			where TValue : class
 		{
 			return

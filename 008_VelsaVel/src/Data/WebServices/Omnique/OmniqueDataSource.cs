@@ -165,38 +165,31 @@ namespace VelsaVel.Data.WebServices.Omnique {
                 phoneNumbers = Array.Empty<PhoneNumber>();
             }
 
-            // The ticket number supplies both id and localCodeIntegration, while the invoice
-            // number becomes the repair-order number.
+            // The ticket number supplies the primary key, while the invoice number becomes the
+            // repair-order number.
             return new RepairOrder(
-                id: DalrevoIdentifier.FromNumber(ticket.TicketNumber),
-                localCode: "Omnique/",
-                localCodeIntegration: DalrevoIdentifier.FromNumber(ticket.TicketNumber),
+                primaryKey: DalrevoIdentifier.FromNumber(ticket.TicketNumber),
+                primaryKeyPrefix: "Omnique/",
                 status: ticket.RepairOrderStatus.Coalesce(""),
-                customerID: DalrevoIdentifier.FromNumber(ticket.TicketCustomer?.CustomerId),
+                customerId: DalrevoIdentifier.FromNumber(ticket.TicketCustomer?.CustomerId),
                 customerFirstName: ticket.TicketCustomer?.FirstName,
                 customerLastName: ticket.TicketCustomer?.LastName,
                 vehicleId: DalrevoIdentifier.FromNumber(ticket.TicketVehicle?.VehicleID),
                 vehicleMake: ticket.TicketVehicle?.Make,
                 vehicleModel: ticket.TicketVehicle?.Model,
                 vehicleYear: ticket.TicketVehicle?.Year,
-                vehicleOdometerInMiles: ticket.MileageIn,
-                phoneNumberOptions: phoneNumbers,
+                vehicleMileage: ticket.MileageIn,
+                customerPhones: phoneNumbers,
                 repairOrderNumber: DalrevoIdentifier.FromNumber(ticket.InvoiceNumber),
-                estimateCreatedAt: ticket.EstimateDateUtc?.UtcDateTime,
-                workStartedAt: ticket.RepairOrderDateUtc?.UtcDateTime,
-                workCompletedAt: null,
-                completedPickupAt: null,
-                deletedAt: null,
-                alterationMarkedAt: null,
-                estimateNetSubTotal: null,
-                netSubTotal: null,
-                sumOfAllCharges: ticket.Total.HasValue ? (decimal?)ticket.Total.Value : null,
-                numberOfEmailsSent: null,
-                customerBusinessName: ticket.TicketCustomer?.BusinessName,
-                customerEmailAddress: ticket.TicketCustomer?.Email,
-                vehicleOtherIdNumber: DalrevoIdentifier.FromText(ticket.TicketVehicle?.OtherIDNumber),
-                vehicleLicenseState: ticket.TicketVehicle?.LicenseStateCode,
-                vehicleLicensePlateNumber: ticket.TicketVehicle?.License,
+                dateCreated: ticket.EstimateDateUtc?.UtcDateTime,
+                dateArrived: ticket.RepairOrderDateUtc?.UtcDateTime,
+                dateFinished: null,
+                amountBilled: ticket.Total.HasValue ? (decimal?)ticket.Total.Value : null,
+                customerBusiness: ticket.TicketCustomer?.BusinessName,
+                customerEmail: ticket.TicketCustomer?.Email,
+                vehicleReference: DalrevoIdentifier.FromText(ticket.TicketVehicle?.OtherIDNumber),
+                vehiclePlateIssuer: ticket.TicketVehicle?.LicenseStateCode,
+                vehiclePlate: ticket.TicketVehicle?.License,
                 vehicleVin: ticket.TicketVehicle?.VIN
             );
         }
@@ -206,7 +199,7 @@ namespace VelsaVel.Data.WebServices.Omnique {
             // status record.
             var uniqueSources = (await GetRepairOrdersAsync(null, cancellationToken).ConfigureAwait(false)).Count;
             return new[] {
-                RepairOrderStatus.FromHumanReadableDatabaseText(OmniqueTicketStatusNames.RepairOrder, uniqueSources, failIfMalformed: true),
+                RepairOrderStatus.FromHumanReadableDatabaseText(OmniqueTicketStatusNames.RepairOrder, uniqueSources),
             };
         }
 
