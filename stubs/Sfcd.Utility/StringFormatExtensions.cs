@@ -14,5 +14,8 @@ namespace Sfcd.Utility
 
 		/// <summary>The value formatted in the invariant culture.</summary>
 		public static String FmtInv<T>( this T value, String? format = null ) where T : IFormattable => value.ToString( format, CultureInfo.InvariantCulture );
+
+		/// <summary>The value formatted in the invariant culture; an empty string for null.</summary>
+		public static String FmtInv<T>( this T? value, String? format = null ) where T : struct, IFormattable => value.HasValue ? value.Value.ToString( format, CultureInfo.InvariantCulture ) : String.Empty;
 	}
 }

@@ -1,7 +1,7 @@
 // Stands in for Sfcd.Utility's UtcDateTime: a DateTime that is always in UTC.
 namespace Sfcd.Utility
 {
-    public readonly struct UtcDateTime : IEquatable<UtcDateTime>, IComparable<UtcDateTime>
+    public readonly struct UtcDateTime : IEquatable<UtcDateTime>, IComparable<UtcDateTime>, IFormattable
     {
         public UtcDateTime(DateTime value)
         {
@@ -34,5 +34,15 @@ namespace Sfcd.Utility
         public override int GetHashCode() => Value.GetHashCode();
         public int CompareTo(UtcDateTime other) => Value.CompareTo(other.Value);
         public override string ToString() => Value.ToString("o", System.Globalization.CultureInfo.InvariantCulture);
+
+        public static UtcDateTime UtcNow => new UtcDateTime(DateTime.UtcNow);
+
+        public UtcDateTime Subtract(TimeSpan value) => new UtcDateTime(Value - value);
+
+        public string ToString(string? format, IFormatProvider? formatProvider) => Value.ToString(format, formatProvider);
+
+        public static explicit operator DateTimeOffset(UtcDateTime self) => new DateTimeOffset(self.Value);
+
+        public static explicit operator UtcDateTime(DateTimeOffset value) => new UtcDateTime(value.UtcDateTime);
     }
 }

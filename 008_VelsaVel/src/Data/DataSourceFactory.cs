@@ -6,6 +6,7 @@ using System.Net.Http;
 using VelsaVel.Config;
 using VelsaVel.Data.NoDb;
 using VelsaVel.Data.WebServices.Omnique;
+using VelsaVel.Data.WebServices.ShopWare;
 
 namespace VelsaVel.Data;
 
@@ -36,6 +37,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
             case TargetSystem.Omnique:
                 return new OmniqueDataSource(hcf, potentiallyInvalidConnectionString);
 
+            case TargetSystem.ShopWare:
+                return new ShopWareDataSource(hcf, potentiallyInvalidConnectionString);
+
             default:
                 return new NotSupportedDataSource(type);
         }
@@ -64,6 +68,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
 
             case TargetSystem.Omnique:
                 return OmniqueDataSource.PrototypeConfig;
+
+            case TargetSystem.ShopWare:
+                return ShopWareDataSource.PrototypeConfig;
 
             default:
                 return new DataSourceDefaultConfig(targetSystem);

@@ -61,6 +61,13 @@ namespace VelsaVel.Data
 					: default;
 		}
 
+		public static TValue? GetValueOrNull<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dict, TKey? nullableKey)
+			where TKey : struct
+			where TValue : class
+		{
+			return nullableKey.HasValue ? dict.GetValueOrNull(nullableKey.Value) : null;
+		}
+
 		public static IReadOnlyList<TItem> TryGetValueOrEmpty<TKey, TItem>(this IReadOnlyDictionary<TKey, IReadOnlyList<TItem>> dict, TKey key)
 		{
 			return

@@ -29,7 +29,7 @@ namespace VelsaVel.Data.WebServices.ShopWare
         /// Keeps the body in Data, not a field, so the base serialization carries it without extra
         /// code.
         /// </summary>
-        public ShopWareClientException(string message, Exception inner, string responseBody)
+        public ShopWareClientException(string message, Exception? inner = null, string? responseBody = null)
             : base(message, inner)
         {
             // With no body, no ResponseBody key is added, so readers must check for it.

@@ -111,8 +111,8 @@ public sealed class ShopWareDataSource : IDataSource, IRepairOrdersDataSource, I
 
         if (enableApiMetrics)
         {
-            this.apiMetrics = new WebServiceApiMetrics("ShopWare", instanceIdentifier: instanceIdentifier, addToAggregate: true);
-            this.aggregateMetrics = AggregateApiMetrics.GetOrCreateAggregate(apiName: "ShopWare");
+            this.apiMetrics = new WebServiceApiMetrics("ShopWare", instanceIdentifier: instanceIdentifier);
+            this.aggregateMetrics = AggregateApiMetrics.GetOrCreateAggregate(dataSourceName: "ShopWare");
         }
 
         (ShopWareClient c, int? tenantId) = CreateClient(hcf, connectionString, this.apiMetrics, this.aggregateMetrics);
@@ -285,9 +285,8 @@ public sealed class ShopWareDataSource : IDataSource, IRepairOrdersDataSource, I
     /// </summary>
     private static Shop ToTenantShop(TenantDto tenantDto, ShopDto shopDto, bool includeTenantName)
         => new Shop(
-            Id: DalrevoIdentifier.FromNumber(shopDto.ShopId, false),
-            Name: includeTenantName ? tenantDto.Name + " - " + shopDto.Name : shopDto.Name,
-            TenantId: DalrevoIdentifier.FromNumber(tenantDto.TenantId, false)
+            shopId: DalrevoIdentifier.FromNumber(shopDto.ShopId, false),
+            name: includeTenantName ? tenantDto.Name + " - " + shopDto.Name : shopDto.Name
         );
 
     /// <summary>Gets a <see cref="TenantDto"/> instance corresponding to a TenantId as returned by GET /auth/shops</summary>
@@ -361,7 +360,7 @@ public sealed class ShopWareDataSource : IDataSource, IRepairOrdersDataSource, I
         // because only counts are needed.
         if (store.LastUpdateUtc is not { } lastUpdate || lastUpdate < DateTime.UtcNow.AddMinutes(-1))
         {
-            await store.LoadRepairOrdersAsync(fullReload: false, cancellationToken).ConfigureAwait(false);
+            await store.LoadRepairOrdersAsync(includeCustomersAndVehicles: false, cancellationToken).ConfigureAwait(false);
         }
 
         var cnt_Estimate = store.GetRepairOrderCount(ro => ro.Status == SWRepairOrderStatus.Estimate);
@@ -372,7 +371,7 @@ public sealed class ShopWareDataSource : IDataSource, IRepairOrdersDataSource, I
         return [
             RepairOrderStatus.FromEnum(SWRepairOrderStatus.Estimate, cnt_Estimate),
             RepairOrderStatus.FromEnum(SWRepairOrderStatus.InProgress, cnt_InShop),
-            RepairOrderStatus.FromEnum(SWRepairOrderStatus.Invoice, cnt_Invoice, isClosed: true)
+            RepairOrderStatus.FromEnum(SWRepairOrderStatus.Invoice, cnt_Invoice)
         ];
     }
 
@@ -384,7 +383,7 @@ public sealed class ShopWareDataSource : IDataSource, IRepairOrdersDataSource, I
         // reload because the full records are returned.
         if (store.LastUpdateUtc is not { } lastUpdate || lastUpdate < DateTime.UtcNow.AddMinutes(-1))
         {
-            await store.LoadRepairOrdersAsync(fullReload: true, cancellationToken).ConfigureAwait(false);
+            await store.LoadRepairOrdersAsync(includeCustomersAndVehicles: true, cancellationToken).ConfigureAwait(false);
         }
 
         return GetCachedRepairOrders(status, store);
@@ -461,8 +460,8 @@ public sealed class ShopWareDataSource : IDataSource, IRepairOrdersDataSource, I
 
         var phones = GetPhonesList(cus?.Phones).ToList();
 
-        // The creation time is passed as MaxDate and also drives the newest-first ordering of
-        // cached results.
+        // The creation time is passed as dateCreated; cached results are ordered newest first by
+        // MaxDate, the latest of the order's dates.
         DateTime? dateIn = ro.CreatedAt;
         DateTime? dueOut = ro.DueOutAt;
         DateTime? dueIn = ro.DueInAt;
@@ -496,38 +495,31 @@ public sealed class ShopWareDataSource : IDataSource, IRepairOrdersDataSource, I
         string? roVehVin = veh?.Vin;
 
         var record = new RepairOrder(
-            Id: id,
-            IdConnector: idConnector,
-            Number: roNumber,
-            StatusDescription: statusDescription,
-            RepairOrderCustomerId: roCustomerId,
-            CustomerFirstName: roCustFirst,
-            CustomerLastName: roCustLast,
-            RepairOrderVehicleId: roVehId,
-            VehicleMake: roVehMake,
-            VehicleModel: roVehModel,
-            VehicleYear: roVehYear,
-            Odometer: odo,
-            ContactPhones: phones,
-            MinDate: null,
-            MinTime: null,
-            MaxDate: dateIn,
-            DueOutDate: dueOut,
-            DueOutDelayedDate: null,
-            DueInDate: dueIn,
-            ClosedDate: closedAt,
-            PaidDate: paidAt,
-            PromisedDate: promisedAt,
-            HoursFlat: hrsFlat,
-            HoursActual: hrsActual,
-            MileageActual: mileageActual,
-            RepairOrderCustomerCompanyId: null,
-            RepairOrderCustomerSalutation: roCustSalutation,
-            RepairOrderCustomerEmail: roCustEmail,
-            RepairOrderCustomerBirthday: roCustBirthday,
-            RepairOrderCustomerCompanyName: null,
-            RepairOrderVehiclePlate: roVehPlate,
-            RepairOrderVehicleVin: roVehVin
+            primaryKey: id,
+            primaryKeyPrefix: idConnector,
+            repairOrderNumber: roNumber,
+            status: statusDescription,
+            customerId: roCustomerId,
+            customerFirstName: roCustFirst,
+            customerLastName: roCustLast,
+            vehicleId: roVehId,
+            vehicleMake: roVehMake,
+            vehicleModel: roVehModel,
+            vehicleYear: roVehYear,
+            vehicleMileage: odo,
+            customerPhones: phones,
+            dateCreated: dateIn,
+            dateDue: dueOut,
+            dateAppointment: dueIn,
+            dateFinished: closedAt,
+            datePaid: paidAt,
+            datePromised: promisedAt,
+            timeBilledHours: hrsFlat,
+            timeActualHours: hrsActual,
+            customerEmail: roCustEmail,
+            customerBusiness: null,
+            vehiclePlate: roVehPlate,
+            vehicleVin: roVehVin
         );
 
         return record;
@@ -552,9 +544,9 @@ public sealed class ShopWareDataSource : IDataSource, IRepairOrdersDataSource, I
                 label = "Preferred";
 
             var phone = new PhoneNumber(
-                label: label,
-                isVoIP: null,
-                fullNumber: phoneDto.Number,
+                kind: label,
+                isSms: null,
+                number: phoneDto.Number,
                 extension: null
             );
 
@@ -601,12 +593,12 @@ public sealed class ShopWareDataSource : IDataSource, IRepairOrdersDataSource, I
     /// CreateClient.
     /// </summary>
     internal static DataSourceDefaultConfig PrototypeConfig { get; } = new(
-        TargetSystem: TargetSystem.ShopWare,
-        AvailableInShopConfiguration: false,
+        targetSystem: TargetSystem.ShopWare,
+        discoveryWasSuccessful: false,
         null,
         null,
         600,
-        RequiredConnectionParameters: new[] {
+        webServiceParameters: new[] {
             ("partnerId", true, typeof(string)),
             ("secret", true, typeof(string)),
             ("sandbox", false, typeof(bool)),
