@@ -40,6 +40,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
             case TargetSystem.ShopWare:
                 return new ShopWareDataSource(hcf, potentiallyInvalidConnectionString);
 
+            case TargetSystem.Protractor:
+                return new ProtractorDataSource { ConnectionString = potentiallyInvalidConnectionString };
+
             default:
                 return new NotSupportedDataSource(type);
         }
@@ -71,6 +74,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
 
             case TargetSystem.ShopWare:
                 return ShopWareDataSource.PrototypeConfig;
+
+            case TargetSystem.Protractor:
+                return ProtractorDataSource._defaultConfig;
 
             default:
                 return new DataSourceDefaultConfig(targetSystem);

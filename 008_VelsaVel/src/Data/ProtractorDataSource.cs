@@ -17,15 +17,14 @@ using VelsaVel.Data.Protractor;
 using VelsaVel.Model;
 using DalrevoCommon;
 using Sfcd.Utility;
-using Sfcd.Utility.Data;
 using Sfcd.Utility.Linq.Objects;
 
 namespace VelsaVel.Data
 {
     public class ProtractorDataSource : IDataSource, IRepairOrdersDataSource
     {
-        private readonly ConcurrentDictionary<ProtractorQuery, IList<RepairOrder>> cache =
-            new ConcurrentDictionary<ProtractorQuery, IList<RepairOrder>>();
+        private readonly ConcurrentDictionary<ProtractorQuery, IReadOnlyList<RepairOrder>> cache =
+            new ConcurrentDictionary<ProtractorQuery, IReadOnlyList<RepairOrder>>();
 
         private static readonly Uri _baseUri = new Uri("https://integration.protractor.com/IntegrationServices/1.0/");
         private bool connectionStringIsParsed;
@@ -49,7 +48,7 @@ namespace VelsaVel.Data
             // Parsing runs once per connection string; setting ConnectionString clears the flag so
             // the next request re-reads the credentials.
             if (connectionStringIsParsed) return;
-            var pairs = WebServiceUtility.ParseConnectionString(this.GetConnectionString());
+            var pairs = WebServiceUtility.ParseConnectionString(this.ConnectionString);
 
             var apiKeyString = pairs[nameof(this.apiKey)];
             var connectionIdString = pairs[nameof(this.connectionId)];
@@ -113,18 +112,17 @@ namespace VelsaVel.Data
 
         #region Configuration
 
-        private static readonly DataSourceDefaultConfig _defaultConfig =
+        internal static readonly DataSourceDefaultConfig _defaultConfig =
             new DataSourceDefaultConfig(
                 TargetSystem.Protractor,
                 false,
+                allNameComponents: true,
                 null,
-                null,
-                refreshInterval: 300,
-                statusValue: nameof(ProtractorStatusMode.Scheduled_Today),
-                concatMultipleFirstNames: true);
+                autoRefreshInterval: 300,
+                defaultStatus: nameof(ProtractorStatusMode.Scheduled_Today));
 
         public Task<IReadOnlyList<DataSourceDefaultConfig>> GetConfigDefaultsAsync(
-            long token, bool networkDiscovery, CancellationToken cancellationToken) => DataSourceUtility.CreateDefaultConfigResult(_defaultConfig);
+            long token, bool networkDiscovery, CancellationToken cancellationToken) => DataSourceUtility.CreateDefaultConfigResultAsTask(_defaultConfig);
 
         #endregion
 
@@ -186,16 +184,18 @@ namespace VelsaVel.Data
 
         public IRepairOrdersDataSource RepairOrders => this;
 
-        public IList<RepairOrder> GetCachedRepairOrders(RepairOrderStatus status)
+        IDataSourceSignalRHttpRequestOptions IDataSource.SignalRHttpRequestOptions => null;
+
+        public IReadOnlyList<RepairOrder> GetCachedRepairOrders(RepairOrderStatus status)
         {
             if (!(status is ProtractorRepairOrderStatus protractorStatus))
                 throw new ArgumentException("Value must be a ProtractorRepairOrderStatus object.", nameof(status));
 
             // Returns null when this query has not been fetched yet.
-            return cache.TryGetValue(protractorStatus.Query, out IList<RepairOrder> cachedResult) ? cachedResult : null;
+            return cache.TryGetValue(protractorStatus.Query, out IReadOnlyList<RepairOrder> cachedResult) ? cachedResult : null;
         }
 
-        public async Task<IList<RepairOrder>> GetRepairOrdersAsync(
+        public async Task<IReadOnlyList<RepairOrder>> GetRepairOrdersAsync(
             RepairOrderStatus status, CancellationToken cancellationToken)
         {
             if (status == null) throw new ArgumentNullException(nameof(status));
@@ -210,7 +210,7 @@ namespace VelsaVel.Data
             return result;
         }
 
-        private async Task<IList<RepairOrder>> GetRepairOrdersImplAsync(
+        private async Task<IReadOnlyList<RepairOrder>> GetRepairOrdersImplAsync(
             DateTime startDateTimeInclusive, DateTime endDateTimeExclusive, ProtractorWorkOrdersQuery type,
             CancellationToken cancellationToken)
         {
@@ -230,7 +230,7 @@ namespace VelsaVel.Data
             // The end is exclusive in the query object but is sent as a plain date, so the service
             // sees the day after the last included day.
             query.Add("endDate", endDateTimeExclusive.ToStringInvariant("yyyy-MM-dd"));
-            query.Add("readInProgress", type == ProtractorWorkOrdersQuery.ReadInProgress ? "true" : "false");
+            query.Add("readInProgress", type == ProtractorWorkOrdersQuery.InProgress ? "true" : "false");
             var result = await MakeRequestAndDeserializeJsonAsync<ProtractorItemCollection<ProtractorWorkOrder>>(
                 "GET", "WorkOrder/", query, cancellationToken).ConfigureAwait(false);
             var protractorRepairOrders = result?.ItemCollection;
@@ -239,12 +239,12 @@ namespace VelsaVel.Data
                 var rot = new RepairOrderTemp
                 {
                     PrimaryKeyPrefix = "Protractor/",
-                    PrimaryKey = new DalrevoIdentifier(wi.Id),
-                    RepairOrderNumber = new DalrevoIdentifier(wi.WorkOrderNumber),
-                    InvoiceNumber = new DalrevoIdentifier(wi.InvoiceNumber),
+                    PrimaryKey = DalrevoIdentifier.FromGuid(wi.Id),
+                    RepairOrderNumber = DalrevoIdentifier.FromNumber(wi.WorkOrderNumber),
+                    InvoiceNumber = DalrevoIdentifier.FromNumber(wi.InvoiceNumber),
                     AppointmentAt = wi.ScheduledTime.LocalDateTime,
                     Status = wi.WorkflowStage,
-                    CustomerId = wi.Contact != null ? new DalrevoIdentifier(wi.Contact.Id) : DalrevoIdentifier.Empty,
+                    CustomerId = wi.Contact != null ? DalrevoIdentifier.FromGuid(wi.Contact.Id) : DalrevoIdentifier.Empty,
                     CustomerBusiness = wi.Contact?.Company,
                     CustomerFirstName = wi.Contact?.Name?.FirstName,
                     CustomerLastName = wi.Contact?.Name?.LastName,
@@ -341,7 +341,7 @@ namespace VelsaVel.Data
             }
             // Newest appointment first; orders with the same appointment time are ordered by
             // primary key descending so the list order is stable across refreshes.
-            return repairOrdersTemp.Select(rit => rit.ToImmutable()).OrderByDescending(ro => ro.AppointmentAt).
+            return repairOrdersTemp.Select(rit => rit.ToImmutable()).OrderByDescending(ro => ro.DateAppointment).
                 ThenByDescending(ro => ro.PrimaryKey).ToList();
         }
         #endregion
@@ -361,7 +361,7 @@ namespace VelsaVel.Data
             return dt.AddDays(-daysSinceFirstDay).Date;
         }
 
-        public async Task<IList<RepairOrderStatus>> GetStatusValuesAsync(CancellationToken cancellationToken)
+        public async Task<IReadOnlyList<RepairOrderStatus>> GetStatusValuesAsync(CancellationToken cancellationToken)
         {
             var queries = new List<ProtractorQuery>();
             var today = DateTime.Now.Date;
@@ -409,7 +409,7 @@ namespace VelsaVel.Data
             // built in.
             return tasks.Select((pair, idx) => ProtractorRepairOrderStatus.Create(
                 pair.Query, pair.Task.Result.Count)).Select(
-                pros => (RepairOrderStatus)pros).OrderBy(ros => ros.DescriptionAndCount).ToList();
+                pros => (RepairOrderStatus)pros).OrderBy(ros => ros.Description).ToList();
         }
         #endregion
 

@@ -3,6 +3,7 @@ using Sfcd.Utility;
 using Sfcd.Utility.Linq;
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Net.Http;
@@ -82,6 +83,24 @@ namespace VelsaVel.Data
 			dict = null;
 			return false;
 		}
+
+		/// <summary>
+		/// The connection string's name=value pairs, names matched ignoring case; a name that is
+		/// not there reads as null, and of repeated names the last wins.
+		/// </summary>
+		public static NameValueCollection ParseConnectionString(string connectionString)
+		{
+			var pairs = new NameValueCollection(StringComparer.OrdinalIgnoreCase);
+			if (TryParseQueryString(connectionString, out List<KeyValuePair<string, string>> seq))
+			{
+				foreach (var pair in seq) pairs[pair.Key] = pair.Value;
+			}
+			return pairs;
+		}
+
+		public static string CreateQueryString(NameValueCollection values)
+			=> CreateQueryString((values ?? throw new ArgumentNullException(nameof(values))).AllKeys
+				.SelectMany(key => values.GetValues(key).Select(value => new KeyValuePair<string, string>(key, value))));
 
 		public static string CreateQueryString(IEnumerable<KeyValuePair<string, string>> values)
 		{
