@@ -52,7 +52,7 @@ namespace VelsaVel.Data
 					: default;
 		}
 
-		public static TValue? GetValueOrNull<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dict, TKey key)
+		public static TValue? TryGetValueOrNull<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dict, TKey key)
 			where TValue : class
 		{
 			return
@@ -60,6 +60,11 @@ namespace VelsaVel.Data
 					? v
 					: default;
 		}
+
+		/// <summary>The name most callers use for <see cref="TryGetValueOrNull{TKey, TValue}"/>.</summary>
+		public static TValue? GetValueOrNull<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dict, TKey key)
+			where TValue : class
+			=> dict.TryGetValueOrNull(key);
 
 		public static TValue? GetValueOrNull<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dict, TKey? nullableKey)
 			where TKey : struct
