@@ -9,6 +9,7 @@ using VelsaVel.Data.Access.ROWriter;
 using VelsaVel.Data.Access.WinWorksAutoShop;
 using VelsaVel.Data.Advantage.FreedomsoftTraction;
 using VelsaVel.Data.NoDb;
+using VelsaVel.Data.WebServices;
 using VelsaVel.Data.WebServices.Omnique;
 using VelsaVel.Data.WebServices.ShopWare;
 using VelsaVel.Data.XBase.FreedomsoftTraction;
@@ -52,6 +53,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
 
             case TargetSystem.Protractor:
                 return new ProtractorDataSource { ConnectionString = potentiallyInvalidConnectionString };
+
+            case TargetSystem.MimeRixEnterpriseOData:
+                return new MimeRixEnterpriseODataDataSource(potentiallyInvalidConnectionString);
 
             case TargetSystem.MitchellAccess:
                 return new MitchellAccessDataSource(potentiallyInvalidConnectionString);
@@ -111,6 +115,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
 
             case TargetSystem.Protractor:
                 return ProtractorDataSource._defaultConfig;
+
+            case TargetSystem.MimeRixEnterpriseOData:
+                return MimeRixEnterpriseODataDataSource.PrototypeConfig;
 
             case TargetSystem.MitchellAccess:
                 return MitchellAccessDataSource.PrototypeConfig;

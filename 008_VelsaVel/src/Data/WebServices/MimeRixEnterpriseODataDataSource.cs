@@ -1,5 +1,4 @@
 using VelsaVel.Config;
-using VelsaVel.Data.DbFile;
 using VelsaVel.Model;
 using VelsaVel.MimeRixEnterpriseClient;
 using VelsaVel.MimeRixEnterpriseClient.OData;
@@ -70,7 +69,7 @@ namespace VelsaVel.Data.WebServices
 		/// <value>
 		/// The type of database relevant for this data source.
 		/// </value>
-		public DatabaseType DatabaseType => DatabaseType.SqlServer;
+		public DatabaseType DatabaseType => DatabaseType.WebService;
 
 		/// <summary>
 		/// Gets the type of the target system.
@@ -98,6 +97,8 @@ namespace VelsaVel.Data.WebServices
 
 		/// <inheritdoc/>
 		public IMultipleShopDataSource Shops => this;
+
+		IDataSourceSignalRHttpRequestOptions IDataSource.SignalRHttpRequestOptions => null;
 
 		/// <summary>
 		/// Gets the connection string to be used for connecting to this data source.
@@ -260,26 +261,26 @@ namespace VelsaVel.Data.WebServices
 					return (s, workOrderDetail, customerDetail);
 				})
 				.Select(tuple => new RepairOrder(
-					id: DalrevoIdentifier.FromNumber(tuple.s.WoId),
-					sourceSystemOrigin: "NapaOData/",
-					number: DalrevoIdentifier.FromNumber(tuple.s.WoNumber),
+					primaryKey: DalrevoIdentifier.FromNumber(tuple.s.WoId),
+					primaryKeyPrefix: "NapaOData/",
+					repairOrderNumber: DalrevoIdentifier.FromNumber(tuple.s.WoNumber),
 					status: tuple.s.WoStatus,
 					customerId: DalrevoIdentifier.FromNumber(tuple.s.CustomerId),
-					customerBusinessName: tuple.customerDetail?.CompanyName ?? GetCompanyName(tuple.s.CustomerName, tuple.s.FirstName, tuple.s.LastName),
+					customerBusiness: tuple.customerDetail?.CompanyName ?? GetCompanyName(tuple.s.CustomerName, tuple.s.FirstName, tuple.s.LastName),
 					customerFirstName: tuple.s.FirstName,
 					customerLastName: tuple.s.LastName,
-					vehicleId: DalrevoIdentifier.FromNumber(tuple.s.VehicleId, allowMinusOne: false),
+					vehicleId: DalrevoIdentifier.FromNumber(tuple.s.VehicleId, allowZero: false),
 					vehicleMake: tuple.s.Make,
 					vehicleModel: tuple.s.Model,
 					vehicleYear: (tuple.s.Year == 0) ? null : (int?)tuple.s.Year,
-					vehicleLicensePlate: tuple.s.LicenseTag,
+					vehiclePlate: tuple.s.LicenseTag,
 					vehicleVin: tuple.s.Vin,
 					vehicleMileage: (tuple.workOrderDetail == null) ? null : (int?)Convert.ToInt32(tuple.workOrderDetail.OdometerIn),
-					phones: GetPhones(customerPhone: tuple.s.CustomerPhone, tracsWorkOrder: tuple.workOrderDetail, phones: tuple.customerDetail?.Phones),
-					email: tuple.s.PrimaryEmail,
-					openedDate: tuple.s.CreatedOn.DateTime,
-					promisedTime: tuple.s.PromisedOn?.DateTime,
-					scheduledTime: tuple.s.ScheduledOn?.DateTime))
+					customerPhones: GetPhones(customerPhone: tuple.s.CustomerPhone, tracsWorkOrder: tuple.workOrderDetail, phones: tuple.customerDetail?.Phones),
+					customerEmail: tuple.s.PrimaryEmail,
+					dateCreated: tuple.s.CreatedOn.DateTime,
+					datePromised: tuple.s.PromisedOn?.DateTime,
+					dateAppointment: tuple.s.ScheduledOn?.DateTime))
 				.ToList();
 		}
 
@@ -391,9 +392,8 @@ namespace VelsaVel.Data.WebServices
 			var shops = await client.GetShopsAsync(cancellationToken).ConfigureAwait(false);
 			return shops
 				.Select(s => new Shop(
-					id: DalrevoIdentifier.FromNumber(s.ShopId),
-					name: s.ShopName,
-					logo: null))
+					shopId: DalrevoIdentifier.FromNumber(s.ShopId),
+					name: s.ShopName))
 				.ToList();
 		}
 
@@ -425,8 +425,8 @@ namespace VelsaVel.Data.WebServices
 		internal static DataSourceDefaultConfig PrototypeConfig { get; }
 			= new DataSourceDefaultConfig(
 				targetSystem: TargetSystem.MimeRixEnterpriseOData,
-				multipleShopSupport: false,
-				null, null, null, null, null, null, null, null, null, null,
+				discoveryWasSuccessful: false,
+				null, null, null, null, null, null, null, null, null, null, null, null,
 				true,
 				null,
 				true,
@@ -436,7 +436,7 @@ namespace VelsaVel.Data.WebServices
 				true,
 				true,
 				null, null, null, null, null, null, null,
-				parameters:
+				webServiceParameters:
 					new[]
 					{
 						("hostName", true, typeof(string)),
