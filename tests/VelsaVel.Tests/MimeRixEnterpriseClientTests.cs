@@ -2,14 +2,18 @@ using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Threading;
-using VelsaVel.MimeRixEnterpriseClient;
+using Microsoft.Extensions.DependencyInjection;
+using VelsaVel.Data;
+using VelsaVel.Model;
 using Xunit;
 
 namespace VelsaVel.Tests
 {
     /// <summary>
-    /// NteClient against the TRACS stand-in (stubs/MimeRixTracsServer) on 127.0.0.1, serving
-    /// stubs/MimeRixTracsServer/tracs-data.json two OData rows a page.
+    /// The MimeRix Enterprise (OData) data source, created by DataSourceFactory as the program
+    /// creates it, against the TRACS stand-in (stubs/MimeRixTracsServer) on 127.0.0.1, reached
+    /// through the hostName setting and serving stubs/MimeRixTracsServer/tracs-data.json two OData
+    /// rows a page.
     /// </summary>
     public sealed class MimeRixEnterpriseClientTests : IClassFixture<MimeRixEnterpriseClientTests.TracsServer>
     {
@@ -20,40 +24,43 @@ namespace VelsaVel.Tests
             _server = server;
         }
 
-        [Fact]
-        public async Task ReadsOneStatusWithDetailsAsTheDataSourceDoes()
+        private IDataSource CreateSource(string password)
         {
-            var client = new NteClient(_server.HostName, "tracs", "tracs-secret");
-
-            var sales = await client.GetWorkOrdersAsSalesAsync(1, "Repair Order", false);
-            var workOrders = await client.GetTracsWorkOrdersAsync(1, 1001, 1005 + 1, CancellationToken.None);
-            var customers = await client.GetTracsCustomersAsync(71, 73, CancellationToken.None);
-
-            Assert.Equal(new[] { 1005, 1002, 1001 }, sales.Select(s => s.WoNumber));
-            Assert.Equal("O'Brien Fleet Services", sales[1].CustomerName);
-            Assert.Equal(TimeSpan.FromHours(-5), sales[2].CreatedOn.Offset);
-            Assert.Equal(new[] { 1001, 1002, 1003, 1004, 1005 }, workOrders.Select(wo => wo.WoNumber));
-            Assert.Equal(new[] { 71, 72, 73 }, customers.Select(c => c.CustomerId));
+            var hcf = new ServiceCollection().AddHttpClient().BuildServiceProvider().GetRequiredService<IHttpClientFactory>();
+            return new DefaultDataService(new DataSourceFactory(hcf)).CreateDataSource(TargetSystem.MimeRixEnterpriseOData,
+                $"hostName={_server.HostName}&userName=tracs&password={password}", shopId: "1");
         }
 
         [Fact]
-        public async Task ReadsStatusValuesOfOneShop()
+        public async Task ReadsTheOpenRepairOrdersOfItsShopWithDetails()
         {
-            var client = new NteClient(_server.HostName, "tracs", "tracs-secret");
+            IDataSource source = CreateSource("tracs-secret");
 
-            var statuses = await client.GetWorkOrderStatusValuesAsync(1, CancellationToken.None);
+            var statuses = await source.RepairOrders.GetStatusValuesAsync(CancellationToken.None);
+            RepairOrderStatus open = statuses.Single(s => s.IsDataSourceDefault);
+            var orders = await source.RepairOrders.GetRepairOrdersAsync(open, CancellationToken.None);
 
-            Assert.Equal(new[] { "Repair Order:4", "Estimate:1" }, statuses.Select(s => s.Status + ":" + s.Count));
+            Assert.Equal(new[] { "Repair Order:4", "Estimate:1" }, statuses.Select(s => s.DatabaseIdentifier + ":" + s.Count));
+            // The completed order 503 and the other shop's 601 are left out.
+            Assert.Equal(new[] { 505, 502, 501 }, orders.Select(ro => ro.PrimaryKey.Number!.Value));
+            var ro501 = orders[2];
+            Assert.Equal(("NapaOData/", 1001, "Repair Order", "Lena", "Ortiz", ""), (ro501.PrimaryKeyPrefix, ro501.RepairOrderNumber.Number!.Value, ro501.Status, ro501.CustomerFirstName, ro501.CustomerLastName, ro501.CustomerBusiness));
+            Assert.Equal((2019, 48211, "KLM4821", new DateTime(2026, 12, 1, 17, 0, 0)), (ro501.VehicleYear!.Value, ro501.VehicleMileage!.Value, ro501.VehiclePlate, ro501.DatePromised!.Value));
+            Assert.Equal(new[] { "555-0101", "555-0142", "555-0101" }, ro501.CustomerPhones.Select(p => p.Number));
+            Assert.Equal("O'Brien Fleet Services", orders[1].CustomerBusiness);
+            Assert.Same(orders, source.RepairOrders.GetCachedRepairOrders(open));
         }
 
         [Fact]
-        public async Task WrongPasswordIsRefused()
+        public async Task WrongPasswordFailsTheConnectionTestAndTheShopList()
         {
-            var client = new NteClient(_server.HostName, "tracs", "wrong");
+            IDataSource source = CreateSource("wrong");
 
-            // The call the data source's connection test makes.
-            await Assert.ThrowsAsync<HttpRequestException>(() => client.GetWorkOrdersAsWorkOrdersAsync(1, "Dummy", CancellationToken.None));
-            await Assert.ThrowsAsync<HttpRequestException>(() => client.GetShopsAsync(CancellationToken.None));
+            DatabaseTestResult result = await source.TestDatabaseAsync(CancellationToken.None);
+
+            Assert.False(result.IsSuccess);
+            Assert.IsType<HttpRequestException>(result.Exception);
+            await Assert.ThrowsAsync<HttpRequestException>(() => source.Shops.GetShopsAsync(CancellationToken.None));
         }
 
         /// <summary>
