@@ -49,8 +49,11 @@ namespace Sfcd.Utility
 
 		public static Boolean EndsWithOrd( this String value, String suffix ) => value.EndsWith( suffix, StringComparison.Ordinal );
 
-		/// <summary>The value without the prefix when it starts with it, else the value unchanged.</summary>
-		public static String TrimPrefix( this String value, String prefix, StringComparison comparison ) => value.StartsWith( prefix, comparison ) ? value.Substring( prefix.Length ) : value;
+		public static Int32 IndexOfOrd( this String value, Char c ) => value.IndexOf( c );
+
+		/// <summary>The value without <paramref name="prefix"/> when it starts with it, otherwise the value unchanged.</summary>
+		public static String TrimPrefix( this String value, String prefix, StringComparison comparison )
+			=> value.StartsWith( prefix, comparison ) ? value.Substring( prefix.Length ) : value;
 
 		/// <summary>The value without the suffix when it ends with it, else the value unchanged.</summary>
 		public static String TrimSuffix( this String value, String suffix, StringComparison comparison ) => value.EndsWith( suffix, comparison ) ? value.Substring( 0, value.Length - suffix.Length ) : value;

@@ -4,9 +4,17 @@ using System.Linq;
 using System.Net.Http;
 
 using VelsaVel.Config;
+using VelsaVel.Data.Access.Mitchell;
+using VelsaVel.Data.Access.ROWriter;
+using VelsaVel.Data.Access.WinWorksAutoShop;
+using VelsaVel.Data.Advantage.FreedomsoftTraction;
 using VelsaVel.Data.NoDb;
+using VelsaVel.Data.WebServices;
+using VelsaVel.Data.WebServices.Omnique;
 using VelsaVel.Data.WebServices.ShopMonkey;
+using VelsaVel.Data.WebServices.ShopWare;
 using VelsaVel.Data.WebServices.TekMetric;
+using VelsaVel.Data.XBase.FreedomsoftTraction;
 
 namespace VelsaVel.Data;
 
@@ -22,7 +30,12 @@ public sealed class DataSourceFactory : IDataSourceFactory
     {
         this.hcf = hcf ?? throw new ArgumentNullException(nameof(hcf));
 
-        Discovery = Array.Empty<IDataSourceDiscovery>();
+        Discovery = new IDataSourceDiscovery[]
+        {
+            new TractionDiscovery(),
+            new TractionAdvantageDiscovery(),
+            new ROWriterAccessDiscovery(),
+        };
     }
 
     public IReadOnlyList<IDataSourceDiscovery> Discovery { get; }
@@ -34,11 +47,47 @@ public sealed class DataSourceFactory : IDataSourceFactory
             case TargetSystem.NoData:
                 return new NoDataSource();
 
+            case TargetSystem.Omnique:
+                return new OmniqueDataSource(hcf, potentiallyInvalidConnectionString);
+
+            case TargetSystem.ShopWare:
+                return new ShopWareDataSource(hcf, potentiallyInvalidConnectionString);
+
             case TargetSystem.TekMetric:
                 return new TekMetricDataSource(hcf, potentiallyInvalidConnectionString);
 
             case TargetSystem.ShopMonkey:
                 return new ShopMonkeyDataSource(hcf, potentiallyInvalidConnectionString);
+
+            case TargetSystem.Protractor:
+                return new ProtractorDataSource { ConnectionString = potentiallyInvalidConnectionString };
+
+            case TargetSystem.MimeRixEnterpriseOData:
+                return new MimeRixEnterpriseODataDataSource(potentiallyInvalidConnectionString);
+
+            case TargetSystem.MitchellAccess:
+                return new MitchellAccessDataSource(potentiallyInvalidConnectionString);
+
+            case TargetSystem.ROWriterAccess:
+                return new ROWriterAccessDataSource(potentiallyInvalidConnectionString);
+
+            case TargetSystem.WinworksAutoShop:
+                return new WinworksAutoShopDataSource(potentiallyInvalidConnectionString);
+
+            case TargetSystem.MimeRix:
+                return new MimeRixDataSource { ConnectionString = potentiallyInvalidConnectionString };
+
+            case TargetSystem.JancoStockTrac:
+                return new JancoStockTracDataSource { ConnectionString = potentiallyInvalidConnectionString };
+
+            case TargetSystem.GenesisFourServiceShop:
+                return new GenesisFourServiceShopDataSource { ConnectionString = potentiallyInvalidConnectionString };
+
+            case TargetSystem.Traction:
+                return new TractionDataSource(potentiallyInvalidConnectionString ?? string.Empty);
+
+            case TargetSystem.TractionAdvantage:
+                return new TractionAdvantageDataSource(potentiallyInvalidConnectionString ?? string.Empty);
 
             default:
                 return new NotSupportedDataSource(type);
@@ -66,11 +115,38 @@ public sealed class DataSourceFactory : IDataSourceFactory
             case TargetSystem.NoData:
                 return NoDataSource.PrototypeConfig;
 
+            case TargetSystem.Omnique:
+                return OmniqueDataSource.PrototypeConfig;
+
+            case TargetSystem.ShopWare:
+                return ShopWareDataSource.PrototypeConfig;
+
             case TargetSystem.TekMetric:
                 return TekMetricDataSource.PrototypeConfig;
 
             case TargetSystem.ShopMonkey:
                 return ShopMonkeyDataSource.PrototypeConfig;
+
+            case TargetSystem.Protractor:
+                return ProtractorDataSource._defaultConfig;
+
+            case TargetSystem.MimeRixEnterpriseOData:
+                return MimeRixEnterpriseODataDataSource.PrototypeConfig;
+
+            case TargetSystem.MitchellAccess:
+                return MitchellAccessDataSource.PrototypeConfig;
+
+            case TargetSystem.ROWriterAccess:
+                return ROWriterAccessDataSource.PrototypeConfig;
+
+            case TargetSystem.WinworksAutoShop:
+                return WinworksAutoShopDataSource.PrototypeConfig;
+
+            case TargetSystem.Traction:
+                return TractionDataSource.PrototypeConfig;
+
+            case TargetSystem.TractionAdvantage:
+                return TractionAdvantageDataSource.PrototypeConfig;
 
             default:
                 return new DataSourceDefaultConfig(targetSystem);

@@ -2,6 +2,7 @@
 
 using VelsaVel.Data.WebServices.TekMetric.Dtos;
 using VelsaVel.Model;
+using VelsaVel.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using System.Text;
 
-namespace VelsaVel.Data.WebServices;
+namespace VelsaVel.Data;
 
 /// <summary>
 /// Times the steps of one operation: each entry is the elapsed time since the log was started and
