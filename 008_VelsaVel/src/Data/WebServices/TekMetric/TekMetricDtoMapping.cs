@@ -64,7 +64,7 @@ namespace VelsaVel.Data.WebServices.TekMetric
 			int? milesIn = null; if (dto.MilesIn.HasValue && dto.MilesIn.Value >= 1m) { milesIn = (int)Math.Round(dto.MilesIn.Value); } else if (dto.MilesOut.HasValue && dto.MilesOut.Value >= 1m) { milesIn = (int)Math.Round(dto.MilesOut.Value); }
 
 			// The customer's own first and last names take precedence, and the contact names are
-			// used only when those are null, as resolved by Coalesce below.
+			// used only when those are null or blank, as resolved by Coalesce below.
 			string? customerPreferredOrFirst = customer?.FirstName, customerPreferredOrLast = customer?.LastName, customerFirstOrLast = customer?.ContactFirstName, customerLastOrLast = customer?.ContactLastName;
 			return new RepairOrder(
 				primaryKey: dto.RepairOrderId.ToDalrevoIdentifier(),
