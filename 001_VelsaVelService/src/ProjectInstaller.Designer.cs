@@ -22,8 +22,8 @@ namespace VelsaVel.Service {
             this.Installers.Add(InstallerService);
 
             var eventInstaller = new EventLogInstaller {
-                Source = EventLogReportingService.EventSourceName,
-                Log = EventLogReportingService.EventLogName
+                Source = ServiceValues.EventSourceName,
+                Log = ServiceValues.EventLogName
             };
             this.Installers.Add(eventInstaller);
         }

@@ -1,7 +1,5 @@
-using VelsaVel.Client;
 using VelsaVel.Config;
 using VelsaVel.Data;
-using VelsaVel.Loop;
 using VelsaVel.Services.Reporting;
 using Meldanor.Utility;
 using System;

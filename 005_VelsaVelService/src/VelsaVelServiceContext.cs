@@ -5,7 +5,6 @@ using System.Threading;
 
 using Meldanor.Utility;
 
-using VelsaVel.Client;
 using VelsaVel.Data;
 using VelsaVel.Services.Welnerex;
 using VelsaVel.Services.Reporting;
