@@ -1,19 +1,16 @@
 using System;
 using System.Globalization;
 
-namespace VelsaVel.Services.Reporting
-{
-    public static class ProgressExtensions
-    {
-        /// <summary>
-        /// Reports the formatted message; with no arguments the text is reported as it is, so text
-        /// that was formatted already (or holds an exception's braces) is not formatted again.
-        /// </summary>
-        public static void ReportFmt(this IProgress<String> progress, String format, params Object?[] args)
-        {
-            if( progress == null ) throw new ArgumentNullException(nameof(progress));
+namespace VelsaVel.Services.Reporting;
 
-            progress.Report( args.Length == 0 ? format : String.Format( CultureInfo.CurrentCulture, format, args ) );
-        }
+public static class ProgressExtensions
+{
+    /// <summary>Reports the message formatted with the current culture, as the library's Fmt does.</summary>
+    public static void ReportFmt(this IProgress<string> progress, string format, params object?[] args)
+    {
+        if (progress == null) throw new ArgumentNullException(nameof(progress));
+        if (format == null) throw new ArgumentNullException(nameof(format));
+
+        progress.Report(args.Length == 0 ? format : string.Format(CultureInfo.CurrentCulture, format, args));
     }
 }
