@@ -91,13 +91,13 @@ namespace VelsaVel.Service
                 var dalrevoId = DalrevoIdentifier.FromText(itemId, allowZero: false);
                 // A contact or service item can belong to several orders, so all matching orders
                 // are pushed rather than one.
-                var multiPushOp = new PushMatchingLegacyRepairOrdersOp(TargetSystem.RepairrLight, "Contact", dalrevoId);
+                var multiPushOp = new PushMatchingLegacyRepairOrdersOp(TargetSystem.Protractor, "Contact", dalrevoId);
                 mainOpLoop.TryEnqueue(multiPushOp, reporting);
             }
             else if (itemType.EqualsIns("ServiceItem"))
             {
                 var dalrevoId = DalrevoIdentifier.FromText(itemId, allowZero: false);
-                var multiPushOp = new PushMatchingLegacyRepairOrdersOp(TargetSystem.RepairrLight, "ServiceItem", dalrevoId);
+                var multiPushOp = new PushMatchingLegacyRepairOrdersOp(TargetSystem.Protractor, "ServiceItem", dalrevoId);
                 mainOpLoop.TryEnqueue(multiPushOp, reporting);
             }
             else

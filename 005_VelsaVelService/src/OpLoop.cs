@@ -284,11 +284,11 @@ namespace VelsaVel.Service
 
                 if (channel.Reader.CanCount)
                 {
-                    msg = $"Failed to enqueue new {nameof(Op)}. There are {channel.Reader.Count:N0} items in the {nameof(Channel)}.";
+                    msg = $"Failed to enqueue new {typeof(TOp).Name}. There are {channel.Reader.Count:N0} items in the {nameof(Channel)}.";
                 }
                 else
                 {
-                    msg = $"Failed to enqueue new {nameof(Op)}. There are an unknown number of items in the {nameof(Channel)}.";
+                    msg = $"Failed to enqueue new {typeof(TOp).Name}. There are an unknown number of items in the {nameof(Channel)}.";
                 }
 
                 throw new InvalidOperationException(msg);

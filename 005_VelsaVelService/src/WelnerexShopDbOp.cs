@@ -1,5 +1,6 @@
 using System;
 using VelsaVel.Model;
+using VelsaVel.Service.Ops;
 
 namespace VelsaVel.Service
 {

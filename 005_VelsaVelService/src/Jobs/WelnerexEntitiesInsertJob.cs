@@ -58,7 +58,7 @@ namespace VelsaVel.Service.Jobs
 
 				// POST receipts, indicating that these are the Appointments (by Appoint_Id) that we've inserted into our DB
 				// so that we don't insert it again. These receipts will be applied server-side upon the next POST.
-				var allReceiptsDto = new WelnerexEntityInserts_ReceiptsDto(appointmentReceipts: apptReceipts);
+				var allReceiptsDto = new WelnerexEntityInserts_ReceiptsDto(appointmentsInsertsReceipts: apptReceipts);
 				// The receipts must follow the local inserts, because only receipted inserts are
 				// marked as applied server-side; inserts without a receipt stay pending.
 				await welnerexClient.PostEntityInsertReceiptsAsync(allReceiptsDto, cancellationToken).ConfigureAwait(false);
