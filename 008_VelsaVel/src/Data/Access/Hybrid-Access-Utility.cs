@@ -15,6 +15,9 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 
+using OneOf;
+using OneOf.Types;
+
 namespace VelsaVel.Data.Access;
 
 using Meldanor.Utility;
@@ -92,7 +95,7 @@ public static class HybridAccessUtility
 		}
 		else
 		{
-			return detect;
+			return detect.Match<OneOf<None, OleDbConnectionStringBuilder, OdbcConnectionStringBuilder>>(oleDb => oleDb, odbc => odbc);
 		}
 	}
 
