@@ -86,7 +86,7 @@ public class CoreTests
     }
 
     /// <summary>Answers one request on 127.0.0.1 with the given status, handing back its path and body.</summary>
-    private static (Uri BaseUri, Task<(string Method, string Path, string Body)> Request) ServeOnce(HttpStatusCode status)
+    internal static (Uri BaseUri, Task<(string Method, string Path, string Body)> Request) ServeOnce(HttpStatusCode status)
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();

@@ -189,7 +189,7 @@ namespace VelsaVel.Tests
 
         // --- Traction: ORDER, CUSTOMER and VEHICLE dBase III tables at the column positions TractionReaders reads. ---
 
-        private static string WriteTractionTables(bool withVehicles)
+        internal static string WriteTractionTables(bool withVehicles)
         {
             string folder = Path.Combine(Path.GetTempPath(), "velsavel-traction-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
