@@ -199,7 +199,7 @@ namespace VelsaVel.Data.WebServices.Omnique {
             // status record.
             var uniqueSources = (await GetRepairOrdersAsync(null, cancellationToken).ConfigureAwait(false)).Count;
             return new[] {
-                RepairOrderStatus.FromHumanReadableDatabaseText(OmniqueTicketStatusNames.RepairOrder, uniqueSources),
+                RepairOrderStatus.FromHumanReadableDatabaseText(OmniqueTicketStatusNames.RepairOrder, uniqueSources, isDefault: true),
             };
         }
 
