@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Threading;
@@ -28,7 +27,7 @@ namespace VelsaVel.Tests
         {
             var hcf = new ServiceCollection().AddHttpClient().BuildServiceProvider().GetRequiredService<IHttpClientFactory>();
             return new DefaultDataService(new DataSourceFactory(hcf)).CreateDataSource(TargetSystem.MimeRixEnterpriseOData,
-                $"hostName={_server.HostName}&userName=tracs&password={password}", shopId: "1");
+                $"hostName={_server.BaseUri}&userName=tracs&password={password}", shopId: "1");
         }
 
         [Fact]
@@ -64,43 +63,13 @@ namespace VelsaVel.Tests
         }
 
         /// <summary>
-        /// Starts the stand-in built beside this test assembly's configuration, on a free port.
+        /// The TRACS stand-in over stubs/MimeRixTracsServer/tracs-data.json, two OData rows a page.
         /// </summary>
-        public sealed class TracsServer : IDisposable
+        public sealed class TracsServer : StandInServer
         {
-            private readonly Process _process;
-
             public TracsServer()
+                : base("MimeRixTracsServer", "--pageSize 2 --urls http://127.0.0.1:0", File.ReadAllText(Path.Combine(RepositoryRoot, "stubs", "MimeRixTracsServer", "tracs-data.json")))
             {
-                var binConfiguration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent!;
-                var root = binConfiguration.Parent!.Parent!.Parent!.Parent!.FullName;
-                string stub = Path.Combine(root, "stubs", "MimeRixTracsServer");
-                _process = Process.Start(new ProcessStartInfo("dotnet",
-                    $"\"{Path.Combine(stub, "bin", binConfiguration.Name, "net10.0", "MimeRixTracsServer.dll")}\" --data \"{Path.Combine(stub, "tracs-data.json")}\" --pageSize 2 --urls http://127.0.0.1:0")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                })!;
-
-                const string listening = "Now listening on: ";
-                var readUri = Task.Run(() =>
-                {
-                    for (string? line; (line = _process.StandardOutput.ReadLine()) != null;)
-                        if (line.Contains(listening))
-                            return line.Substring(line.IndexOf(listening) + listening.Length).Trim();
-                    throw new InvalidOperationException("The TRACS stand-in stopped without listening.");
-                });
-                if (!readUri.Wait(TimeSpan.FromSeconds(30)))
-                    throw new TimeoutException("The TRACS stand-in did not start.");
-                HostName = readUri.Result;
-            }
-
-            public string HostName { get; }
-
-            public void Dispose()
-            {
-                _process.Kill();
-                _process.Dispose();
             }
         }
     }

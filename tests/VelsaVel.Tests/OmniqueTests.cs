@@ -1,8 +1,4 @@
-using System.Diagnostics;
-using System.IO;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Threading;
 using Microsoft.Extensions.DependencyInjection;
 using VelsaVel.Data;
@@ -59,19 +55,21 @@ namespace VelsaVel.Tests
         }
 
         /// <summary>
-        /// Writes a data file whose tickets are dated now, so they fall in the week the source
-        /// asks for, and starts the stand-in built beside this test assembly's configuration.
+        /// The Omnique stand-in over a data file whose tickets are dated now, so they fall in the
+        /// week the source asks for.
         /// </summary>
-        public sealed class OmniqueServer : IDisposable
+        public sealed class OmniqueServer : StandInServer
         {
-            private readonly Process _process;
-            private readonly string _dataFile = Path.GetTempFileName();
-
             public OmniqueServer()
+                : base("OmniqueServer", "--port 0", Data())
+            {
+            }
+
+            private static string Data()
             {
                 string now = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH':'mm':'ss'.000Z'");
                 string monthAgo = DateTime.UtcNow.AddDays(-30).ToString("yyyy-MM-dd'T'HH':'mm':'ss'.000Z'");
-                File.WriteAllText(_dataFile, new JObject
+                return new JObject
                 {
                     ["UserName"] = "svc",
                     ["Password"] = "p@ss word",
@@ -89,43 +87,7 @@ namespace VelsaVel.Tests
                         new JObject { ["CompanyId"] = 12, ["ShopNumber"] = 3, ["TicketNumber"] = 502, ["EstimateDateUtc"] = now },
                         new JObject { ["CompanyId"] = 12, ["ShopNumber"] = 4, ["TicketNumber"] = 503, ["EstimateDateUtc"] = now },
                         new JObject { ["CompanyId"] = 12, ["ShopNumber"] = 3, ["TicketNumber"] = 504, ["EstimateDateUtc"] = monthAgo }),
-                }.ToString());
-
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-
-                var binConfiguration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent!;
-                var root = binConfiguration.Parent!.Parent!.Parent!.Parent!.FullName;
-                string dll = Path.Combine(root, "stubs", "OmniqueServer", "bin", binConfiguration.Name, "net10.0", "OmniqueServer.dll");
-                _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --port {port} --data \"{_dataFile}\"")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                })!;
-
-                var listening = Task.Run(() =>
-                {
-                    for (string? line; (line = _process.StandardOutput.ReadLine()) != null;)
-                        if (line.Contains("Now listening on: "))
-                            return;
-                    throw new InvalidOperationException("The Omnique stand-in stopped without listening.");
-                });
-                if (!listening.Wait(TimeSpan.FromSeconds(30)))
-                    throw new TimeoutException("The Omnique stand-in did not start.");
-                // Keep reading, so the stand-in never blocks on a full output pipe.
-                Task.Run(() => _process.StandardOutput.ReadToEnd());
-                BaseUri = new Uri($"http://127.0.0.1:{port}/");
-            }
-
-            public Uri BaseUri { get; }
-
-            public void Dispose()
-            {
-                _process.Kill();
-                _process.Dispose();
-                File.Delete(_dataFile);
+                }.ToString();
             }
         }
     }

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
 using System.Threading;
@@ -93,47 +92,15 @@ public sealed class VendorSourcesTests : IClassFixture<VendorSourcesTests.Vendor
     }
 
     /// <summary>
-    /// Starts the stand-in built beside this test assembly's configuration, on a free port, over
-    /// VendorApis.json with its orders dated two days ago (the sources read the last 30 days).
+    /// The stand-in for both APIs over VendorApis.json, with its orders dated two days ago (the
+    /// sources read the last 30 days).
     /// </summary>
-    public sealed class VendorApisServer : IDisposable
+    public sealed class VendorApisServer : StandInServer
     {
-        private readonly Process process;
-        private readonly string dataFile = Path.GetTempFileName();
-
         public VendorApisServer()
+            : base("VendorApis", "--port 0", File.ReadAllText(Path.Combine(RepositoryRoot, "tests", "VelsaVel.Tests", "VendorApis.json"))
+                .Replace("CREATED", DateTime.UtcNow.AddDays(-2).ToString("yyyy-MM-dd'T'HH':'mm':'ss'Z'")))
         {
-            var binConfiguration = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent!;
-            var root = binConfiguration.Parent!.Parent!.Parent!.Parent!.FullName;
-            string created = DateTime.UtcNow.AddDays(-2).ToString("yyyy-MM-dd'T'HH':'mm':'ss'Z'");
-            File.WriteAllText(dataFile, File.ReadAllText(Path.Combine(root, "tests", "VelsaVel.Tests", "VendorApis.json")).Replace("CREATED", created));
-            process = Process.Start(new ProcessStartInfo("dotnet",
-                $"\"{Path.Combine(root, "stubs", "VendorApis", "bin", binConfiguration.Name, "net10.0", "VendorApis.dll")}\" --port 0 --data \"{dataFile}\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-            })!;
-
-            const string listening = "Now listening on: ";
-            var readUri = Task.Run(() =>
-            {
-                for (string? line; (line = process.StandardOutput.ReadLine()) != null;)
-                    if (line.Contains(listening))
-                        return line.Substring(line.IndexOf(listening) + listening.Length).Trim() + "/";
-                throw new InvalidOperationException("The vendor APIs stand-in stopped without listening.");
-            });
-            if (!readUri.Wait(TimeSpan.FromSeconds(30)))
-                throw new TimeoutException("The vendor APIs stand-in did not start.");
-            BaseUri = readUri.Result;
-        }
-
-        public string BaseUri { get; }
-
-        public void Dispose()
-        {
-            process.Kill();
-            process.Dispose();
-            File.Delete(dataFile);
         }
     }
 }
