@@ -9,6 +9,11 @@ using VelsaVel.Data.Access.ROWriter;
 using VelsaVel.Data.Access.WinWorksAutoShop;
 using VelsaVel.Data.Advantage.FreedomsoftTraction;
 using VelsaVel.Data.NoDb;
+using VelsaVel.Data.WebServices;
+using VelsaVel.Data.WebServices.Omnique;
+using VelsaVel.Data.WebServices.ShopMonkey;
+using VelsaVel.Data.WebServices.ShopWare;
+using VelsaVel.Data.WebServices.TekMetric;
 using VelsaVel.Data.XBase.FreedomsoftTraction;
 
 namespace VelsaVel.Data;
@@ -41,6 +46,24 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return new NoDataSource();
+
+            case TargetSystem.Omnique:
+                return new OmniqueDataSource(hcf, potentiallyInvalidConnectionString);
+
+            case TargetSystem.ShopWare:
+                return new ShopWareDataSource(hcf, potentiallyInvalidConnectionString);
+
+            case TargetSystem.TekMetric:
+                return new TekMetricDataSource(hcf, potentiallyInvalidConnectionString);
+
+            case TargetSystem.ShopMonkey:
+                return new ShopMonkeyDataSource(hcf, potentiallyInvalidConnectionString);
+
+            case TargetSystem.Protractor:
+                return new ProtractorDataSource { ConnectionString = potentiallyInvalidConnectionString };
+
+            case TargetSystem.MimeRixEnterpriseOData:
+                return new MimeRixEnterpriseODataDataSource(potentiallyInvalidConnectionString);
 
             case TargetSystem.MitchellAccess:
                 return new MitchellAccessDataSource(potentiallyInvalidConnectionString);
@@ -91,6 +114,24 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return NoDataSource.PrototypeConfig;
+
+            case TargetSystem.Omnique:
+                return OmniqueDataSource.PrototypeConfig;
+
+            case TargetSystem.ShopWare:
+                return ShopWareDataSource.PrototypeConfig;
+
+            case TargetSystem.TekMetric:
+                return TekMetricDataSource.PrototypeConfig;
+
+            case TargetSystem.ShopMonkey:
+                return ShopMonkeyDataSource.PrototypeConfig;
+
+            case TargetSystem.Protractor:
+                return ProtractorDataSource._defaultConfig;
+
+            case TargetSystem.MimeRixEnterpriseOData:
+                return MimeRixEnterpriseODataDataSource.PrototypeConfig;
 
             case TargetSystem.MitchellAccess:
                 return MitchellAccessDataSource.PrototypeConfig;

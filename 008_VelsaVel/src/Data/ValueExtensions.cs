@@ -61,6 +61,18 @@ namespace VelsaVel.Data
 					: default;
 		}
 
+		/// <summary>The name most callers use for <see cref="TryGetValueOrNull{TKey, TValue}"/>.</summary>
+		public static TValue? GetValueOrNull<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dict, TKey key)
+			where TValue : class
+			=> dict.TryGetValueOrNull(key);
+
+		public static TValue? GetValueOrNull<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dict, TKey? nullableKey)
+			where TKey : struct
+			where TValue : class
+		{
+			return nullableKey.HasValue ? dict.GetValueOrNull(nullableKey.Value) : null;
+		}
+
 		public static IReadOnlyList<TItem> TryGetValueOrEmpty<TKey, TItem>(this IReadOnlyDictionary<TKey, IReadOnlyList<TItem>> dict, TKey key)
 		{
 			return

@@ -2,6 +2,7 @@
 
 using VelsaVel.Data.WebServices.TekMetric.Dtos;
 using VelsaVel.Model;
+using VelsaVel.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -63,28 +64,28 @@ namespace VelsaVel.Data.WebServices.TekMetric
 			int? milesIn = null; if (dto.MilesIn.HasValue && dto.MilesIn.Value >= 1m) { milesIn = (int)Math.Round(dto.MilesIn.Value); } else if (dto.MilesOut.HasValue && dto.MilesOut.Value >= 1m) { milesIn = (int)Math.Round(dto.MilesOut.Value); }
 
 			// The customer's own first and last names take precedence, and the contact names are
-			// used only when those are null, as resolved by Coalesce below.
+			// used only when those are null or blank, as resolved by Coalesce below.
 			string? customerPreferredOrFirst = customer?.FirstName, customerPreferredOrLast = customer?.LastName, customerFirstOrLast = customer?.ContactFirstName, customerLastOrLast = customer?.ContactLastName;
 			return new RepairOrder(
-				repairOrderId: dto.RepairOrderId.ToDalrevoIdentifier(),
-				originServicePrefix: "TekMetric/",
-				roNumber: dto.RepairOrderNumber.ToDalrevoIdentifier(),
+				primaryKey: dto.RepairOrderId.ToDalrevoIdentifier(),
+				primaryKeyPrefix: "TekMetric/",
+				repairOrderNumber: dto.RepairOrderNumber.ToDalrevoIdentifier(),
 				status: dto.RepairOrderStatus.Name,
 				customerId: dto.CustomerId.ToDalrevoIdentifier(),
-				customerFirstOrLast: customerPreferredOrFirst.Coalesce(customerFirstOrLast),
-				customerLastOrLast: customerPreferredOrLast.Coalesce(customerLastOrLast),
-				carId: dto.VehicleId.ToDalrevoIdentifier(),
-				year: vehicle?.ModelYear,
-				make: vehicle?.Make,
-				model: vehicle?.Model,
-				miles: milesIn,
-				phoneNumbers: phoneNumberList,
-				openDate: dto.CreatedDate,
-				deliveredDate: dto.CompletedDate,
-				subTotalBeforeTax: dto.AmountPaidDec,
+				customerFirstName: customerPreferredOrFirst.Coalesce(customerFirstOrLast),
+				customerLastName: customerPreferredOrLast.Coalesce(customerLastOrLast),
+				vehicleId: dto.VehicleId.ToDalrevoIdentifier(),
+				vehicleYear: vehicle?.ModelYear,
+				vehicleMake: vehicle?.Make,
+				vehicleModel: vehicle?.Model,
+				vehicleMileage: milesIn,
+				customerPhones: phoneNumberList,
+				dateCreated: dto.CreatedDate,
+				dateFinished: dto.CompletedDate,
+				amountBilled: dto.AmountPaidDec,
 				customerEmail: customer?.Email,
-				customerLicensePlateState: vehicle?.LicensePlateState,
-				customerLicensePlateNumber: vehicle?.LicensePlate,
+				vehiclePlateIssuer: vehicle?.LicensePlateState,
+				vehiclePlate: vehicle?.LicensePlate,
 				vehicleVin: vehicle?.Vin
 			);
 		}
