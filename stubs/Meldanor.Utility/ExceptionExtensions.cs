@@ -33,6 +33,16 @@ namespace Meldanor.Utility
 			}
 		}
 
+		/// <summary>Appends the exception's full text and its <see cref="Exception.Data"/> entries, formatted with <paramref name="provider"/>.</summary>
+		public static void WriteTo( this Exception exception, System.Text.StringBuilder sb, IFormatProvider provider )
+		{
+			sb.AppendLine( exception.ToString() );
+			foreach( System.Collections.DictionaryEntry entry in exception.Data )
+			{
+				sb.AppendFormat( provider, "Data[{0}] = {1}", entry.Key, entry.Value ).AppendLine();
+			}
+		}
+
 		/// <summary>The exception's full text: type, message, stack trace and inner exceptions.</summary>
 		public static String WriteTo( this Exception exception ) => ( exception ?? throw new ArgumentNullException( nameof( exception ) ) ).ToString();
 

@@ -40,5 +40,31 @@ namespace Meldanor.Utility
         public static bool StartsWithOrd(this string value, char prefix) => value.Length > 0 && value[0] == prefix;
 
         public static bool EndsWithOrd(this string value, string suffix) => value.EndsWith(suffix, StringComparison.Ordinal);
+
+        /// <summary>string.Format with the invariant culture.</summary>
+        public static string FormatInvariant(this string format, params object?[] args) => string.Format(CultureInfo.InvariantCulture, format, args);
+
+        /// <summary>string.Format with the current culture.</summary>
+        public static string FormatCurrent(this string format, params object?[] args) => string.Format(CultureInfo.CurrentCulture, format, args);
+
+        /// <summary>
+        /// The text between <paramref name="start"/> and the next <paramref name="end"/> after it (to the end when
+        /// there is none); null when <paramref name="start"/> is absent.
+        /// </summary>
+        public static string? GetSubstringBetween(this string value, string start, string end, StringComparison comparison)
+        {
+            int i = value.IndexOf(start, comparison);
+            if (i < 0) return null;
+            int from = i + start.Length;
+            int to = value.IndexOf(end, from, comparison);
+            return to < 0 ? value.Substring(from) : value.Substring(from, to - from);
+        }
+
+        public static int IndexOfOrd(this string value, char c) => value.IndexOf(c);
+
+        /// <summary>The value when it holds text, else null.</summary>
+        public static string? IsSetOrNull(this string? value) => string.IsNullOrWhiteSpace(value) ? null : value;
+
+        public static bool ContainsOrd(this string value, char c) => value.IndexOf(c) >= 0;
     }
 }

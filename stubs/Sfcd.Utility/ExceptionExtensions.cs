@@ -15,6 +15,9 @@ namespace Sfcd.Utility
 			return exception;
 		}
 
+		/// <summary>Appends the text <see cref="WriteTo(Exception)"/> gives.</summary>
+		public static void WriteTo( this Exception exception, StringBuilder sb ) => sb.Append( exception.WriteTo() );
+
 		/// <summary>Type, message, <see cref="Exception.Data"/> entries and stack trace of the exception and each inner exception.</summary>
 		public static String WriteTo( this Exception exception )
 		{

@@ -42,5 +42,16 @@ namespace Sfcd.Utility
 			Int32 to = end == null ? -1 : value.IndexOf( end, from, comparison );
 			return to < 0 ? value.Substring( from ) : value.Substring( from, to - from );
 		}
+
+		/// <summary>True, with the exception to throw, when the value is null, empty or only white space.</summary>
+		public static Boolean IsInvalid( this String? value, String paramName, out ArgumentException? exception ) => ArgEx.IsInvalid( value, paramName, out exception );
+
+		public static Int32 IndexOfOrd( this String value, Char c ) => value.IndexOf( c );
+
+		/// <summary>True when <paramref name="word"/> stands in the text as a whole word, compared without regard to case.</summary>
+		public static Boolean ContainsWordIns( this String value, String word ) => System.Text.RegularExpressions.Regex.IsMatch( value, @"\b" + System.Text.RegularExpressions.Regex.Escape( word ) + @"\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.CultureInvariant );
+
+		/// <summary>string.Format with the current culture.</summary>
+		public static String FormatCurrent( this String format, params Object?[] args ) => String.Format( System.Globalization.CultureInfo.CurrentCulture, format, args );
 	}
 }

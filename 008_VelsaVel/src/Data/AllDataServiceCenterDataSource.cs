@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using VelsaVel.Config;
 using VelsaVel.Model;
-using VelsaVel.Services;
+using VelsaVel.Data.SqlServer;
 using Meldanor.Utility;
 
 namespace VelsaVel.Data
@@ -22,6 +22,22 @@ namespace VelsaVel.Data
 		public TargetSystem TargetSystem => TargetSystem.AllDataServiceCenter;
 		/// <inheritdoc/>
 		public string ConnectionString { get; set; }
+
+		/// <inheritdoc/>
+		IDataSourceSignalRHttpRequestOptions IDataSource.SignalRHttpRequestOptions => null;
+
+		private readonly ISqlServerUtilityService sqlUtility;
+
+		public AllDataServiceCenterDataSource( ISqlServerUtilityService sqlUtility, String potentiallyInvalidConnectionString )
+		{
+			this.sqlUtility = sqlUtility ?? throw new ArgumentNullException( nameof( sqlUtility ) );
+			this.ConnectionString = potentiallyInvalidConnectionString ?? String.Empty;
+		}
+
+		/// <summary>What discovery offers and checks for this target system.</summary>
+		internal static DataSourceDefaultConfig PrototypeConfig => _defaultConfig;
+
+		internal static IReadOnlyList<SqlTableName> RequiredTables => _requiredTables;
 		/// <inheritdoc/>
 		public IDueItemsDataSource DueItems => null;
 		/// <inheritdoc/>
@@ -29,18 +45,18 @@ namespace VelsaVel.Data
 		/// <inheritdoc/>
 		public IMultipleShopDataSource Shops => null;
 		/// <inheritdoc/>
-		public Task<IReadOnlyList<DataSourceDefaultConfig>> GetConfigDefaultsAsync( long token, bool networkDiscovery, CancellationToken cancellationToken ) => SqlServerUtility.GetSqlServerConfigDefaultsAsync( token, networkDiscovery, _defaultConfig, _requiredTables, cancellationToken );
+		public Task<IReadOnlyList<DataSourceDefaultConfig>> GetConfigDefaultsAsync( long token, bool networkDiscovery, CancellationToken cancellationToken ) => this.sqlUtility.GetSqlServerConfigDefaultsAsync( token, networkDiscovery, _defaultConfig, _requiredTables, cancellationToken );
 
 		/// <inheritdoc/>
-		public Task<DatabaseTestResult> TestDatabaseAsync( CancellationToken cancellationToken ) => SqlServerUtility.TestDatabaseAsync( this.GetConnectionString(), _requiredTables, cancellationToken );
+		public Task<DatabaseTestResult> TestDatabaseAsync( CancellationToken cancellationToken ) => this.sqlUtility.TestSqlServerDatabaseAsync( this.ConnectionString, _requiredTables, cancellationToken );
 
 		/// <inheritdoc/>
-		public IList<RepairOrder> GetCachedRepairOrders( RepairOrderStatus status ) => null;
+		public IReadOnlyList<RepairOrder> GetCachedRepairOrders( RepairOrderStatus status ) => null;
 
 		/// <inheritdoc/>
-		public async Task<IList<RepairOrder>> GetRepairOrdersAsync( RepairOrderStatus status, CancellationToken cancellationToken )
+		public async Task<IReadOnlyList<RepairOrder>> GetRepairOrdersAsync( RepairOrderStatus status, CancellationToken cancellationToken )
 		{
-			using( var c = new System.Data.SqlClient.SqlConnection( this.GetConnectionString() ) )
+			using( var c = new System.Data.SqlClient.SqlConnection( this.ConnectionString ) )
 			using( var cmd = c.CreateCommand() )
 			{
 				await c.OpenAsync( cancellationToken ).ConfigureAwait( false );
@@ -193,9 +209,9 @@ ORDER BY
 		}
 
 		/// <inheritdoc/>
-		public async Task<IList<RepairOrderStatus>> GetStatusValuesAsync( CancellationToken cancellationToken )
+		public async Task<IReadOnlyList<RepairOrderStatus>> GetStatusValuesAsync( CancellationToken cancellationToken )
 		{
-			using( var c = new System.Data.SqlClient.SqlConnection( this.GetConnectionString() ) )
+			using( var c = new System.Data.SqlClient.SqlConnection( this.ConnectionString ) )
 			using( var cmd = c.CreateCommand() )
 			{
 				await c.OpenAsync( cancellationToken ).ConfigureAwait( false );

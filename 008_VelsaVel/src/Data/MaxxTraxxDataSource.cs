@@ -1,6 +1,6 @@
 using VelsaVel.Config;
-using VelsaVel.Data.MaxxTraxx;
-using VelsaVel.Services;
+using VelsaVel.Data.SqlServer.MaxxTraxx;
+using VelsaVel.Data.SqlServer;
 using Meldanor.Utility;
 using Meldanor.Utility.Linq.Objects; // For the AddToInnerList extension method
 using System;
@@ -42,6 +42,22 @@ namespace VelsaVel.Data
 			get; set;
 		}
 
+		/// <inheritdoc/>
+		IDataSourceSignalRHttpRequestOptions IDataSource.SignalRHttpRequestOptions => null;
+
+		private readonly ISqlServerUtilityService sqlUtility;
+
+		public MaxxTraxxDataSource( ISqlServerUtilityService sqlUtility, String potentiallyInvalidConnectionString )
+		{
+			this.sqlUtility = sqlUtility ?? throw new ArgumentNullException( nameof( sqlUtility ) );
+			this.ConnectionString = potentiallyInvalidConnectionString ?? String.Empty;
+		}
+
+		/// <summary>What discovery offers and checks for this target system.</summary>
+		internal static DataSourceDefaultConfig PrototypeConfig => _defaultConfig;
+
+		internal static IReadOnlyList<SqlTableName> RequiredTables => _requiredTables;
+
 		/// <summary>
 		/// This source offers only repair orders. Due items and multiple shops return null.
 		/// </summary>
@@ -67,7 +83,7 @@ namespace VelsaVel.Data
 
 		public Task<IReadOnlyList<DataSourceDefaultConfig>> GetConfigDefaultsAsync(Int64 token, Boolean networkDiscovery, CancellationToken cancellationToken)
 		{
-			return SqlServerUtility.GetSqlServerConfigDefaultsAsync(
+			return this.sqlUtility.GetSqlServerConfigDefaultsAsync(
 				token,
 				networkDiscovery,
 				_defaultConfig,
@@ -79,12 +95,12 @@ namespace VelsaVel.Data
 		/// <summary>
 		/// No cache is kept for this source, so callers always get null here.
 		/// </summary>
-		public IList<RepairOrder> GetCachedRepairOrders(RepairOrderStatus status)
+		public IReadOnlyList<RepairOrder> GetCachedRepairOrders(RepairOrderStatus status)
 		{
 			return null;
 		}
 
-		public async Task<IList<RepairOrder>> GetRepairOrdersAsync(
+		public async Task<IReadOnlyList<RepairOrder>> GetRepairOrdersAsync(
 			RepairOrderStatus status,
 			CancellationToken cancellationToken
 		)
@@ -103,7 +119,7 @@ namespace VelsaVel.Data
 				throw new ArgumentException( "Value must be of type {0}.".FormatWith( typeof( MaxxTraxxStatus ).Name ) );
 			}
 
-			var cs = this.GetConnectionString();
+			var cs = this.ConnectionString;
 			using( SqlConnection c = new SqlConnection( cs ) )
 			using( SqlCommand cmd = c.CreateCommand() )
 			{
@@ -327,9 +343,9 @@ WHERE
 			}
 		}
 
-		public async Task<IList<RepairOrderStatus>> GetStatusValuesAsync( CancellationToken cancellationToken )
+		public async Task<IReadOnlyList<RepairOrderStatus>> GetStatusValuesAsync( CancellationToken cancellationToken )
 		{
-			var cs = this.GetConnectionString();
+			var cs = this.ConnectionString;
 			using( SqlConnection c = new SqlConnection( cs ) )
 			using( SqlCommand cmd = c.CreateCommand() )
 			{
@@ -526,7 +542,7 @@ ORDER BY -- this ORDER BY is applied after all UNIONs
 
 		public Task<DatabaseTestResult> TestDatabaseAsync( CancellationToken cancellationToken )
 		{
-			return SqlServerUtility.TestDatabaseAsync( this.GetConnectionString(), _requiredTables, cancellationToken );
+			return this.sqlUtility.TestSqlServerDatabaseAsync( this.ConnectionString, _requiredTables, cancellationToken );
 		}
 	}
 }

@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using VelsaVel.Config;
 using VelsaVel.Model;
-using VelsaVel.Services;
+using VelsaVel.Data.SqlServer;
 using Meldanor.Utility;
 
 namespace VelsaVel.Data
@@ -44,16 +44,32 @@ namespace VelsaVel.Data
 		public TargetSystem TargetSystem => TargetSystem.TcsTirePower;
 		public String  ConnectionString { get; set; }
 
+		/// <inheritdoc/>
+		IDataSourceSignalRHttpRequestOptions IDataSource.SignalRHttpRequestOptions => null;
+
+		private readonly ISqlServerUtilityService sqlUtility;
+
+		public TcsTirePowerDataSource( ISqlServerUtilityService sqlUtility, String potentiallyInvalidConnectionString )
+		{
+			this.sqlUtility = sqlUtility ?? throw new ArgumentNullException( nameof( sqlUtility ) );
+			this.ConnectionString = potentiallyInvalidConnectionString ?? String.Empty;
+		}
+
+		/// <summary>What discovery offers and checks for this target system.</summary>
+		internal static DataSourceDefaultConfig PrototypeConfig => _defaultConfig;
+
+		internal static IReadOnlyList<SqlTableName> RequiredTables => _requiredTables;
+
 		public IDueItemsDataSource     DueItems    => null;
 		public IRepairOrdersDataSource RepairOrders => this;
 		public IMultipleShopDataSource Shops        => null;
 
 		public System.Threading.Tasks.Task<IReadOnlyList<DataSourceDefaultConfig>> GetConfigDefaultsAsync( Int64 token, Boolean networkDiscovery, System.Threading.CancellationToken cancellationToken )
 		{
-			return SqlServerUtility.GetSqlServerConfigDefaultsAsync(
+			return this.sqlUtility.GetSqlServerConfigDefaultsAsync(
 				token            : token,
 				networkDiscovery : networkDiscovery,
-				res              : _defaultConfig,
+				defaultConfig    : _defaultConfig,
 				requiredTables   : _requiredTables,
 				cancellationToken: cancellationToken
 			);
@@ -63,15 +79,15 @@ namespace VelsaVel.Data
 		
 		#region IRepairOrdersDataSource
 
-		public IList<RepairOrder> GetCachedRepairOrders( RepairOrderStatus status )
+		public IReadOnlyList<RepairOrder> GetCachedRepairOrders( RepairOrderStatus status )
 		{
 			// This source keeps no cache, so it always returns null.
 			return null;
 		}
 
-		public async System.Threading.Tasks.Task< IList<RepairOrder> > GetRepairOrdersAsync( RepairOrderStatus status, System.Threading.CancellationToken cancellationToken )
+		public async System.Threading.Tasks.Task< IReadOnlyList<RepairOrder> > GetRepairOrdersAsync( RepairOrderStatus status, System.Threading.CancellationToken cancellationToken )
 		{
-			using( SqlConnection conn = new SqlConnection( this.GetConnectionString() ) )
+			using( SqlConnection conn = new SqlConnection( this.ConnectionString ) )
 			using( SqlCommand    cmd  = conn.CreateCommand() )
 			{
 				await conn.OpenAsync( cancellationToken ).ConfigureAwait( false );
@@ -182,9 +198,9 @@ ORDER BY
 			}
 		}
 		
-		public async System.Threading.Tasks.Task< IList<RepairOrderStatus> > GetStatusValuesAsync( System.Threading.CancellationToken cancellationToken )
+		public async System.Threading.Tasks.Task< IReadOnlyList<RepairOrderStatus> > GetStatusValuesAsync( System.Threading.CancellationToken cancellationToken )
 		{
-			using( SqlConnection conn = new SqlConnection( this.GetConnectionString() ) )
+			using( SqlConnection conn = new SqlConnection( this.ConnectionString ) )
 			using( SqlCommand    cmd  = conn.CreateCommand() )
 			{
 				await conn.OpenAsync( cancellationToken ).ConfigureAwait( false );
@@ -254,7 +270,7 @@ ORDER BY
 
 		public System.Threading.Tasks.Task< DatabaseTestResult > TestDatabaseAsync( System.Threading.CancellationToken cancellationToken )
 		{
-			return SqlServerUtility.TestDatabaseAsync( this.GetConnectionString(), _requiredTables, cancellationToken );
+			return this.sqlUtility.TestSqlServerDatabaseAsync( this.ConnectionString, _requiredTables, cancellationToken );
 		}
 		
 		#endregion

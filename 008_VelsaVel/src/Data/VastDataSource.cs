@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using VelsaVel.Config;
 using VelsaVel.Model;
-using VelsaVel.Services;
+using VelsaVel.Data.SqlServer;
 using Sfcd.Utility;
 using static VelsaVel.Extensions;
 
@@ -38,22 +38,38 @@ namespace VelsaVel.Data
 
 		public String ConnectionString { get; set; }
 
+		/// <inheritdoc/>
+		IDataSourceSignalRHttpRequestOptions IDataSource.SignalRHttpRequestOptions => null;
+
+		private readonly ISqlServerUtilityService sqlUtility;
+
+		public VastDataSource( ISqlServerUtilityService sqlUtility, String potentiallyInvalidConnectionString )
+		{
+			this.sqlUtility = sqlUtility ?? throw new ArgumentNullException( nameof( sqlUtility ) );
+			this.ConnectionString = potentiallyInvalidConnectionString ?? String.Empty;
+		}
+
+		/// <summary>What discovery offers and checks for this target system.</summary>
+		internal static DataSourceDefaultConfig PrototypeConfig => _defaultConfig;
+
+		internal static IReadOnlyList<SqlTableName> RequiredTables => _requiredTables;
+
 		public Task<IReadOnlyList<DataSourceDefaultConfig>> GetConfigDefaultsAsync(long token, Boolean networkDiscovery, CancellationToken cancellationToken)
 		{
-			return SqlServerUtility.GetSqlServerConfigDefaultsAsync( token, networkDiscovery, _defaultConfig, _requiredTables, cancellationToken );
+			return this.sqlUtility.GetSqlServerConfigDefaultsAsync( token, networkDiscovery, _defaultConfig, _requiredTables, cancellationToken );
 		}
 
 		public Task<DatabaseTestResult> TestDatabaseAsync( CancellationToken cancellationToken )
 		{
-			return SqlServerUtility.TestDatabaseAsync( this.GetConnectionString(), _requiredTables, cancellationToken );
+			return this.sqlUtility.TestSqlServerDatabaseAsync( this.ConnectionString, _requiredTables, cancellationToken );
 		}
 
-		public IList<RepairOrder> GetCachedRepairOrders(RepairOrderStatus status)
+		public IReadOnlyList<RepairOrder> GetCachedRepairOrders(RepairOrderStatus status)
 		{
 			return null;
 		}
 
-		public async Task<IList<RepairOrder>> GetRepairOrdersAsync(RepairOrderStatus status, CancellationToken cancellationToken = default(CancellationToken))
+		public async Task<IReadOnlyList<RepairOrder>> GetRepairOrdersAsync(RepairOrderStatus status, CancellationToken cancellationToken = default(CancellationToken))
 		{
 			// Excludes phone and quick quotes for every view except all estimates; this must match
 			// the first count query so list sizes agree with the counts.
@@ -127,7 +143,7 @@ ORDER BY
 ";
 			// Each call opens its own connection and disposes it, so nothing is shared between
 			// concurrent callers.
-			using( SqlConnection db = new SqlConnection( this.GetConnectionString() ) )
+			using( SqlConnection db = new SqlConnection( this.ConnectionString ) )
 			using( SqlCommand cmd = db.CreateCommand() )
 			{
 				await db.OpenAsync( cancellationToken ).ConfigureAwait( false );
@@ -194,9 +210,9 @@ ORDER BY
 			}
 		}
 
-		public async Task<IList<RepairOrderStatus>> GetStatusValuesAsync(CancellationToken cancellationToken)
+		public async Task<IReadOnlyList<RepairOrderStatus>> GetStatusValuesAsync(CancellationToken cancellationToken)
 		{
-			using( SqlConnection db = new SqlConnection( this.GetConnectionString() ) )
+			using( SqlConnection db = new SqlConnection( this.ConnectionString ) )
 			using( SqlCommand cmd = db.CreateCommand() )
 			{
 				await db.OpenAsync( cancellationToken ).ConfigureAwait( false );

@@ -36,8 +36,7 @@ namespace VelsaVel.Services
             // empty list.
             if (sqlServers.Count == 0)
             {
-                return await DataSourceUtility.CreateDefaultConfigResult()
-                    .ConfigureAwait(false);
+                return DataSourceUtility.CreateDefaultConfigResult(defaultConfig);
             }
 
             var defaultConfigs = sqlServers

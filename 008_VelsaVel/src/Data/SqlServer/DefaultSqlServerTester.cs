@@ -45,11 +45,11 @@ namespace VelsaVel.Data.SqlServer
 						SqlConnectionParams csb;
 						if( login is not null )
 						{
-								csb = new( dataSource, "master", login: login.Value, timeout: _5s, csb: null );
+								csb = new( dataSource, "master", auth: login.Value, connectTimeout: _5s, additionalParameters: null );
 						}
 						else
 						{
-								csb = new( dataSource, "master", login: default( UseWindowsAuth ), timeout: _5s, csb: null );
+								csb = new( dataSource, "master", useWindowsAuth: default( UseWindowsAuth ), connectTimeout: _5s, additionalParameters: null );
 						}
 
 						return await this.TestSqlServerConnectionImplAsync( csb, cancellationToken ).ConfigureAwait( false );

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Data.SqlClient;
 using VelsaVel.Config;
-using VelsaVel.Models;
 using Meldanor.Utility;
 
 namespace VelsaVel.Data.SqlServer;

@@ -21,11 +21,11 @@ namespace VelsaVel.Data.Common.ROWriter
 		/// </summary>
 		public ROWriterRepairOrderStatus(ROWriterTable table, int count, DateTime? fromDate)
 			: base(
-				id: GetDbIdentifier(table, fromDate != null),
+				databaseIdentifier: GetDbIdentifier(table, fromDate != null),
 				description: StatusUtility.GetDescription(table) + (fromDate != null ? " (since {0:d})".Fmt(fromDate.Value) : ""),
 				count: count,
-				statusGroup: GetDbIdentifier(table, fromDate != null),
-				isShowByDefaultIfStatusGroupMatched: table == ROWriterTable.RO && fromDate == null)
+				configIdentifier: GetDbIdentifier(table, fromDate != null),
+				isDataSourceDefault: table == ROWriterTable.RO && fromDate == null)
 		{
 			Table = table;
 			FromDate = fromDate;

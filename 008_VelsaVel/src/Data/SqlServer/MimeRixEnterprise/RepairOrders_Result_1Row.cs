@@ -28,9 +28,9 @@ namespace VelsaVel.Data.SqlServer.MimeRixEnterprise
 			phones.Add( VelsaVel.Model.PhoneNumber.FromNullableString( ContactName ,    ContactPhone  ) );
 			phones.Add( VelsaVel.Model.PhoneNumber.FromNullableString( PhoneDescription, PhoneNumber ) );
 
-			var rowGuid = WorkOrderId.ToDalrevoIdentifier( trimAndToUpper: false );
+			var rowGuid = WorkOrderId.ToDalrevoIdentifier();
 			var database = "NapaEnterprise/";
-			var roNo = this.WoNumber.ToDalrevoIdentifier( trimAndToUpper: false );
+			var roNo = this.WoNumber.ToDalrevoIdentifier();
 			var status = Status;
 			var custFirstName = FirstName;
 			var custLastName = LastName;
@@ -48,13 +48,13 @@ namespace VelsaVel.Data.SqlServer.MimeRixEnterprise
 			var invoicedOn = InvoicedOn;
 			var promisedOn = PromisedOn;
 
-			var custRowGuid = CustomerId.ToDalrevoIdentifier( trimAndToUpper: false );
+			var custRowGuid = CustomerId.ToDalrevoIdentifier();
 			var custName = custFirstName;
 			var custLastName2 = custLastName;
 			var custCompanyName = CompanyName;
 			var custEmailAddress = PrimaryEmail;
 
-			var vehRowGuid = VehicleId.ToDalrevoIdentifier( trimAndToUpper: false );
+			var vehRowGuid = VehicleId.ToDalrevoIdentifier();
 			var vehMfg2 = vehMfg;
 			var vehModel2 = vehModel;
 			var vehYear2 = vehYear;

@@ -14,9 +14,9 @@ namespace VelsaVel.Data.SqlServer.Mitchell
 			if( phonesByCustomerId == null )
 				throw new ArgumentNullException( nameof(phonesByCustomerId) );
 			
-			var rowGuid = this.RepairOrderId.ToDalrevoIdentifier( trimAndToUpper: false );
+			var rowGuid = this.RepairOrderId.ToDalrevoIdentifier();
 			var database = "MitchellSql/";
-			var roNo = this.RecordNumberId.ToDalrevoIdentifier( trimAndToUpper: false );
+			var roNo = this.RecordNumberId.ToDalrevoIdentifier();
 			var status = this.Phase;
 			var custFirstName = FirstName;
 			var custLastName = LastName;
@@ -30,14 +30,14 @@ namespace VelsaVel.Data.SqlServer.Mitchell
 			var custPhones          = phonesByCustomerId.TryGetValueOrEmpty( this.CustId ?? -1 );
 			// EstimateId is placed in the RepairOrder argument slot that follows the first null,
 			// whatever the variable name suggests.
-			var vehInServiceDateOrN = this.EstimateId.ToDalrevoIdentifier( trimAndToUpper: false );
+			var vehInServiceDateOrN = this.EstimateId.ToDalrevoIdentifier();
 			var createdOn           =  this.TimeIn;
-			var custRowGuid         = this.CustId.ToDalrevoIdentifier( trimAndToUpper: false );
+			var custRowGuid         = this.CustId.ToDalrevoIdentifier();
 			var custName            = custFirstName;
 			var custLastName2       = custLastName;
 			var custEmail           = EmailAddress;
 			var custCompanyName     = Company;
-			var vehRowGuid          = this.VehicleId.ToDalrevoIdentifier( trimAndToUpper: false );
+			var vehRowGuid          = this.VehicleId.ToDalrevoIdentifier();
 			var vehMfg2             = vehMfg;
 			var vehModel2           = vehModel;
 			var vehMileageOut2      = vehMileageOut;

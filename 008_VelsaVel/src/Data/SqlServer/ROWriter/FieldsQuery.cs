@@ -7,7 +7,7 @@ using Meldanor.Utility;
 using Microsoft.Data.SqlClient;
 
 using VelsaVel.Data;
-using static VelsaVel.Data.RelationalDbConstants;
+//RDC using static VelsaVel.Data.RelationalDbConstants;
 
 #if WINDOWS
 using VelsaVel.ElevateDbUtility.Models;

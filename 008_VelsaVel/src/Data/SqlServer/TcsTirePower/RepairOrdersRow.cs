@@ -34,12 +34,12 @@ public class RepairOrdersRow
 		// The order id and the document id both come from TraTransid. Unlike the VastOffice
 		// mapping, no bringup date is set here and an invoice id is.
 		return new RepairOrder(
-			id               : this.TraTransid.ToDalrevoIdentifier( scoped: false ),
+			id               : this.TraTransid.ToDalrevoIdentifier(),
 			documentRepo     : "TcsTirePower/", // NOTE: "TcsTirePower" is a kind of identifier for the Repo. The "/" at the end is needed so the reconstructed URL has a "/" after "TcsTirePower"!
-			documentId       : this.TraTransid.ToDalrevoIdentifier( scoped: false ),
+			documentId       : this.TraTransid.ToDalrevoIdentifier(),
 			status           : this.TtyDesc, // Can't use the status code. TtyDesc is a human-readable value.
-			customerId       : this.TraPeopleid.ToDalrevoIdentifier( scoped: false ),
-			carId            : this.AutAutoid.ToDalrevoIdentifier( scoped: false ),
+			customerId       : this.TraPeopleid.ToDalrevoIdentifier(),
+			carId            : this.AutAutoid.ToDalrevoIdentifier(),
 			customerFirstName: firstName,
 			customerLastName : lastName,
 			customerAka      : aka,
@@ -48,7 +48,7 @@ public class RepairOrdersRow
 			carModelYear     : this.AutFyrdesc,
 			carOdometerKm    : this.TraMileagein,
 			customerPhones   : customerPhones.GetPresentCustomerPhones(),
-			invoiceId        : this.TraCustinvoice.ToDalrevoIdentifier( scoped: false ),
+			invoiceId        : this.TraCustinvoice.ToDalrevoIdentifier(),
 			writeupDateTime  : this.TraDateandtime,
 			customerEmail    : this.PeoEmail,
 			carLicensePlate  : this.AutLicensenum,

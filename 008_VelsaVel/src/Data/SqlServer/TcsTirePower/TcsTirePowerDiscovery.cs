@@ -12,5 +12,5 @@ public class TcsTirePowerDiscovery : SimpleSqlServerDiscovery
 
 	public override TargetSystem                  ForTargetSystem { get { return TargetSystem.TcsTirePower; } }
 	public override IReadOnlyList<SqlTableName>   RequiredTables  { get { return TcsTirePowerDataSource.RequiredTables; } }
-	public override Connector.Config.DataSourceDefaultConfig PrototypeConfig { get { return TcsTirePowerDataSource.PrototypeConfig; } }
+	public override Config.DataSourceDefaultConfig PrototypeConfig { get { return TcsTirePowerDataSource.PrototypeConfig; } }
 }

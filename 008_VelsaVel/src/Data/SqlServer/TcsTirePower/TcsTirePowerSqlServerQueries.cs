@@ -8,7 +8,7 @@ using Sfcd.Utility;
 
 using VelsaVel.Model;
 
-using VelsaVel.Data.Common.TcsTirePower;
+//CMN using VelsaVel.Data.Common.TcsTirePower;
 
 namespace VelsaVel.Data.SqlServer.TcsTirePower {
 	/// <summary>

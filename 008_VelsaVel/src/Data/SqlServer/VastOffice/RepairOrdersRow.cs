@@ -23,12 +23,12 @@ public class RepairOrdersRow
 		// always points at the same estimate as the order.
 		return new RepairOrder
 		(
-			id           : this.EstimateNumber.ToDalrevoIdentifier( scoped: false ),
+			id           : this.EstimateNumber.ToDalrevoIdentifier(),
 			documentRepo : "Vast/", // NOTE: "Vast" is a kind of identifier for the Repo. The "/" at the end is needed so the reconstructed URL has a "/" after "Vast"!
-			documentId   : this.EstimateNumber.ToDalrevoIdentifier( scoped: false ),
+			documentId   : this.EstimateNumber.ToDalrevoIdentifier(),
 			status       : this.Status ?? String.Empty,
 			
-			customerId         : VelsaVel.Model.DalrevoIdentifier.FromText( this.CustomerNumber, scoped: false ),
+			customerId         : VelsaVel.Model.DalrevoIdentifier.FromText( this.CustomerNumber ),
 			customerFirstName  : this.FirstName,
 			customerLastName   : this.LastName,
 			carId              : DalrevoIdentifier.FromNumber( Math.Max( 0, (int)Math.Floor( this.CarNumber ) ) ),

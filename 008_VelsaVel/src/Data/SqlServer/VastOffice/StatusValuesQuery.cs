@@ -68,7 +68,7 @@ WHERE
 	internal static void ExportTo( DirectoryInfo outputDir )
 	{
 		// Any existing file is truncated and rewritten. It is written as UTF-8 without a BOM.
-		using( FileStream fs = File2.TruncateOrCreateSequentialWriteFileStream( file: new FileInfo( Path.Combine( outputDir.FullName, SQLOVERRIDE_FILENAME ) ), shareModeOnAlreadyExists: FileShare.None, fileBufferSize: 4096 ) )
+		using( FileStream fs = File2.TruncateOrCreateSequentialWriteFileStream( file: new FileInfo( Path.Combine( outputDir.FullName, SQLOVERRIDE_FILENAME ) ), share: FileShare.None, bufferSize: 4096 ) )
 		using( StreamWriter sw = new StreamWriter( fs, Encoding2.Utf8NoBom ) )
 		{
 			sw.Write( SQL );

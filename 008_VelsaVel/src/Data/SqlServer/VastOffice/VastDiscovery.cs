@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using VelsaVel.Config;
-using VelsaVel.Models;
 
 namespace VelsaVel.Data.SqlServer.VastOffice;
 

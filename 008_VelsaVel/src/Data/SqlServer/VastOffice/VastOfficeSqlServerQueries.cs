@@ -9,7 +9,7 @@ using Sfcd.Utility;
 
 using VelsaVel.Model;
 
-using VelsaVel.Data.Common.VastOffice;
+//CMN using VelsaVel.Data.Common.VastOffice;
 
 namespace VelsaVel.Data.SqlServer.VastOffice {
 	/// <summary>
