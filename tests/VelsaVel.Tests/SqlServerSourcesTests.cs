@@ -1,0 +1,86 @@
+using System.IO;
+using System.Threading;
+using VelsaVel.Data;
+using VelsaVel.Data.SqlServer;
+using VelsaVel.Data.SqlServer.ROWriter;
+using Xunit;
+
+namespace VelsaVel.Tests;
+
+/// <summary>SQL Server can't be had here: these are the rules the SQL Server jobs rest on that run without one.</summary>
+public class SqlServerSourcesTests
+{
+    [Fact]
+    public void Each_ROWriter_DML_script_loads_from_its_embedded_resource_with_the_parameters_its_caller_binds()
+    {
+        Assert.Contains("@custNo", InsertAppointsDml.GetDmlSqlText());
+        Assert.Contains("@laborOp", InsertLaborDml.GetDmlSqlText());
+        Assert.Contains("DALREVO_ShopDbTag", InsertSetupshopdbDml.GetDmlSqlText());
+        Assert.Contains("PARTDESC", RepairPartdescPartlinePartnoNullsToEmptyDml.GetDmlSqlText());
+        Assert.Contains("@rowVersion", UpdateDboRODml.GetDmlSqlText());
+    }
+
+    [Fact]
+    public void A_sql_file_beside_the_assembly_overrides_the_built_in_query_after_reload()
+    {
+        string dir = Path.GetDirectoryName(typeof(SqlOverrides).Assembly.Location)!;
+        string path = Path.Combine(dir, "SqlServer.ROWriter.UPDATE-dbo.RO.dmlQuery.sql");
+        string builtIn = UpdateDboRODml.GetDmlSqlText();
+        try
+        {
+            File.WriteAllText(path, "UPDATE dbo.RO SET WRITER = @writer WHERE CSGUID = @csGuid;");
+            IReadOnlyList<FileInfo> loaded = SqlOverrides.Reload();
+
+            Assert.Contains(loaded, f => f.Name == "SqlServer.ROWriter.UPDATE-dbo.RO.dmlQuery.sql");
+            Assert.Equal("UPDATE dbo.RO SET WRITER = @writer WHERE CSGUID = @csGuid;", UpdateDboRODml.GetDmlSqlText());
+        }
+        finally
+        {
+            File.Delete(path);
+            SqlOverrides.Reload();
+        }
+        Assert.Equal(builtIn, UpdateDboRODml.GetDmlSqlText());
+    }
+
+    [Fact]
+    public void Connection_strings_need_a_server_a_database_and_a_login()
+    {
+        SqlConnectionParams p = SqlConnectionParams.Parse("Data Source=shop\\SQLEXPRESS;Initial Catalog=ROWriter;User ID=velsavel;Password=pw;Connect Timeout=7");
+        Assert.Equal("shop\\SQLEXPRESS", p.DataSource);
+        Assert.Equal("ROWriter", p.InitialCatalog);
+        Assert.True(p.Auth.IsT1);
+        Assert.Equal("velsavel", p.Auth.AsT1.UserID);
+        Assert.Equal("7", p.AdditionalParameters["Connect Timeout"]?.ToString());
+
+        Assert.True(SqlConnectionParams.TryCreateFromConnectionString("Server=shop;Database=ROWriter;Integrated Security=true", out SqlConnectionParams? windows));
+        Assert.True(windows!.Auth.IsT0);
+
+        Assert.False(SqlConnectionParams.TryCreateFromConnectionString("Data Source=shop;Initial Catalog=ROWriter", out _));
+        Assert.False(SqlConnectionParams.TryCreateFromConnectionString("Data Source=shop;User ID=velsavel", out _));
+        Assert.False(SqlConnectionParams.TryCreateFromConnectionString("not a connection string", out _));
+        Assert.Throws<ArgumentException>(() => SqlConnectionParams.Parse(""));
+    }
+
+    [Fact]
+    public async Task Testing_a_database_with_an_incomplete_connection_string_fails_before_connecting()
+    {
+        var utility = new DefaultSqlServerUtilityService(DefaultSqlServerTester.Instance, SqlDataSourceEnumerator2.Instance);
+
+        DatabaseTestResult result = await utility.TestSqlServerDatabaseAsync("Data Source=shop", SqlTableName.CreateArray("RO"), CancellationToken.None);
+
+        Assert.False(result.IsSuccess);
+        Assert.Contains("Initial Catalog", result.Message);
+    }
+
+    [Fact]
+    public void Required_table_names_default_to_dbo_and_compare_without_regard_to_case()
+    {
+        SqlTableName[] names = SqlTableName.CreateArray("RO", "dbo.ERO", "sales.Orders");
+
+        Assert.Equal("dbo", names[0].SchemaName);
+        Assert.Equal("RO", names[0].TableName);
+        Assert.Equal(SqlTableName.Create("DBO.ero"), names[1]);
+        Assert.Equal("sales", names[2].SchemaName);
+        Assert.NotEqual(SqlTableName.Create("dbo.Orders"), names[2]);
+    }
+}
