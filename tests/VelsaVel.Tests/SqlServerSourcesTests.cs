@@ -1,7 +1,10 @@
 using System.IO;
+using System.Net.Http;
 using System.Threading;
+using Microsoft.Extensions.DependencyInjection;
 using VelsaVel.Data;
 using VelsaVel.Data.SqlServer;
+using VelsaVel.Data.SqlServer.Mitchell;
 using VelsaVel.Data.SqlServer.ROWriter;
 using Xunit;
 
@@ -62,11 +65,17 @@ public class SqlServerSourcesTests
     }
 
     [Fact]
-    public async Task Testing_a_database_with_an_incomplete_connection_string_fails_before_connecting()
+    public async Task The_data_service_creates_the_SQL_Server_source_and_its_test_refuses_an_incomplete_connection_string()
     {
-        var utility = new DefaultSqlServerUtilityService(DefaultSqlServerTester.Instance, SqlDataSourceEnumerator2.Instance);
+        var services = new ServiceCollection();
+        services.AddHttpClient();
+        var factory = new DataSourceFactory(services.BuildServiceProvider().GetRequiredService<IHttpClientFactory>());
+        var dataService = new DefaultDataService(factory);
 
-        DatabaseTestResult result = await utility.TestSqlServerDatabaseAsync("Data Source=shop", SqlTableName.CreateArray("RO"), CancellationToken.None);
+        Assert.IsType<MitchellSqlDataSource>(dataService.CreateDataSource(TargetSystem.MitchellSql, "Data Source=shop", shopId: ""));
+        Assert.Single(factory.GetDiscoveryServicesForTargetSystem(TargetSystem.MitchellSql));
+
+        DatabaseTestResult result = await dataService.TestDataSourceAsync(TargetSystem.MitchellSql, "Data Source=shop");
 
         Assert.False(result.IsSuccess);
         Assert.Contains("Initial Catalog", result.Message);

@@ -5,6 +5,8 @@ using System.Net.Http;
 
 using VelsaVel.Config;
 using VelsaVel.Data.NoDb;
+using VelsaVel.Data.SqlServer;
+using VelsaVel.Data.SqlServer.Mitchell;
 
 namespace VelsaVel.Data;
 
@@ -15,12 +17,18 @@ namespace VelsaVel.Data;
 public sealed class DataSourceFactory : IDataSourceFactory
 {
     private readonly IHttpClientFactory hcf;
+    private readonly ISqlServerUtilityService sqlUtility;
 
-    public DataSourceFactory(IHttpClientFactory hcf)
+    /// <summary>Without <paramref name="sqlUtility"/>, SQL Server sources use the default tester and enumerator.</summary>
+    public DataSourceFactory(IHttpClientFactory hcf, ISqlServerUtilityService? sqlUtility = null)
     {
         this.hcf = hcf ?? throw new ArgumentNullException(nameof(hcf));
+        this.sqlUtility = sqlUtility ?? new DefaultSqlServerUtilityService(DefaultSqlServerTester.Instance, SqlDataSourceEnumerator2.Instance);
 
-        Discovery = Array.Empty<IDataSourceDiscovery>();
+        Discovery = new IDataSourceDiscovery[]
+        {
+            new MitchellSqlDiscovery(this.sqlUtility),
+        };
     }
 
     public IReadOnlyList<IDataSourceDiscovery> Discovery { get; }
@@ -31,6 +39,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return new NoDataSource();
+
+            case TargetSystem.MitchellSql:
+                return new MitchellSqlDataSource(sqlUtility, potentiallyInvalidConnectionString);
 
             default:
                 return new NotSupportedDataSource(type);
@@ -57,6 +68,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return NoDataSource.PrototypeConfig;
+
+            case TargetSystem.MitchellSql:
+                return MitchellSqlDataSource.PrototypeConfig;
 
             default:
                 return new DataSourceDefaultConfig(targetSystem);

@@ -35,9 +35,9 @@ namespace VelsaVel.Data.SqlServer.Mitchell
         /// </summary>
         public Model.PhoneNumber ToPhoneNumberOrNull() {
             return Model.PhoneNumber.FromNullableString(
-                description : this.Description,
+                kind        : this.Description,
                 number      : Model.PhoneNumber.Concat( (String)null, this.PhoneNum ),
-                ext         : this.Ext
+                extension   : this.Ext
             );
         }
     }

@@ -162,9 +162,9 @@ namespace VelsaVel.Data.SqlServer.Mitchell
 					.Where( r => r.Phase.IsSet() )
 					.ToList();
 				
-				// Only the status text "RO" is flagged as a drilldown.
+				// Only the status text "RO" is the default status.
 				return rows
-					.Select( r => RepairOrderStatus.FromHumanReadableDatabaseText( r.Phase, (Int32?)r.Count, isDrilldown: r.Phase == "RO" ) )
+					.Select( r => RepairOrderStatus.FromHumanReadableDatabaseText( r.Phase, r.Count, isDefault: r.Phase == "RO" ) )
 					.ToList();
 			}
 		}
