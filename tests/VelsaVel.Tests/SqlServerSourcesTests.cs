@@ -4,6 +4,7 @@ using System.Threading;
 using Microsoft.Extensions.DependencyInjection;
 using VelsaVel.Data;
 using VelsaVel.Data.SqlServer;
+using VelsaVel.Data.SqlServer.MimeRixEnterprise;
 using VelsaVel.Data.SqlServer.Mitchell;
 using VelsaVel.Data.SqlServer.ROWriter;
 using Xunit;
@@ -74,6 +75,8 @@ public class SqlServerSourcesTests
 
         Assert.IsType<MitchellSqlDataSource>(dataService.CreateDataSource(TargetSystem.MitchellSql, "Data Source=shop", shopId: ""));
         Assert.Single(factory.GetDiscoveryServicesForTargetSystem(TargetSystem.MitchellSql));
+        Assert.IsType<MimeRixEnterpriseSqlDataSource>(dataService.CreateDataSource(TargetSystem.MimeRixEnterpriseSql, "Data Source=shop", shopId: ""));
+        Assert.Single(factory.GetDiscoveryServicesForTargetSystem(TargetSystem.MimeRixEnterpriseSql));
 
         DatabaseTestResult result = await dataService.TestDataSourceAsync(TargetSystem.MitchellSql, "Data Source=shop");
 

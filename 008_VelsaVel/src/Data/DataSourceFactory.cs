@@ -6,6 +6,7 @@ using System.Net.Http;
 using VelsaVel.Config;
 using VelsaVel.Data.NoDb;
 using VelsaVel.Data.SqlServer;
+using VelsaVel.Data.SqlServer.MimeRixEnterprise;
 using VelsaVel.Data.SqlServer.Mitchell;
 
 namespace VelsaVel.Data;
@@ -28,6 +29,7 @@ public sealed class DataSourceFactory : IDataSourceFactory
         Discovery = new IDataSourceDiscovery[]
         {
             new MitchellSqlDiscovery(this.sqlUtility),
+            new MimeRixEnterpriseSqlDiscovery(this.sqlUtility),
         };
     }
 
@@ -42,6 +44,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
 
             case TargetSystem.MitchellSql:
                 return new MitchellSqlDataSource(sqlUtility, potentiallyInvalidConnectionString);
+
+            case TargetSystem.MimeRixEnterpriseSql:
+                return new MimeRixEnterpriseSqlDataSource(sqlUtility, potentiallyInvalidConnectionString);
 
             default:
                 return new NotSupportedDataSource(type);
@@ -71,6 +76,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
 
             case TargetSystem.MitchellSql:
                 return MitchellSqlDataSource.PrototypeConfig;
+
+            case TargetSystem.MimeRixEnterpriseSql:
+                return MimeRixEnterpriseSqlDataSource.PrototypeConfig;
 
             default:
                 return new DataSourceDefaultConfig(targetSystem);

@@ -131,13 +131,13 @@ namespace VelsaVel.Data.SqlServer.MimeRixEnterprise
             phoneNumbers.Add(VelsaVel.Model.PhoneNumber.FromNullableString(this.ContactName, this.ContactPhone));
             phoneNumbers.Add(VelsaVel.Model.PhoneNumber.FromNullableString(this.PhoneDescription, this.PhoneNumber));
 
-            // Estimates, jobs, amounts, texts and preference are not read by this query, so they
-            // are passed as null.
+            // Estimates, jobs, amounts, texts and preference are not read by this query, so the
+            // model gets none of them.
             RepairOrder ret = new RepairOrder
             (
-                id: this.WorkOrderId.ToDalrevoIdentifier(),
-                databaseType: "NapaEnterprise/",
-                number: this.WoNumber.ToDalrevoIdentifier(),
+                primaryKey: this.WorkOrderId.ToDalrevoIdentifier(),
+                primaryKeyPrefix: "NapaEnterprise/",
+                repairOrderNumber: this.WoNumber.ToDalrevoIdentifier(),
                 status: this.Status ?? String.Empty,
                 customerId: this.CustomerId.ToDalrevoIdentifier(),
                 customerFirstName: this.FirstName,
@@ -146,25 +146,19 @@ namespace VelsaVel.Data.SqlServer.MimeRixEnterprise
                 vehicleMake: this.Make,
                 vehicleModel: this.Model!,
                 vehicleYear: this.Year,
-                vehicleOdometer: decimalOdometer.ToVehicleOdometer(),
-                phoneNumbers: phoneNumbers.GetPresentCustomerPhones(),
-                estimates: null,
-                jobs: null,
-                createdOn: new DateTime?(this.CreatedOn),
-                scheduledOn: this.ScheduledOn,
-                arrivedOn: this.ArrivedOn,
-                completedOn: this.CompletedOn,
-                invoicedOn: this.InvoicedOn,
-                promisedOn: this.PromisedOn,
-                customerPayAmount: null,
-                insurancePayAmount: null,
-                totalAmount: null,
-                texts: null,
-                customerCompanyName: this.CompanyName,
-                customerPrimaryEmail: this.PrimaryEmail,
-                preference: null,
-                vehicleLicenseState: this.LicenseState,
-                vehicleLicenseTag: this.LicenseTag,
+                vehicleMileage: decimalOdometer.ToVehicleOdometer(),
+                customerPhones: phoneNumbers.GetPresentCustomerPhones(),
+                dateCreated: new DateTime?(this.CreatedOn),
+                dateAppointment: this.ScheduledOn,
+                dateArrived: this.ArrivedOn,
+                dateFinished: this.CompletedOn,
+                datePaid: this.InvoicedOn,
+                datePromised: this.PromisedOn,
+                amountBilled: null,
+                customerBusiness: this.CompanyName,
+                customerEmail: this.PrimaryEmail,
+                vehiclePlateIssuer: this.LicenseState,
+                vehiclePlate: this.LicenseTag,
                 vehicleVin: this.Vin
             );
 
