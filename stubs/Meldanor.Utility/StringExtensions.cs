@@ -41,6 +41,8 @@ namespace Meldanor.Utility
 
         public static bool EndsWithOrd(this string value, string suffix) => value.EndsWith(suffix, StringComparison.Ordinal);
 
+        public static bool ContainsOrd(this string value, string part) => value.IndexOf(part, StringComparison.Ordinal) >= 0;
+
         /// <summary>string.Format with the invariant culture.</summary>
         public static string FormatInvariant(this string format, params object?[] args) => string.Format(CultureInfo.InvariantCulture, format, args);
 

@@ -1,9 +1,8 @@
-// Stands in for Sfcd.Utility's CommonEnumerableExtensions (imported with "using static"): the members this project's files call.
+// Stands in for Sfcd.Utility's CommonEnumerableExtensions, which several files import with "using static";
+// the members they call through it (StringJoin) are in EnumerableExtensions, imported with the namespace.
 namespace Sfcd.Utility
 {
     public static class CommonEnumerableExtensions
     {
-        /// <summary>The items joined with <paramref name="separator"/> between them.</summary>
-        public static string StringJoin(this IEnumerable<string?> source, string separator) => string.Join(separator, source);
     }
 }

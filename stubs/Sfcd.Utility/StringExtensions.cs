@@ -46,12 +46,27 @@ namespace Sfcd.Utility
 		/// <summary>True, with the exception to throw, when the value is null, empty or only white space.</summary>
 		public static Boolean IsInvalid( this String? value, String paramName, out ArgumentException? exception ) => ArgEx.IsInvalid( value, paramName, out exception );
 
-		public static Int32 IndexOfOrd( this String value, Char c ) => value.IndexOf( c );
-
 		/// <summary>True when <paramref name="word"/> stands in the text as a whole word, compared without regard to case.</summary>
 		public static Boolean ContainsWordIns( this String value, String word ) => System.Text.RegularExpressions.Regex.IsMatch( value, @"\b" + System.Text.RegularExpressions.Regex.Escape( word ) + @"\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.CultureInvariant );
 
 		/// <summary>string.Format with the current culture.</summary>
 		public static String FormatCurrent( this String format, params Object?[] args ) => String.Format( System.Globalization.CultureInfo.CurrentCulture, format, args );
+		public static Boolean EqualsOrd( this String? value, String? other ) => String.Equals( value, other, StringComparison.Ordinal );
+
+		public static Boolean StartsWithOrd( this String value, String prefix ) => value.StartsWith( prefix, StringComparison.Ordinal );
+
+		public static Boolean EndsWithOrd( this String value, String suffix ) => value.EndsWith( suffix, StringComparison.Ordinal );
+
+		public static Int32 IndexOfOrd( this String value, Char c ) => value.IndexOf( c );
+
+		/// <summary>The value without <paramref name="prefix"/> when it starts with it, otherwise the value unchanged.</summary>
+		public static String TrimPrefix( this String value, String prefix, StringComparison comparison )
+			=> value.StartsWith( prefix, comparison ) ? value.Substring( prefix.Length ) : value;
+
+		/// <summary>The value without the suffix when it ends with it, else the value unchanged.</summary>
+		public static String TrimSuffix( this String value, String suffix, StringComparison comparison ) => value.EndsWith( suffix, comparison ) ? value.Substring( 0, value.Length - suffix.Length ) : value;
+
+		/// <summary>The value with its first character in lower case: "CreatedDate" gives "createdDate".</summary>
+		public static String ToCamelCase( this String value ) => value.Length == 0 ? value : Char.ToLowerInvariant( value[0] ) + value.Substring( 1 );
 	}
 }

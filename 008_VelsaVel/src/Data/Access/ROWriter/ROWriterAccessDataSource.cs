@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Data.OleDb;
 using System.Threading;
 using System.Threading.Tasks;
-using ErrorId = Meldanor.Utility.MessageCodedException.ErrorIdPair;
 
 namespace VelsaVel.Data.Access.ROWriter
 {
@@ -190,6 +189,7 @@ null,
 null,
 null,
 null,
+null,
 true,
 true,
 true,
@@ -199,6 +199,8 @@ true,
 true,
 false,
 false,
+null,
+null,
 null,
 null,
 null,
