@@ -68,5 +68,12 @@ namespace Sfcd.Utility
 
 		/// <summary>The value with its first character in lower case: "CreatedDate" gives "createdDate".</summary>
 		public static String ToCamelCase( this String value ) => value.Length == 0 ? value : Char.ToLowerInvariant( value[0] ) + value.Substring( 1 );
+
+		public static Boolean StartsWithOrd( this String value, Char c ) => value.Length > 0 && value[0] == c;
+
+		public static Boolean IsNullOrWhiteSpace( [NotNullWhen( false )] this String? value ) => String.IsNullOrWhiteSpace( value );
+
+		/// <summary>The value when it holds text, else <paramref name="other"/>.</summary>
+		public static String? Coalesce( this String? value, String? other ) => String.IsNullOrWhiteSpace( value ) ? other : value;
 	}
 }

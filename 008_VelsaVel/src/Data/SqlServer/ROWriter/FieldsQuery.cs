@@ -240,15 +240,15 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			if( rdr is null ) throw new ArgumentNullException(nameof(rdr));
 
 			return new PhoneFields(
-				PHONE1: rdr.GetString( "PHONE1" ),
-				PHONE2: rdr.GetString( "PHONE2" ),
-				PHONE3: rdr.GetString( "PHONE3" ),
-				PHONE4: rdr.GetString( "PHONE4" ),
-				PHONE5: rdr.GetString( "PHONE5" ),
-				PHONE6: rdr.GetString( "PHONE6" ),
-				EMAIL1: rdr.GetString( "EMAIL1" ),
-				EMAIL2: rdr.GetString( "EMAIL2" ),
-				EMAIL3: rdr.GetString( "EMAIL3" )
+				phone1: rdr.GetString( "PHONE1" ),
+				phone2: rdr.GetString( "PHONE2" ),
+				phone3: rdr.GetString( "PHONE3" ),
+				phone4: rdr.GetString( "PHONE4" ),
+				phone5: rdr.GetString( "PHONE5" ),
+				phone6: rdr.GetString( "PHONE6" ),
+				email1: rdr.GetString( "EMAIL1" ),
+				email2: rdr.GetString( "EMAIL2" ),
+				email3: rdr.GetString( "EMAIL3" )
 			);
 		}
 
@@ -257,15 +257,15 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			if( rdr is null ) throw new ArgumentNullException(nameof(rdr));
 
 			return new PhoneFields(
-				PHONE1: rdr.GetString( offset +  0 ), // <TABLE COLUMN-NAME="PHONE1"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
-				PHONE2: rdr.GetString( offset +  1 ), // <TABLE COLUMN-NAME="PHONE2"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
-				PHONE3: rdr.GetString( offset +  2 ), // <TABLE COLUMN-NAME="PHONE3"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
-				PHONE4: rdr.GetString( offset +  3 ), // <TABLE COLUMN-NAME="PHONE4"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
-				PHONE5: rdr.GetString( offset +  4 ), // <TABLE COLUMN-NAME="PHONE5"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
-				PHONE6: rdr.GetString( offset +  5 ), // <TABLE COLUMN-NAME="PHONE6"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
-				EMAIL1: rdr.GetString( offset +  6 ), // <TABLE COLUMN-NAME="EMAIL1"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
-				EMAIL2: rdr.GetString( offset +  7 ), // <TABLE COLUMN-NAME="EMAIL2"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
-				EMAIL3: rdr.GetString( offset +  8 )  // <TABLE COLUMN-NAME="EMAIL3"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
+				phone1: rdr.GetString( offset +  0 ), // <TABLE COLUMN-NAME="PHONE1"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
+				phone2: rdr.GetString( offset +  1 ), // <TABLE COLUMN-NAME="PHONE2"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
+				phone3: rdr.GetString( offset +  2 ), // <TABLE COLUMN-NAME="PHONE3"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
+				phone4: rdr.GetString( offset +  3 ), // <TABLE COLUMN-NAME="PHONE4"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
+				phone5: rdr.GetString( offset +  4 ), // <TABLE COLUMN-NAME="PHONE5"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
+				phone6: rdr.GetString( offset +  5 ), // <TABLE COLUMN-NAME="PHONE6"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
+				email1: rdr.GetString( offset +  6 ), // <TABLE COLUMN-NAME="EMAIL1"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
+				email2: rdr.GetString( offset +  7 ), // <TABLE COLUMN-NAME="EMAIL2"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
+				email3: rdr.GetString( offset +  8 )  // <TABLE COLUMN-NAME="EMAIL3"                 TYPE="TEXT (7)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" PREVIOUSNAME="" />
 			);
 		}
 
@@ -274,18 +274,18 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			if( rdr is null ) throw new ArgumentNullException(nameof(rdr));
 
 			return new EntityFields(
-				BOXFER         : rdr.GetBoolean( "BOXFER"          ),
-				VEHICLE        : rdr.GetString ( "VEHICLE"         ),
-				YEAR           : rdr.GetString ( "YEAR"            ),
-				MAKE           : rdr.GetString ( "MAKE"            ),
-				MODEL          : rdr.GetString ( "MODEL"           ),
-				LICENSE        : rdr.GetString ( "LICENSE"         ),
-				VIN            : rdr.GetString ( "VIN"             ),
-				ENGINE         : rdr.GetString ( "ENGINE"          ),
-				TRANS          : rdr.GetString ( "TRANS"           ),
-				MILEAGE        : rdr.GetString ( "MILEAGE"         ),
-				INSPECTION     : rdr.GetString ( "INSPECTION"      ),
-				SUMMARYBREAKOUT: rdr.GetString ( "SUMMARYBREAKOUT" )
+				boxfer         : rdr.GetBoolean( "BOXFER"          ),
+				vehicle        : rdr.GetString ( "VEHICLE"         ),
+				year           : rdr.GetString ( "YEAR"            ),
+				make           : rdr.GetString ( "MAKE"            ),
+				model          : rdr.GetString ( "MODEL"           ),
+				license        : rdr.GetString ( "LICENSE"         ),
+				vin            : rdr.GetString ( "VIN"             ),
+				engine         : rdr.GetString ( "ENGINE"          ),
+				trans          : rdr.GetString ( "TRANS"           ),
+				mileage        : rdr.GetString ( "MILEAGE"         ),
+				inspection     : rdr.GetString ( "INSPECTION"      ),
+				summarybreakout: rdr.GetString ( "SUMMARYBREAKOUT" )
 			);
 		}
 
@@ -294,18 +294,18 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			if( rdr is null ) throw new ArgumentNullException(nameof(rdr));
 
 			return new EntityFields(
-				BOXFER         : rdr.GetBoolean( offset +  0 ), // <TABLE COLUMN-NAME="BOXFER"          TYPE="NUMBER (1,0)"      NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				VEHICLE        : rdr.GetString ( offset +  1 ), // <TABLE COLUMN-NAME="VEHICLE"         TYPE="TEXT (2)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				YEAR           : rdr.GetString ( offset +  2 ), // <TABLE COLUMN-NAME="YEAR"            TYPE="TEXT (4)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				MAKE           : rdr.GetString ( offset +  3 ), // <TABLE COLUMN-NAME="MAKE"            TYPE="TEXT (15)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				MODEL          : rdr.GetString ( offset +  4 ), // <TABLE COLUMN-NAME="MODEL"           TYPE="TEXT (15)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				LICENSE        : rdr.GetString ( offset +  5 ), // <TABLE COLUMN-NAME="LICENSE"         TYPE="TEXT (10)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				VIN            : rdr.GetString ( offset +  6 ), // <TABLE COLUMN-NAME="VIN"             TYPE="TEXT (17)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				ENGINE         : rdr.GetString ( offset +  7 ), // <TABLE COLUMN-NAME="ENGINE"          TYPE="TEXT (45)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				TRANS          : rdr.GetString ( offset +  8 ), // <TABLE COLUMN-NAME="TRANS"           TYPE="TEXT (30)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				MILEAGE        : rdr.GetString ( offset +  9 ), // <TABLE COLUMN-NAME="MILEAGE"         TYPE="TEXT (20)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				INSPECTION     : rdr.GetString ( offset + 10 ), // <TABLE COLUMN-NAME="INSPECTION"      TYPE="MEMO (10)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				SUMMARYBREAKOUT: rdr.GetString ( offset + 11 )  // <TABLE COLUMN-NAME="SUMMARYBREAKOUT" TYPE="MEMO (10)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				boxfer         : rdr.GetBoolean( offset +  0 ), // <TABLE COLUMN-NAME="BOXFER"          TYPE="NUMBER (1,0)"      NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				vehicle        : rdr.GetString ( offset +  1 ), // <TABLE COLUMN-NAME="VEHICLE"         TYPE="TEXT (2)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				year           : rdr.GetString ( offset +  2 ), // <TABLE COLUMN-NAME="YEAR"            TYPE="TEXT (4)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				make           : rdr.GetString ( offset +  3 ), // <TABLE COLUMN-NAME="MAKE"            TYPE="TEXT (15)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				model          : rdr.GetString ( offset +  4 ), // <TABLE COLUMN-NAME="MODEL"           TYPE="TEXT (15)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				license        : rdr.GetString ( offset +  5 ), // <TABLE COLUMN-NAME="LICENSE"         TYPE="TEXT (10)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				vin            : rdr.GetString ( offset +  6 ), // <TABLE COLUMN-NAME="VIN"             TYPE="TEXT (17)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				engine         : rdr.GetString ( offset +  7 ), // <TABLE COLUMN-NAME="ENGINE"          TYPE="TEXT (45)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				trans          : rdr.GetString ( offset +  8 ), // <TABLE COLUMN-NAME="TRANS"           TYPE="TEXT (30)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				mileage        : rdr.GetString ( offset +  9 ), // <TABLE COLUMN-NAME="MILEAGE"         TYPE="TEXT (20)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				inspection     : rdr.GetString ( offset + 10 ), // <TABLE COLUMN-NAME="INSPECTION"      TYPE="MEMO (10)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				summarybreakout: rdr.GetString ( offset + 11 )  // <TABLE COLUMN-NAME="SUMMARYBREAKOUT" TYPE="MEMO (10)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
 			);
 		}
 
@@ -314,9 +314,9 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			if( rdr is null ) throw new ArgumentNullException(nameof(rdr));
 
 			return new S2Options(
-				ASK_MILEAGEOPEN : rdr.GetBoolean( "ASK_MILEAGEOPEN"  ),
-				ASK_MILEAGECLOSE: rdr.GetBoolean( "ASK_MILEAGECLOSE" ),
-				OptionsString   : rdr.GetString ( "OptionsString"    )
+				askMileageopen : rdr.GetBoolean( "ASK_MILEAGEOPEN"  ),
+				askMileageclose: rdr.GetBoolean( "ASK_MILEAGECLOSE" ),
+				optionsString   : rdr.GetString ( "OptionsString"    )
 			);
 		}
 
@@ -325,9 +325,9 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			if( rdr is null ) throw new ArgumentNullException(nameof(rdr));
 
 			return new S2Options(
-				ASK_MILEAGEOPEN : rdr.GetBoolean( offset + 0 ), // <TABLE COLUMN-NAME="ASK_MILEAGEOPEN"     TYPE="NUMBER (1,0)"      NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT=""  PREVIOUSNAME="" />
-				ASK_MILEAGECLOSE: rdr.GetBoolean( offset + 1 ), // <TABLE COLUMN-NAME="ASK_MILEAGECLOSE"    TYPE="NUMBER (1,0)"      NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT=""  PREVIOUSNAME="" />
-				OptionsString   : rdr.GetString ( offset + 2 )  // <TABLE COLUMN-NAME="OptionsString"       TYPE="TEXT (255)"        NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT=""  PREVIOUSNAME="" />
+				askMileageopen : rdr.GetBoolean( offset + 0 ), // <TABLE COLUMN-NAME="ASK_MILEAGEOPEN"     TYPE="NUMBER (1,0)"      NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT=""  PREVIOUSNAME="" />
+				askMileageclose: rdr.GetBoolean( offset + 1 ), // <TABLE COLUMN-NAME="ASK_MILEAGECLOSE"    TYPE="NUMBER (1,0)"      NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT=""  PREVIOUSNAME="" />
+				optionsString   : rdr.GetString ( offset + 2 )  // <TABLE COLUMN-NAME="OptionsString"       TYPE="TEXT (255)"        NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT=""  PREVIOUSNAME="" />
 			);
 		}
 	}

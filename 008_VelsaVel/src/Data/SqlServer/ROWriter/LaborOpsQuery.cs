@@ -83,23 +83,23 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			if( rdr is null ) throw new ArgumentNullException(nameof(rdr));
 
 			return new LaborOpsRow(
-				LaborOp_CATAGORY        : rdr.GetString ( "LaborOp_CATAGORY"        ),
-				LaborOp_LABOR_OP        : rdr.GetString ( "LaborOp_LABOR_OP"        ),
-				LaborOp_DESC_LINES      : rdr.GetNullableString ( "LaborOp_DESC_LINES"      ),
-				LaborOp_LABORLOOKUP     : rdr.GetNullableString ( "LaborOp_LABORLOOKUP"     ),
-				LaborOp_TIME            : rdr.GetNullableDouble(  "LaborOp_TIME"            ),
-				LaborOp_RATE            : rdr.GetNullableDouble(  "LaborOp_RATE"            ),
-				LaborOp_CHARGE          : rdr.GetNullableDecimal( "LaborOp_CHARGE"          ),
-				LaborOp_Inactive        : rdr.GetNullableBoolean( "LaborOp_Inactive"        ),
-				LaborOp_row_GUID        : rdr.GetGuid( "LaborOp_row_GUID"        ),
-				LaborOp_ROWID           : rdr.GetGuid( "LaborOp_ROWID"           ),
-				LaborOp_CSGUID          : rdr.GetGuid( "LaborOp_CSGUID"          ),
-				LaborOp_LICNO           : rdr.GetInt32( "LaborOp_LICNO"           ),
-				Category_CSGUID         : rdr.GetGuid( "Category_CSGUID"         ),
-				Category_row_GUID       : rdr.GetGuid( "Category_row_GUID"       ),
-				Category_LICNO          : rdr.GetInt32( "Category_LICNO"          ),
-				Category_DESCRIPT       : rdr.GetNullableString ( "Category_DESCRIPT"       ),
-				Category_Inactive       : rdr.GetNullableBoolean( "Category_Inactive"       )
+				laboropCatagory        : rdr.GetString ( "LaborOp_CATAGORY"        ),
+				laboropLaborOp        : rdr.GetString ( "LaborOp_LABOR_OP"        ),
+				laboropDescLines      : rdr.GetNullableString ( "LaborOp_DESC_LINES"      ),
+				laboropLaborlookup     : rdr.GetNullableString ( "LaborOp_LABORLOOKUP"     ),
+				laboropTime            : rdr.GetNullableDouble(  "LaborOp_TIME"            ),
+				laboropRate            : rdr.GetNullableDouble(  "LaborOp_RATE"            ),
+				laboropCharge          : rdr.GetNullableDecimal( "LaborOp_CHARGE"          ),
+				laboropInactive        : rdr.GetNullableBoolean( "LaborOp_Inactive"        ),
+				laboropRowGuid        : rdr.GetGuid( "LaborOp_row_GUID"        ),
+				laboropRowid           : rdr.GetGuid( "LaborOp_ROWID"           ),
+				laboropCsguid          : rdr.GetGuid( "LaborOp_CSGUID"          ),
+				laboropLicno           : rdr.GetInt32( "LaborOp_LICNO"           ),
+				categoryCsguid         : rdr.GetGuid( "Category_CSGUID"         ),
+				categoryRowGuid       : rdr.GetGuid( "Category_row_GUID"       ),
+				categoryLicno          : rdr.GetInt32( "Category_LICNO"          ),
+				categoryDescript       : rdr.GetNullableString ( "Category_DESCRIPT"       ),
+				categoryInactive       : rdr.GetNullableBoolean( "Category_Inactive"       )
 			);
 		}
 
@@ -108,23 +108,23 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			if( rdr is null ) throw new ArgumentNullException(nameof(rdr));
 
 			return new LaborOpsRow(
-				LaborOp_CATAGORY        :          rdr.GetString( offset +  0 ), // <TABLE COLUMN-NAME="CATAGORY"        TYPE="TEXT (3)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="Catagory" VALIDATE_RULE="Exist :2,Catagory" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				LaborOp_LABOR_OP        :          rdr.GetString( offset +  1 ), // <TABLE COLUMN-NAME="LABOR_OP"        TYPE="TEXT (6)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				LaborOp_DESC_LINES      : rdr.GetNullableString ( offset +  2 ), // <TABLE COLUMN-NAME="DESC_LINES"      TYPE="MEMO (10)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				LaborOp_LABORLOOKUP     : rdr.GetNullableString ( offset +  3 ), // <TABLE COLUMN-NAME="LABORLOOKUP"     TYPE="TEXT (1)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				LaborOp_TIME            : rdr.GetNullableDouble(  offset +  4 ), // <TABLE COLUMN-NAME="TIME"            TYPE="NUMBER (12,3)"     NULLABLE="TRUE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				LaborOp_RATE            : rdr.GetNullableDouble(  offset +  5 ), // <TABLE COLUMN-NAME="RATE"            TYPE="NUMBER (12,2)"     NULLABLE="TRUE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE=".OR.:1,BLANK,>=:3,0" VALIDATE_TEXT="Rate cannot be blank.,Rate must be >= 0" DEFAULT="=SYS(163)" CALCULATION="" PREVIOUSNAME="" />
-				LaborOp_CHARGE          : rdr.GetNullableDecimal( offset +  6 ), // <TABLE COLUMN-NAME="CHARGE"          TYPE="NUMBER (10,2)"     NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE=".OR.:1,=:2,0.00,>=:3,0" VALIDATE_TEXT="Charge cannot be blank.,Charge must be >= 0" DEFAULT="0.00" CALCULATION="" PREVIOUSNAME="" />
-				LaborOp_Inactive        : rdr.GetNullableBoolean( offset +  7 ), // <TABLE COLUMN-NAME="Inactive"        TYPE="LOGICAL (1)"       NULLABLE="TRUE" DESCRIPTION="" RELATED-TO="" DEFAULT="=.f." CALCULATION="" PREVIOUSNAME="" />
-				LaborOp_row_GUID        : rdr.GetGuid ( offset +  8 ), // <TABLE COLUMN-NAME="row_GUID"        TYPE="VARBINARY (16)"    NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				LaborOp_ROWID           : rdr.GetGuid ( offset +  9 ), // <TABLE COLUMN-NAME="ROWID"           TYPE="VARBINARY (16)"    NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				LaborOp_CSGUID          : rdr.GetGuid ( offset + 10 ), // <TABLE COLUMN-NAME="CSGUID"          TYPE="VARBINARY (16)"    NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				LaborOp_LICNO           :          rdr.GetInt32( offset + 11 ), // <TABLE COLUMN-NAME="LICNO"           TYPE="NUMBER (15,0)"     NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
-				Category_CSGUID :          rdr.GetGuid ( offset + 12 ), // <TABLE COLUMN-NAME="CSGUID"          TYPE="VARBINARY (16)"    NULLABLE="FALSE"/>
-				Category_row_GUID :        rdr.GetGuid ( offset + 13 ), // <TABLE COLUMN-NAME="row_GUID"        TYPE="VARBINARY (16)"    NULLABLE="FALSE"/>
-				Category_LICNO :           rdr.GetInt32( offset + 14 ), // <TABLE COLUMN-NAME="LICNO"           TYPE="NUMBER (15,0)"     NULLABLE="FALSE"/>
-				Category_DESCRIPT :        rdr.GetNullableString ( offset + 15 ), // <TABLE COLUMN-NAME="DESCRIPT"        TYPE="TEXT (20)"         NULLABLE="TRUE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="Unique,Descript" DEFAULT="" PREVIOUSNAME="" />
-				Category_Inactive :        rdr.GetNullableBoolean( offset + 16 )  // <TABLE COLUMN-NAME="Inactive"         TYPE="LOGICAL (1)"       NULLABLE="TRUE"/>
+				laboropCatagory        :          rdr.GetString( offset +  0 ), // <TABLE COLUMN-NAME="CATAGORY"        TYPE="TEXT (3)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="Catagory" VALIDATE_RULE="Exist :2,Catagory" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				laboropLaborOp        :          rdr.GetString( offset +  1 ), // <TABLE COLUMN-NAME="LABOR_OP"        TYPE="TEXT (6)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				laboropDescLines      : rdr.GetNullableString ( offset +  2 ), // <TABLE COLUMN-NAME="DESC_LINES"      TYPE="MEMO (10)"         NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				laboropLaborlookup     : rdr.GetNullableString ( offset +  3 ), // <TABLE COLUMN-NAME="LABORLOOKUP"     TYPE="TEXT (1)"          NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				laboropTime            : rdr.GetNullableDouble(  offset +  4 ), // <TABLE COLUMN-NAME="TIME"            TYPE="NUMBER (12,3)"     NULLABLE="TRUE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="" VALIDATE_TEXT="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				laboropRate            : rdr.GetNullableDouble(  offset +  5 ), // <TABLE COLUMN-NAME="RATE"            TYPE="NUMBER (12,2)"     NULLABLE="TRUE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE=".OR.:1,BLANK,>=:3,0" VALIDATE_TEXT="Rate cannot be blank.,Rate must be >= 0" DEFAULT="=SYS(163)" CALCULATION="" PREVIOUSNAME="" />
+				laboropCharge          : rdr.GetNullableDecimal( offset +  6 ), // <TABLE COLUMN-NAME="CHARGE"          TYPE="NUMBER (10,2)"     NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE=".OR.:1,=:2,0.00,>=:3,0" VALIDATE_TEXT="Charge cannot be blank.,Charge must be >= 0" DEFAULT="0.00" CALCULATION="" PREVIOUSNAME="" />
+				laboropInactive        : rdr.GetNullableBoolean( offset +  7 ), // <TABLE COLUMN-NAME="Inactive"        TYPE="LOGICAL (1)"       NULLABLE="TRUE" DESCRIPTION="" RELATED-TO="" DEFAULT="=.f." CALCULATION="" PREVIOUSNAME="" />
+				laboropRowGuid        : rdr.GetGuid ( offset +  8 ), // <TABLE COLUMN-NAME="row_GUID"        TYPE="VARBINARY (16)"    NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				laboropRowid           : rdr.GetGuid ( offset +  9 ), // <TABLE COLUMN-NAME="ROWID"           TYPE="VARBINARY (16)"    NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				laboropCsguid          : rdr.GetGuid ( offset + 10 ), // <TABLE COLUMN-NAME="CSGUID"          TYPE="VARBINARY (16)"    NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				laboropLicno           :          rdr.GetInt32( offset + 11 ), // <TABLE COLUMN-NAME="LICNO"           TYPE="NUMBER (15,0)"     NULLABLE="FALSE" DESCRIPTION="" RELATED-TO="" DEFAULT="" CALCULATION="" PREVIOUSNAME="" />
+				categoryCsguid :          rdr.GetGuid ( offset + 12 ), // <TABLE COLUMN-NAME="CSGUID"          TYPE="VARBINARY (16)"    NULLABLE="FALSE"/>
+				categoryRowGuid :        rdr.GetGuid ( offset + 13 ), // <TABLE COLUMN-NAME="row_GUID"        TYPE="VARBINARY (16)"    NULLABLE="FALSE"/>
+				categoryLicno :           rdr.GetInt32( offset + 14 ), // <TABLE COLUMN-NAME="LICNO"           TYPE="NUMBER (15,0)"     NULLABLE="FALSE"/>
+				categoryDescript :        rdr.GetNullableString ( offset + 15 ), // <TABLE COLUMN-NAME="DESCRIPT"        TYPE="TEXT (20)"         NULLABLE="TRUE" DESCRIPTION="" RELATED-TO="" VALIDATE_RULE="Unique,Descript" DEFAULT="" PREVIOUSNAME="" />
+				categoryInactive :        rdr.GetNullableBoolean( offset + 16 )  // <TABLE COLUMN-NAME="Inactive"         TYPE="LOGICAL (1)"       NULLABLE="TRUE"/>
 			);
 		}
 	}

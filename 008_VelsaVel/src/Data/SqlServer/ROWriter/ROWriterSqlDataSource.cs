@@ -604,7 +604,7 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 				trans					: row1_Entity.Trans,
 				mileage					: row1_Entity.Mileage,
 				inspection				: row1_Entity.Inspection,
-				summarybreakout			: row1_Entity.Summarybreakout,
+				summaryBreakout			: row1_Entity.Summarybreakout,
 				options					: row2_S2.OptionsString,
 				askMileageOpen			: row2_S2.AskMileageopen,
 				askMileageClose			: row2_S2.AskMileageclose

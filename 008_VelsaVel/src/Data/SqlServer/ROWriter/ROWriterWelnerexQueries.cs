@@ -93,7 +93,7 @@ namespace VelsaVel.Data.SqlServer.ROWriter
             // templates then prefix it with "dbo.".
             string quotedTableName = "[" + dboTableName.Trim( _tsqlEscapeTrimChars ).Replace( "]", "]]" ) + "]";
 
-            return StringFormatExtensions.FmtInv( UpdateNotesSql.GetUpdateNoteSql( editMode, quotedTableName, dbColumnName ), dbColumnName, quotedTableName );
+            return UpdateNotesSql.GetUpdateNoteSql( editMode, quotedTableName, dbColumnName ).FmtInv( dbColumnName, quotedTableName );
         }
 
         private static readonly char[] _tsqlEscapeTrimChars = new [] { '[', ']', '"' };
@@ -278,9 +278,9 @@ FROM
             {
                 switch( editMode )
                 {
-                case NoteEditMode.NoteReplace: return SQL_REPLACE.FmtInv( columnName, dboTableName );
-                case NoteEditMode.NoteAppend:  return SQL_APPEND.FmtInv( columnName, dboTableName );
-                case NoteEditMode.NotePrepend: return SQL_PREPEND.FmtInv( columnName, dboTableName );
+                case NoteEditMode.Replace: return SQL_REPLACE.FmtInv( columnName, dboTableName );
+                case NoteEditMode.Append:  return SQL_APPEND.FmtInv( columnName, dboTableName );
+                case NoteEditMode.Prepend: return SQL_PREPEND.FmtInv( columnName, dboTableName );
                 default: throw ExhaustiveMatch.Failed( editMode );
                 }
             }

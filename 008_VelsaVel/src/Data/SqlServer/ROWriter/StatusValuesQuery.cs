@@ -125,8 +125,8 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			if( rdr is null ) throw new ArgumentNullException(nameof(rdr));
 
 			return new StatusValuesRow(
-				ROWriterStatus: rdr.GetString( "ROWriterStatus" ),
-				Count         : rdr.GetInt32 ( "Count"          )
+				rOWriterStatus: rdr.GetString( "ROWriterStatus" ),
+				count         : rdr.GetInt32 ( "Count"          )
 			);
 		}
 
@@ -135,8 +135,8 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			if( rdr is null ) throw new ArgumentNullException(nameof(rdr));
 
 			return new StatusValuesRow(
-				ROWriterStatus :  rdr.GetString( offset + 0 ),
-				Count          :  rdr.GetInt32 ( offset + 1 )
+				rOWriterStatus :  rdr.GetString( offset + 0 ),
+				count          :  rdr.GetInt32 ( offset + 1 )
 			);
 		}
 	}
