@@ -68,5 +68,11 @@ namespace Meldanor.Utility
         public static string? IsSetOrNull(this string? value) => string.IsNullOrWhiteSpace(value) ? null : value;
 
         public static bool ContainsOrd(this string value, char c) => value.IndexOf(c) >= 0;
+
+        /// <summary>string.Format with the current culture.</summary>
+        public static string FormatWith(this string format, params object?[] args) => string.Format(CultureInfo.CurrentCulture, format, args);
+
+        /// <summary>Each word with a capital first letter and the rest in lower case: "WAITING ON PARTS" gives "Waiting On Parts".</summary>
+        public static string ToTitleCase2(this string value) => CultureInfo.CurrentCulture.TextInfo.ToTitleCase(value.ToLower(CultureInfo.CurrentCulture));
     }
 }

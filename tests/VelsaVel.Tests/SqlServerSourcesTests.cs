@@ -47,6 +47,29 @@ public class SqlServerSourcesTests
     }
 
     [Fact]
+    public void Export_sql_writes_the_built_in_queries_under_the_names_SqlOverrides_loads()
+    {
+        var dir = new DirectoryInfo(Path.Combine(Path.GetTempPath(), "VelsaVelSqlExport-" + Guid.NewGuid().ToString("N")));
+        try
+        {
+            SqlFiles.ExportInternalSqlFilesTo(dir);
+
+            string[] names = dir.GetFiles("*.sql").Select(f => f.Name).ToArray();
+            Assert.Contains("SqlServer.ROWriter.WorkOrdersQuery.sql", names);
+            Assert.Contains("SqlServer.VastOffice.StatusValuesQuery.sql", names);
+            Assert.Equal(UpdateDboRODml.GetDmlSqlText(), File.ReadAllText(Path.Combine(dir.FullName, "SqlServer.ROWriter.UPDATE-dbo.RO.dmlQuery.sql")));
+
+            // Exporting again into the same folder overwrites the files.
+            SqlFiles.ExportInternalSqlFilesTo(dir);
+            Assert.Equal(names.Length, dir.GetFiles("*.sql").Length);
+        }
+        finally
+        {
+            dir.Delete(recursive: true);
+        }
+    }
+
+    [Fact]
     public void Connection_strings_need_a_server_a_database_and_a_login()
     {
         SqlConnectionParams p = SqlConnectionParams.Parse("Data Source=shop\\SQLEXPRESS;Initial Catalog=ROWriter;User ID=velsavel;Password=pw;Connect Timeout=7");
@@ -73,10 +96,23 @@ public class SqlServerSourcesTests
         var factory = new DataSourceFactory(services.BuildServiceProvider().GetRequiredService<IHttpClientFactory>());
         var dataService = new DefaultDataService(factory);
 
-        Assert.IsType<MitchellSqlDataSource>(dataService.CreateDataSource(TargetSystem.MitchellSql, "Data Source=shop", shopId: ""));
-        Assert.Single(factory.GetDiscoveryServicesForTargetSystem(TargetSystem.MitchellSql));
-        Assert.IsType<MimeRixEnterpriseSqlDataSource>(dataService.CreateDataSource(TargetSystem.MimeRixEnterpriseSql, "Data Source=shop", shopId: ""));
-        Assert.Single(factory.GetDiscoveryServicesForTargetSystem(TargetSystem.MimeRixEnterpriseSql));
+        var expected = new Dictionary<TargetSystem, Type>
+        {
+            [TargetSystem.MitchellSql] = typeof(MitchellSqlDataSource),
+            [TargetSystem.MimeRixEnterpriseSql] = typeof(MimeRixEnterpriseSqlDataSource),
+            [TargetSystem.AllDataServiceCenter] = typeof(AllDataServiceCenterDataSource),
+            [TargetSystem.MaxxTraxx] = typeof(MaxxTraxxDataSource),
+            [TargetSystem.TcsTirePower] = typeof(TcsTirePowerDataSource),
+            [TargetSystem.Vast] = typeof(VastDataSource),
+        };
+        foreach (var pair in expected)
+        {
+            IDataSource source = dataService.CreateDataSource(pair.Key, "Data Source=shop", shopId: "");
+            Assert.IsType(pair.Value, source);
+            Assert.Equal(pair.Key, source.TargetSystem);
+            Assert.Single(factory.GetDiscoveryServicesForTargetSystem(pair.Key));
+            Assert.Equal(pair.Key, DataSourceFactory.GetDefaultConfig(pair.Key).TargetSystem);
+        }
 
         DatabaseTestResult result = await dataService.TestDataSourceAsync(TargetSystem.MitchellSql, "Data Source=shop");
 

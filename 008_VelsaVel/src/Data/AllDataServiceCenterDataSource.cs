@@ -145,8 +145,8 @@ ORDER BY
 					{
 						// Column ordinals must match the SELECT list order; adding or removing a
 						// column there shifts every index below.
-						var erc = new DalrevoIdentifier( rdr.GetInt32( 0 ) );
-						var ro = new DalrevoIdentifier( rdr.GetNullableInt32( 1 ) );
+						var erc = DalrevoIdentifier.FromNumber( rdr.GetInt32( 0 ) );
+						var ro = DalrevoIdentifier.FromNumber( rdr.GetNullableInt32( 1 ) );
 						// Date falls back to CreateDate when no appointment exists, so it is null
 						// only when both are null.
 						var app = rdr.GetNullableDateTime( 2 );

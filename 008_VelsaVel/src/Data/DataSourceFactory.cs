@@ -10,8 +10,12 @@ using VelsaVel.Data.Access.WinWorksAutoShop;
 using VelsaVel.Data.Advantage.FreedomsoftTraction;
 using VelsaVel.Data.NoDb;
 using VelsaVel.Data.SqlServer;
+using VelsaVel.Data.SqlServer.AllDataServiceCenter;
+using VelsaVel.Data.SqlServer.MaxxTraxx;
 using VelsaVel.Data.SqlServer.MimeRixEnterprise;
 using VelsaVel.Data.SqlServer.Mitchell;
+using VelsaVel.Data.SqlServer.TcsTirePower;
+using VelsaVel.Data.SqlServer.VastOffice;
 using VelsaVel.Data.WebServices;
 using VelsaVel.Data.WebServices.Omnique;
 using VelsaVel.Data.WebServices.ShopMonkey;
@@ -40,6 +44,10 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             new MitchellSqlDiscovery(this.sqlUtility),
             new MimeRixEnterpriseSqlDiscovery(this.sqlUtility),
+            new AllDataServiceCenterDiscovery(this.sqlUtility),
+            new MaxxTraxxDiscovery(this.sqlUtility),
+            new TcsTirePowerDiscovery(this.sqlUtility),
+            new VastDiscovery(this.sqlUtility),
             new TractionDiscovery(),
             new TractionAdvantageDiscovery(),
             new ROWriterAccessDiscovery(),
@@ -60,6 +68,18 @@ public sealed class DataSourceFactory : IDataSourceFactory
 
             case TargetSystem.MimeRixEnterpriseSql:
                 return new MimeRixEnterpriseSqlDataSource(sqlUtility, potentiallyInvalidConnectionString);
+
+            case TargetSystem.AllDataServiceCenter:
+                return new AllDataServiceCenterDataSource(sqlUtility, potentiallyInvalidConnectionString);
+
+            case TargetSystem.MaxxTraxx:
+                return new MaxxTraxxDataSource(sqlUtility, potentiallyInvalidConnectionString);
+
+            case TargetSystem.TcsTirePower:
+                return new TcsTirePowerDataSource(sqlUtility, potentiallyInvalidConnectionString);
+
+            case TargetSystem.Vast:
+                return new VastDataSource(sqlUtility, potentiallyInvalidConnectionString);
 
             case TargetSystem.Omnique:
                 return new OmniqueDataSource(hcf, potentiallyInvalidConnectionString);
@@ -134,6 +154,18 @@ public sealed class DataSourceFactory : IDataSourceFactory
 
             case TargetSystem.MimeRixEnterpriseSql:
                 return MimeRixEnterpriseSqlDataSource.PrototypeConfig;
+
+            case TargetSystem.AllDataServiceCenter:
+                return AllDataServiceCenterDataSource.PrototypeConfig;
+
+            case TargetSystem.MaxxTraxx:
+                return MaxxTraxxDataSource.PrototypeConfig;
+
+            case TargetSystem.TcsTirePower:
+                return TcsTirePowerDataSource.PrototypeConfig;
+
+            case TargetSystem.Vast:
+                return VastDataSource.PrototypeConfig;
 
             case TargetSystem.Omnique:
                 return OmniqueDataSource.PrototypeConfig;

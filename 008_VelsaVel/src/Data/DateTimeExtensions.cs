@@ -35,6 +35,10 @@ namespace VelsaVel.Data
             return new DateTimeOffset( value.Date.AddDays( -daysSinceStart ), value.Offset );
         }
 
+        /// <summary>Midnight of the last <paramref name="firstDayOfWeek"/> on or before the value, of the same kind.</summary>
+        public static DateTime GetStartOfWeek( this DateTime value, DayOfWeek firstDayOfWeek = DayOfWeek.Sunday )
+            => value.Date.AddDays( -( ( 7 + ( value.DayOfWeek - firstDayOfWeek ) ) % 7 ) );
+
         public static TimeSpan Abs( this TimeSpan value )
         {
             if( value < TimeSpan.Zero ) return value.Negate();

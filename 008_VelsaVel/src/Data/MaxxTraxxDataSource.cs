@@ -77,8 +77,7 @@ namespace VelsaVel.Data
 		}
 
 		private static readonly DataSourceDefaultConfig _defaultConfig = new DataSourceDefaultConfig(
-			TargetSystem: TargetSystem.MaxxTraxx,
-			IntegratedSecurity: false
+			targetSystem: TargetSystem.MaxxTraxx
 		);
 
 		public Task<IReadOnlyList<DataSourceDefaultConfig>> GetConfigDefaultsAsync(Int64 token, Boolean networkDiscovery, CancellationToken cancellationToken)
@@ -136,8 +135,8 @@ namespace VelsaVel.Data
 				// The open keys drop voided and closed appointments. Every other key keeps them.
 				switch( mtStatus.StatusKey )
 				{
-					case MaxxTraxxStatusKey.AllOpen:
-					case MaxxTraxxStatusKey.StatusOpen:
+					case MaxxTraxxStatusKey.AllTimeOpen:
+					case MaxxTraxxStatusKey.ByStatusOpen:
 					case MaxxTraxxStatusKey.TodayOpen:
 					case MaxxTraxxStatusKey.WeekOpen:
 						{
@@ -154,8 +153,8 @@ namespace VelsaVel.Data
 				String statusWhereClause;
 				switch( mtStatus.StatusKey )
 				{
-					case MaxxTraxxStatusKey.StatusOpen:
-					case MaxxTraxxStatusKey.StatusAll:
+					case MaxxTraxxStatusKey.ByStatusOpen:
+					case MaxxTraxxStatusKey.ByStatusAll:
 						{
 							statusWhereClause = "AND Schedule.[Status] = @status";
 							break;
@@ -269,12 +268,12 @@ WHERE
 						var t = new RepairOrderTemp()
 						{
 							PrimaryKeyPrefix    = "MaxxTraxx/",
-							PrimaryKey          = new DalrevoIdentifier( rdr.GetInt32( 0 ) ),
-							RepairOrderNumber   = new DalrevoIdentifier( rdr.GetNullableString( ordinal: 1 ) ),
+							PrimaryKey          = DalrevoIdentifier.FromNumber( rdr.GetInt32( 0 ) ),
+							RepairOrderNumber   = DalrevoIdentifier.FromText( rdr.GetNullableString( ordinal: 1 ) ),
 							AppointmentAt       = appointmentAt,
 							Status              = rdr.GetNullableString( ordinal: 4, defaultValue: "" ),
 
-							CustomerId          = new DalrevoIdentifier( rdr.GetNullableInt32( ordinal: 5 ) ),
+							CustomerId          = DalrevoIdentifier.FromNumber( rdr.GetNullableInt32( ordinal: 5 ) ),
 							CustomerBusiness    = rdr.GetNullableString( ordinal: 8, defaultValue: "" ),
 							CustomerFirstName   = rdr.GetNullableString( ordinal: 6, defaultValue: "" ),
 							CustomerLastName    = rdr.GetNullableString( ordinal: 7, defaultValue: "" ),
@@ -299,7 +298,7 @@ WHERE
 					await rdr.NextResultAsync( cancellationToken ).ConfigureAwait( continueOnCapturedContext: false );
 					while( await rdr.ReadAsync( cancellationToken ).ConfigureAwait( continueOnCapturedContext: false ) )
 					{
-						var customerId    = new DalrevoIdentifier( rdr.GetInt32( 0 ) );
+						var customerId    = DalrevoIdentifier.FromNumber( rdr.GetInt32( 0 ) );
 						var digitString   = rdr.GetNullableString( ordinal: 3 );
 						var extension     = rdr.GetNullableString( ordinal: 4 );
 						// The phone type table's description wins. The phone row's own description
@@ -472,7 +471,7 @@ ORDER BY -- this ORDER BY is applied after all UNIONs
 					while( await rdr.ReadAsync( cancellationToken ).ConfigureAwait( continueOnCapturedContext: false ) )
 					{
 						// GetString on the name column would throw on a null Status value.
-						var key    = (MaxxTraxxStatusKey)rdr.GetInt32( 0 );
+						var key    = _statusKeysBySqlKey[ rdr.GetInt32( 0 ) ];
 						var name   = rdr.GetString( 1 );
 						var count  = rdr.GetInt32( 2 );
 						var status = MaxxTraxxStatus.Create( key, name, count );
@@ -486,6 +485,9 @@ ORDER BY -- this ORDER BY is applied after all UNIONs
 				}
 			}
 		}
+
+		/// <summary>The StatusKey numbers the status query gives (0 to 4, in its UNION order), as MaxxTraxxStatusKey members.</summary>
+		private static readonly MaxxTraxxStatusKey[] _statusKeysBySqlKey = { MaxxTraxxStatusKey.AllTimeOpen, MaxxTraxxStatusKey.TodayOpen, MaxxTraxxStatusKey.WeekOpen, MaxxTraxxStatusKey.WeekAll, MaxxTraxxStatusKey.ByStatusOpen };
 
 		/// <summary>Date is the number of days since the MaxxTraxx epoch. Time is one plus the number of hundredths of a second since midnight, hence the magic number /100 to get the number of seconds since midnight.</summary>
 		private static DateTime? GetDateTimeFromMaxxTraxxDateTime( Int32? date, Int32? time )

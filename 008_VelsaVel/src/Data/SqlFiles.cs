@@ -7,6 +7,8 @@ namespace VelsaVel.Data
 	{
 		/// <summary>
 		/// Creates the folder if needed, then writes every bundled query and DML file into it.
+		/// AutogenceLankar has no queries, and the MaxxTraxx and VastOffice repair-order SQL is built
+		/// in code with no override file, so none of those is exported.
 		/// </summary>
 		public static void ExportInternalSqlFilesTo(DirectoryInfo outputDir)
 		{
@@ -23,14 +25,6 @@ namespace VelsaVel.Data
 			// SqlServer AllDataServiceCenter
 			Data.SqlServer.AllDataServiceCenter.RepairOrdersQuery.ExportTo(outputDir);
 			Data.SqlServer.AllDataServiceCenter.StatusValuesQuery.ExportTo(outputDir);
-
-			// SqlServer AutogenceLankar
-			Data.SqlServer.AutogenceLankar.RepairOrdersQuery.ExportTo(outputDir);
-			Data.SqlServer.AutogenceLankar.StatusValuesQuery.ExportTo(outputDir);
-
-			// SqlServer MaxxTraxx
-			Data.SqlServer.MaxxTraxx.RepairOrdersQuery.ExportTo(outputDir);
-			Data.SqlServer.MaxxTraxx.StatusValuesQuery.ExportTo(outputDir);
 
 			// SqlServer Mitchell
 			Data.SqlServer.Mitchell.RepairOrdersQuery.ExportTo(outputDir);
@@ -53,7 +47,6 @@ namespace VelsaVel.Data
 			Data.SqlServer.TcsTirePower.StatusValuesQuery.ExportTo(outputDir);
 
 			// SqlServer VastOffice
-			Data.SqlServer.VastOffice.RepairOrdersQuery.ExportTo(outputDir);
 			Data.SqlServer.VastOffice.StatusValuesQuery.ExportTo(outputDir);
 
 			// SqlServer ROWriter DML

@@ -17,12 +17,9 @@ namespace VelsaVel.Data
 	{
 		private static readonly DataSourceDefaultConfig _defaultConfig = new DataSourceDefaultConfig(
 			TargetSystem.TcsTirePower,
-			false,
-			false, null, null, null, false, null, null, null, null,
-			null, true, false, true, null, true, null, false,
-			null, null,
-			true, false,
-			null
+			discoveryWasSuccessful: false,
+			allNameComponents: false,
+			lastNameFirst: false
 		);
 		
 		/// <summary>
@@ -169,19 +166,19 @@ ORDER BY
 
 						RepairOrderTemp r = new RepairOrderTemp()
 						{
-							PrimaryKey             = new DalrevoIdentifier( rdr.GetInt32( 0 ) ),
+							PrimaryKey             = DalrevoIdentifier.FromNumber( rdr.GetInt32( 0 ) ),
 							PrimaryKeyPrefix       = "TcsTirePower/",
-							RepairOrderNumber      = new DalrevoIdentifier( rdr.GetInt32( 0 ) ),
-							InvoiceNumber          = new DalrevoIdentifier( rdr.GetNullableInt32( 1 ) ),
+							RepairOrderNumber      = DalrevoIdentifier.FromNumber( rdr.GetInt32( 0 ) ),
+							InvoiceNumber          = DalrevoIdentifier.FromNumber( rdr.GetNullableInt32( 1 ) ),
 							AppointmentAt          = rdr.GetDateTime( 2 ),
 							Status                 = rdr.GetString(4),
-							CustomerId             = new DalrevoIdentifier( rdr.GetInt32( 5 ) ),
+							CustomerId             = DalrevoIdentifier.FromNumber( rdr.GetInt32( 5 ) ),
 							CustomerFirstName      = firstName,
 							CustomerLastName       = lastName,
 							CustomerEmail          = rdr.GetNullableString( 8 ),
 							CustomerBusiness       = businessName,
 							CustomerPhones         = { PhoneNumber.FromNullableString( "Phone 1", rdr.GetNullableString( 9 ) ), PhoneNumber.FromNullableString( "Phone 2", rdr.GetNullableString(10) ) },
-							VehicleId              = new DalrevoIdentifier( rdr.GetNullableInt32( 11 ) ),
+							VehicleId              = DalrevoIdentifier.FromNumber( rdr.GetNullableInt32( 11 ) ),
 							VehicleMake            = rdr.GetNullableString(12),
 							VehicleModel           = rdr.GetNullableString(13),
 							VehicleYear            = rdr.GetNullableInt32( 14 ),
@@ -253,11 +250,11 @@ ORDER BY
 						String pluralNounObj = rdr.IsDBNull( 2 ) ? rdr.GetString( 1 ) : rdr.GetString( 2 );
 						
 						RepairOrderStatus stat = new RepairOrderStatus(
-							guid               : databaseIdentifier,
-							humanReadableLabel : pluralNounObj,
-							recordCount        : rdr.GetInt32( 4 ),
 							databaseIdentifier : databaseIdentifier,
-							isDefault : id == 11 // 11 = "Work Order", 1 = "Invoice"
+							description        : pluralNounObj,
+							count              : rdr.GetInt32( 4 ),
+							configIdentifier   : databaseIdentifier,
+							isDataSourceDefault : id == 11 // 11 = "Work Order", 1 = "Invoice"
 						);
 						
 						results.Add( stat );

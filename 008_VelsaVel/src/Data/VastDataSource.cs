@@ -16,9 +16,8 @@ namespace VelsaVel.Data
 	{
 		private static readonly DataSourceDefaultConfig _defaultConfig = new DataSourceDefaultConfig(
 				targetSystem:               TargetSystem.Vast,
-				phoneDialingAssistEnabled:  false,
 
-				connection:                 null
+				connectionString:           null
 			);
 
 		private static readonly SqlTableName[] _requiredTables = SqlTableName.CreateArray(
@@ -167,7 +166,7 @@ ORDER BY
 						
 						// The estimate number serves as both primary key and repair order number,
 						// prefixed "Vast/" to keep keys distinct from other sources.
-						DalrevoIdentifier estimateNumber = new DalrevoIdentifier( rdr.GetInt32(0) );
+						DalrevoIdentifier estimateNumber = DalrevoIdentifier.FromNumber( rdr.GetInt32(0) );
 						RepairOrderTemp item = new RepairOrderTemp
 						{
 							PrimaryKeyPrefix  = "Vast/",

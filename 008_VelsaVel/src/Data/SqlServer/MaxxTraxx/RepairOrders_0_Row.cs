@@ -81,22 +81,22 @@ public class RepairOrders_0_Row
 		// The dalrevoId comes from ScheduleId, so each appointment row yields its own repair
 		// order.
 		var dalrevoOrder = new RepairOrder(
-			dalrevoId: ScheduleId.ToDalrevoIdentifier(),
-			dalrevoDataSource: "MaxxTraxx/",
-			invoiceNumber: InvNum.ToTextDalrevoIdentifier(),
+			primaryKey: ScheduleId.ToDalrevoIdentifier(),
+			primaryKeyPrefix: "MaxxTraxx/",
+			repairOrderNumber: InvNum.ToTextDalrevoIdentifier(),
 			status: Status,
 			customerId: CustomerId.ToDalrevoIdentifier(),
 			FirstName,
 			LastName,
 			vehicleId: VehicleId.ToDalrevoIdentifier(),
-			vehicleMakeName: Make,
-			vehicleModelName: Model,
+			vehicleMake: Make,
+			vehicleModel: Model,
 			vehicleYear: Year,
-			vehicleOdometer: mileages.Max(),
-			phones: phonesByCustomerId.TryGetValueOrEmpty(CustomerId.GetValueOrDefault()),
-			scheduled: GetDateTimeFromMaxxTraxxDateTime(AppointmentDate, AppointmentTime),
-			contactCompanyName: CompanyName,
-			contactEmail: Email,
+			vehicleMileage: mileages.Max(),
+			customerPhones: phonesByCustomerId.TryGetValueOrEmpty(CustomerId.GetValueOrDefault()),
+			dateAppointment: GetDateTimeFromMaxxTraxxDateTime(AppointmentDate, AppointmentTime),
+			customerBusiness: CompanyName,
+			customerEmail: Email,
 			vehiclePlate: License,
 			vehicleVin: Vin
 		);

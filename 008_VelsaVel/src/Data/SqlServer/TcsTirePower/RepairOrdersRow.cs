@@ -34,25 +34,25 @@ public class RepairOrdersRow
 		// The order id and the document id both come from TraTransid. Unlike the VastOffice
 		// mapping, no bringup date is set here and an invoice id is.
 		return new RepairOrder(
-			id               : this.TraTransid.ToDalrevoIdentifier(),
-			documentRepo     : "TcsTirePower/", // NOTE: "TcsTirePower" is a kind of identifier for the Repo. The "/" at the end is needed so the reconstructed URL has a "/" after "TcsTirePower"!
-			documentId       : this.TraTransid.ToDalrevoIdentifier(),
+			primaryKey       : this.TraTransid.ToDalrevoIdentifier(),
+			primaryKeyPrefix : "TcsTirePower/", // NOTE: "TcsTirePower" is a kind of identifier for the Repo. The "/" at the end is needed so the reconstructed URL has a "/" after "TcsTirePower"!
+			repairOrderNumber: this.TraTransid.ToDalrevoIdentifier(),
 			status           : this.TtyDesc, // Can't use the status code. TtyDesc is a human-readable value.
 			customerId       : this.TraPeopleid.ToDalrevoIdentifier(),
-			carId            : this.AutAutoid.ToDalrevoIdentifier(),
+			vehicleId        : this.AutAutoid.ToDalrevoIdentifier(),
 			customerFirstName: firstName,
 			customerLastName : lastName,
-			customerAka      : aka,
-			carMake          : this.AutFmkdesc,
-			carModel         : this.AutFmddesc,
-			carModelYear     : this.AutFyrdesc,
-			carOdometerKm    : this.TraMileagein,
+			customerBusiness : aka,
+			vehicleMake      : this.AutFmkdesc,
+			vehicleModel     : this.AutFmddesc,
+			vehicleYear      : this.AutFyrdesc,
+			vehicleMileage   : this.TraMileagein,
 			customerPhones   : customerPhones.GetPresentCustomerPhones(),
-			invoiceId        : this.TraCustinvoice.ToDalrevoIdentifier(),
-			writeupDateTime  : this.TraDateandtime,
+			invoiceNumber    : this.TraCustinvoice.ToDalrevoIdentifier(),
+			dateCreated      : this.TraDateandtime,
 			customerEmail    : this.PeoEmail,
-			carLicensePlate  : this.AutLicensenum,
-			carVin           : this.AutVinNumber
+			vehiclePlate     : this.AutLicensenum,
+			vehicleVin       : this.AutVinNumber
 		);
 	}
 

@@ -23,29 +23,29 @@ public class RepairOrdersRow
 		// always points at the same estimate as the order.
 		return new RepairOrder
 		(
-			id           : this.EstimateNumber.ToDalrevoIdentifier(),
-			documentRepo : "Vast/", // NOTE: "Vast" is a kind of identifier for the Repo. The "/" at the end is needed so the reconstructed URL has a "/" after "Vast"!
-			documentId   : this.EstimateNumber.ToDalrevoIdentifier(),
+			primaryKey   : this.EstimateNumber.ToDalrevoIdentifier(),
+			primaryKeyPrefix : "Vast/", // NOTE: "Vast" is a kind of identifier for the Repo. The "/" at the end is needed so the reconstructed URL has a "/" after "Vast"!
+			repairOrderNumber : this.EstimateNumber.ToDalrevoIdentifier(),
 			status       : this.Status ?? String.Empty,
 			
 			customerId         : VelsaVel.Model.DalrevoIdentifier.FromText( this.CustomerNumber ),
 			customerFirstName  : this.FirstName,
 			customerLastName   : this.LastName,
-			carId              : DalrevoIdentifier.FromNumber( Math.Max( 0, (int)Math.Floor( this.CarNumber ) ) ),
-			carMake            : this.Make,
-			carModel           : this.Model,
-			carModelYear       : this.CarYear.ToVehicleModelYear(),
-			carOdometerKm      : this.MileageIn,
+			vehicleId          : DalrevoIdentifier.FromNumber( Math.Max( 0, (int)Math.Floor( this.CarNumber ) ) ),
+			vehicleMake        : this.Make,
+			vehicleModel       : this.Model,
+			vehicleYear        : this.CarYear.ToVehicleModelYear(),
+			vehicleMileage     : this.MileageIn,
 			customerPhones     : customerPhones.GetPresentCustomerPhones(),
 
-			writeupDateTime    : this.Datestamp,
-			bringupDateTime    : this.BringupDate,
+			dateCreated        : this.Datestamp,
+			dateArrived        : this.BringupDate,
 
 			customerEmail      : this.Emailaddress,
 
-			carLicenseJurisdictionCode : this.LicState,
-			carLicensePlate            : this.LicNumber,
-			carVin                     : this.VinNumber
+			vehiclePlateIssuer         : this.LicState,
+			vehiclePlate               : this.LicNumber,
+			vehicleVin                 : this.VinNumber
 		);
 	}
 
