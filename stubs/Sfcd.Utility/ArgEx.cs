@@ -10,7 +10,7 @@ namespace Sfcd.Utility
 		/// True, with the exception to throw, when a required string argument is null (ArgumentNullException) or empty or
 		/// white space (ArgumentException).
 		/// </summary>
-		public static Boolean IsInvalid( [NotNullWhen( false )] String? value, String paramName, [NotNullWhen( true )] out Exception? exception )
+		public static Boolean IsInvalid( [NotNullWhen( false )] String? value, String paramName, [NotNullWhen( true )] out ArgumentException? exception )
 		{
 			exception = value is null ? new ArgumentNullException( paramName )
 				: String.IsNullOrWhiteSpace( value ) ? new ArgumentException( "Value cannot be empty or white space.", paramName )

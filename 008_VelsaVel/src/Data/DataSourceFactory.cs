@@ -9,6 +9,13 @@ using VelsaVel.Data.Access.ROWriter;
 using VelsaVel.Data.Access.WinWorksAutoShop;
 using VelsaVel.Data.Advantage.FreedomsoftTraction;
 using VelsaVel.Data.NoDb;
+using VelsaVel.Data.SqlServer;
+using VelsaVel.Data.SqlServer.AllDataServiceCenter;
+using VelsaVel.Data.SqlServer.MaxxTraxx;
+using VelsaVel.Data.SqlServer.MimeRixEnterprise;
+using VelsaVel.Data.SqlServer.Mitchell;
+using VelsaVel.Data.SqlServer.TcsTirePower;
+using VelsaVel.Data.SqlServer.VastOffice;
 using VelsaVel.Data.WebServices;
 using VelsaVel.Data.WebServices.Omnique;
 using VelsaVel.Data.WebServices.ShopMonkey;
@@ -25,13 +32,22 @@ namespace VelsaVel.Data;
 public sealed class DataSourceFactory : IDataSourceFactory
 {
     private readonly IHttpClientFactory hcf;
+    private readonly ISqlServerUtilityService sqlUtility;
 
-    public DataSourceFactory(IHttpClientFactory hcf)
+    /// <summary>Without <paramref name="sqlUtility"/>, SQL Server sources use the default tester and enumerator.</summary>
+    public DataSourceFactory(IHttpClientFactory hcf, ISqlServerUtilityService? sqlUtility = null)
     {
         this.hcf = hcf ?? throw new ArgumentNullException(nameof(hcf));
+        this.sqlUtility = sqlUtility ?? new DefaultSqlServerUtilityService(DefaultSqlServerTester.Instance, SqlDataSourceEnumerator2.Instance);
 
         Discovery = new IDataSourceDiscovery[]
         {
+            new MitchellSqlDiscovery(this.sqlUtility),
+            new MimeRixEnterpriseSqlDiscovery(this.sqlUtility),
+            new AllDataServiceCenterDiscovery(this.sqlUtility),
+            new MaxxTraxxDiscovery(this.sqlUtility),
+            new TcsTirePowerDiscovery(this.sqlUtility),
+            new VastDiscovery(this.sqlUtility),
             new TractionDiscovery(),
             new TractionAdvantageDiscovery(),
             new ROWriterAccessDiscovery(),
@@ -46,6 +62,24 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return new NoDataSource();
+
+            case TargetSystem.MitchellSql:
+                return new MitchellSqlDataSource(sqlUtility, potentiallyInvalidConnectionString);
+
+            case TargetSystem.MimeRixEnterpriseSql:
+                return new MimeRixEnterpriseSqlDataSource(sqlUtility, potentiallyInvalidConnectionString);
+
+            case TargetSystem.AllDataServiceCenter:
+                return new AllDataServiceCenterDataSource(sqlUtility, potentiallyInvalidConnectionString);
+
+            case TargetSystem.MaxxTraxx:
+                return new MaxxTraxxDataSource(sqlUtility, potentiallyInvalidConnectionString);
+
+            case TargetSystem.TcsTirePower:
+                return new TcsTirePowerDataSource(sqlUtility, potentiallyInvalidConnectionString);
+
+            case TargetSystem.Vast:
+                return new VastDataSource(sqlUtility, potentiallyInvalidConnectionString);
 
             case TargetSystem.Omnique:
                 return new OmniqueDataSource(hcf, potentiallyInvalidConnectionString);
@@ -114,6 +148,24 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return NoDataSource.PrototypeConfig;
+
+            case TargetSystem.MitchellSql:
+                return MitchellSqlDataSource.PrototypeConfig;
+
+            case TargetSystem.MimeRixEnterpriseSql:
+                return MimeRixEnterpriseSqlDataSource.PrototypeConfig;
+
+            case TargetSystem.AllDataServiceCenter:
+                return AllDataServiceCenterDataSource.PrototypeConfig;
+
+            case TargetSystem.MaxxTraxx:
+                return MaxxTraxxDataSource.PrototypeConfig;
+
+            case TargetSystem.TcsTirePower:
+                return TcsTirePowerDataSource.PrototypeConfig;
+
+            case TargetSystem.Vast:
+                return VastDataSource.PrototypeConfig;
 
             case TargetSystem.Omnique:
                 return OmniqueDataSource.PrototypeConfig;

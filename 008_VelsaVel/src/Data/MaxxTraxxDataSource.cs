@@ -1,6 +1,6 @@
 using VelsaVel.Config;
-using VelsaVel.Data.MaxxTraxx;
-using VelsaVel.Services;
+using VelsaVel.Data.SqlServer.MaxxTraxx;
+using VelsaVel.Data.SqlServer;
 using Meldanor.Utility;
 using Meldanor.Utility.Linq.Objects; // For the AddToInnerList extension method
 using System;
@@ -42,6 +42,22 @@ namespace VelsaVel.Data
 			get; set;
 		}
 
+		/// <inheritdoc/>
+		IDataSourceSignalRHttpRequestOptions IDataSource.SignalRHttpRequestOptions => null;
+
+		private readonly ISqlServerUtilityService sqlUtility;
+
+		public MaxxTraxxDataSource( ISqlServerUtilityService sqlUtility, String potentiallyInvalidConnectionString )
+		{
+			this.sqlUtility = sqlUtility ?? throw new ArgumentNullException( nameof( sqlUtility ) );
+			this.ConnectionString = potentiallyInvalidConnectionString ?? String.Empty;
+		}
+
+		/// <summary>What discovery offers and checks for this target system.</summary>
+		internal static DataSourceDefaultConfig PrototypeConfig => _defaultConfig;
+
+		internal static IReadOnlyList<SqlTableName> RequiredTables => _requiredTables;
+
 		/// <summary>
 		/// This source offers only repair orders. Due items and multiple shops return null.
 		/// </summary>
@@ -61,13 +77,12 @@ namespace VelsaVel.Data
 		}
 
 		private static readonly DataSourceDefaultConfig _defaultConfig = new DataSourceDefaultConfig(
-			TargetSystem: TargetSystem.MaxxTraxx,
-			IntegratedSecurity: false
+			targetSystem: TargetSystem.MaxxTraxx
 		);
 
 		public Task<IReadOnlyList<DataSourceDefaultConfig>> GetConfigDefaultsAsync(Int64 token, Boolean networkDiscovery, CancellationToken cancellationToken)
 		{
-			return SqlServerUtility.GetSqlServerConfigDefaultsAsync(
+			return this.sqlUtility.GetSqlServerConfigDefaultsAsync(
 				token,
 				networkDiscovery,
 				_defaultConfig,
@@ -79,12 +94,12 @@ namespace VelsaVel.Data
 		/// <summary>
 		/// No cache is kept for this source, so callers always get null here.
 		/// </summary>
-		public IList<RepairOrder> GetCachedRepairOrders(RepairOrderStatus status)
+		public IReadOnlyList<RepairOrder> GetCachedRepairOrders(RepairOrderStatus status)
 		{
 			return null;
 		}
 
-		public async Task<IList<RepairOrder>> GetRepairOrdersAsync(
+		public async Task<IReadOnlyList<RepairOrder>> GetRepairOrdersAsync(
 			RepairOrderStatus status,
 			CancellationToken cancellationToken
 		)
@@ -103,7 +118,7 @@ namespace VelsaVel.Data
 				throw new ArgumentException( "Value must be of type {0}.".FormatWith( typeof( MaxxTraxxStatus ).Name ) );
 			}
 
-			var cs = this.GetConnectionString();
+			var cs = this.ConnectionString;
 			using( SqlConnection c = new SqlConnection( cs ) )
 			using( SqlCommand cmd = c.CreateCommand() )
 			{
@@ -120,8 +135,8 @@ namespace VelsaVel.Data
 				// The open keys drop voided and closed appointments. Every other key keeps them.
 				switch( mtStatus.StatusKey )
 				{
-					case MaxxTraxxStatusKey.AllOpen:
-					case MaxxTraxxStatusKey.StatusOpen:
+					case MaxxTraxxStatusKey.AllTimeOpen:
+					case MaxxTraxxStatusKey.ByStatusOpen:
 					case MaxxTraxxStatusKey.TodayOpen:
 					case MaxxTraxxStatusKey.WeekOpen:
 						{
@@ -138,8 +153,8 @@ namespace VelsaVel.Data
 				String statusWhereClause;
 				switch( mtStatus.StatusKey )
 				{
-					case MaxxTraxxStatusKey.StatusOpen:
-					case MaxxTraxxStatusKey.StatusAll:
+					case MaxxTraxxStatusKey.ByStatusOpen:
+					case MaxxTraxxStatusKey.ByStatusAll:
 						{
 							statusWhereClause = "AND Schedule.[Status] = @status";
 							break;
@@ -253,12 +268,12 @@ WHERE
 						var t = new RepairOrderTemp()
 						{
 							PrimaryKeyPrefix    = "MaxxTraxx/",
-							PrimaryKey          = new DalrevoIdentifier( rdr.GetInt32( 0 ) ),
-							RepairOrderNumber   = new DalrevoIdentifier( rdr.GetNullableString( ordinal: 1 ) ),
+							PrimaryKey          = DalrevoIdentifier.FromNumber( rdr.GetInt32( 0 ) ),
+							RepairOrderNumber   = DalrevoIdentifier.FromText( rdr.GetNullableString( ordinal: 1 ) ),
 							AppointmentAt       = appointmentAt,
 							Status              = rdr.GetNullableString( ordinal: 4, defaultValue: "" ),
 
-							CustomerId          = new DalrevoIdentifier( rdr.GetNullableInt32( ordinal: 5 ) ),
+							CustomerId          = DalrevoIdentifier.FromNumber( rdr.GetNullableInt32( ordinal: 5 ) ),
 							CustomerBusiness    = rdr.GetNullableString( ordinal: 8, defaultValue: "" ),
 							CustomerFirstName   = rdr.GetNullableString( ordinal: 6, defaultValue: "" ),
 							CustomerLastName    = rdr.GetNullableString( ordinal: 7, defaultValue: "" ),
@@ -283,7 +298,7 @@ WHERE
 					await rdr.NextResultAsync( cancellationToken ).ConfigureAwait( continueOnCapturedContext: false );
 					while( await rdr.ReadAsync( cancellationToken ).ConfigureAwait( continueOnCapturedContext: false ) )
 					{
-						var customerId    = new DalrevoIdentifier( rdr.GetInt32( 0 ) );
+						var customerId    = DalrevoIdentifier.FromNumber( rdr.GetInt32( 0 ) );
 						var digitString   = rdr.GetNullableString( ordinal: 3 );
 						var extension     = rdr.GetNullableString( ordinal: 4 );
 						// The phone type table's description wins. The phone row's own description
@@ -327,9 +342,9 @@ WHERE
 			}
 		}
 
-		public async Task<IList<RepairOrderStatus>> GetStatusValuesAsync( CancellationToken cancellationToken )
+		public async Task<IReadOnlyList<RepairOrderStatus>> GetStatusValuesAsync( CancellationToken cancellationToken )
 		{
-			var cs = this.GetConnectionString();
+			var cs = this.ConnectionString;
 			using( SqlConnection c = new SqlConnection( cs ) )
 			using( SqlCommand cmd = c.CreateCommand() )
 			{
@@ -456,7 +471,7 @@ ORDER BY -- this ORDER BY is applied after all UNIONs
 					while( await rdr.ReadAsync( cancellationToken ).ConfigureAwait( continueOnCapturedContext: false ) )
 					{
 						// GetString on the name column would throw on a null Status value.
-						var key    = (MaxxTraxxStatusKey)rdr.GetInt32( 0 );
+						var key    = _statusKeysBySqlKey[ rdr.GetInt32( 0 ) ];
 						var name   = rdr.GetString( 1 );
 						var count  = rdr.GetInt32( 2 );
 						var status = MaxxTraxxStatus.Create( key, name, count );
@@ -470,6 +485,9 @@ ORDER BY -- this ORDER BY is applied after all UNIONs
 				}
 			}
 		}
+
+		/// <summary>The StatusKey numbers the status query gives (0 to 4, in its UNION order), as MaxxTraxxStatusKey members.</summary>
+		private static readonly MaxxTraxxStatusKey[] _statusKeysBySqlKey = { MaxxTraxxStatusKey.AllTimeOpen, MaxxTraxxStatusKey.TodayOpen, MaxxTraxxStatusKey.WeekOpen, MaxxTraxxStatusKey.WeekAll, MaxxTraxxStatusKey.ByStatusOpen };
 
 		/// <summary>Date is the number of days since the MaxxTraxx epoch. Time is one plus the number of hundredths of a second since midnight, hence the magic number /100 to get the number of seconds since midnight.</summary>
 		private static DateTime? GetDateTimeFromMaxxTraxxDateTime( Int32? date, Int32? time )
@@ -526,7 +544,7 @@ ORDER BY -- this ORDER BY is applied after all UNIONs
 
 		public Task<DatabaseTestResult> TestDatabaseAsync( CancellationToken cancellationToken )
 		{
-			return SqlServerUtility.TestDatabaseAsync( this.GetConnectionString(), _requiredTables, cancellationToken );
+			return this.sqlUtility.TestSqlServerDatabaseAsync( this.ConnectionString, _requiredTables, cancellationToken );
 		}
 	}
 }

@@ -4,7 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using VelsaVel.Config;
 using VelsaVel.Model;
-using VelsaVel.Services;
+using VelsaVel.Data.SqlServer;
 using Meldanor.Utility;
 
 namespace VelsaVel.Data
@@ -17,12 +17,9 @@ namespace VelsaVel.Data
 	{
 		private static readonly DataSourceDefaultConfig _defaultConfig = new DataSourceDefaultConfig(
 			TargetSystem.TcsTirePower,
-			false,
-			false, null, null, null, false, null, null, null, null,
-			null, true, false, true, null, true, null, false,
-			null, null,
-			true, false,
-			null
+			discoveryWasSuccessful: false,
+			allNameComponents: false,
+			lastNameFirst: false
 		);
 		
 		/// <summary>
@@ -44,16 +41,32 @@ namespace VelsaVel.Data
 		public TargetSystem TargetSystem => TargetSystem.TcsTirePower;
 		public String  ConnectionString { get; set; }
 
+		/// <inheritdoc/>
+		IDataSourceSignalRHttpRequestOptions IDataSource.SignalRHttpRequestOptions => null;
+
+		private readonly ISqlServerUtilityService sqlUtility;
+
+		public TcsTirePowerDataSource( ISqlServerUtilityService sqlUtility, String potentiallyInvalidConnectionString )
+		{
+			this.sqlUtility = sqlUtility ?? throw new ArgumentNullException( nameof( sqlUtility ) );
+			this.ConnectionString = potentiallyInvalidConnectionString ?? String.Empty;
+		}
+
+		/// <summary>What discovery offers and checks for this target system.</summary>
+		internal static DataSourceDefaultConfig PrototypeConfig => _defaultConfig;
+
+		internal static IReadOnlyList<SqlTableName> RequiredTables => _requiredTables;
+
 		public IDueItemsDataSource     DueItems    => null;
 		public IRepairOrdersDataSource RepairOrders => this;
 		public IMultipleShopDataSource Shops        => null;
 
 		public System.Threading.Tasks.Task<IReadOnlyList<DataSourceDefaultConfig>> GetConfigDefaultsAsync( Int64 token, Boolean networkDiscovery, System.Threading.CancellationToken cancellationToken )
 		{
-			return SqlServerUtility.GetSqlServerConfigDefaultsAsync(
+			return this.sqlUtility.GetSqlServerConfigDefaultsAsync(
 				token            : token,
 				networkDiscovery : networkDiscovery,
-				res              : _defaultConfig,
+				defaultConfig    : _defaultConfig,
 				requiredTables   : _requiredTables,
 				cancellationToken: cancellationToken
 			);
@@ -63,15 +76,15 @@ namespace VelsaVel.Data
 		
 		#region IRepairOrdersDataSource
 
-		public IList<RepairOrder> GetCachedRepairOrders( RepairOrderStatus status )
+		public IReadOnlyList<RepairOrder> GetCachedRepairOrders( RepairOrderStatus status )
 		{
 			// This source keeps no cache, so it always returns null.
 			return null;
 		}
 
-		public async System.Threading.Tasks.Task< IList<RepairOrder> > GetRepairOrdersAsync( RepairOrderStatus status, System.Threading.CancellationToken cancellationToken )
+		public async System.Threading.Tasks.Task< IReadOnlyList<RepairOrder> > GetRepairOrdersAsync( RepairOrderStatus status, System.Threading.CancellationToken cancellationToken )
 		{
-			using( SqlConnection conn = new SqlConnection( this.GetConnectionString() ) )
+			using( SqlConnection conn = new SqlConnection( this.ConnectionString ) )
 			using( SqlCommand    cmd  = conn.CreateCommand() )
 			{
 				await conn.OpenAsync( cancellationToken ).ConfigureAwait( false );
@@ -153,19 +166,19 @@ ORDER BY
 
 						RepairOrderTemp r = new RepairOrderTemp()
 						{
-							PrimaryKey             = new DalrevoIdentifier( rdr.GetInt32( 0 ) ),
+							PrimaryKey             = DalrevoIdentifier.FromNumber( rdr.GetInt32( 0 ) ),
 							PrimaryKeyPrefix       = "TcsTirePower/",
-							RepairOrderNumber      = new DalrevoIdentifier( rdr.GetInt32( 0 ) ),
-							InvoiceNumber          = new DalrevoIdentifier( rdr.GetNullableInt32( 1 ) ),
+							RepairOrderNumber      = DalrevoIdentifier.FromNumber( rdr.GetInt32( 0 ) ),
+							InvoiceNumber          = DalrevoIdentifier.FromNumber( rdr.GetNullableInt32( 1 ) ),
 							AppointmentAt          = rdr.GetDateTime( 2 ),
 							Status                 = rdr.GetString(4),
-							CustomerId             = new DalrevoIdentifier( rdr.GetInt32( 5 ) ),
+							CustomerId             = DalrevoIdentifier.FromNumber( rdr.GetInt32( 5 ) ),
 							CustomerFirstName      = firstName,
 							CustomerLastName       = lastName,
 							CustomerEmail          = rdr.GetNullableString( 8 ),
 							CustomerBusiness       = businessName,
 							CustomerPhones         = { PhoneNumber.FromNullableString( "Phone 1", rdr.GetNullableString( 9 ) ), PhoneNumber.FromNullableString( "Phone 2", rdr.GetNullableString(10) ) },
-							VehicleId              = new DalrevoIdentifier( rdr.GetNullableInt32( 11 ) ),
+							VehicleId              = DalrevoIdentifier.FromNumber( rdr.GetNullableInt32( 11 ) ),
 							VehicleMake            = rdr.GetNullableString(12),
 							VehicleModel           = rdr.GetNullableString(13),
 							VehicleYear            = rdr.GetNullableInt32( 14 ),
@@ -182,9 +195,9 @@ ORDER BY
 			}
 		}
 		
-		public async System.Threading.Tasks.Task< IList<RepairOrderStatus> > GetStatusValuesAsync( System.Threading.CancellationToken cancellationToken )
+		public async System.Threading.Tasks.Task< IReadOnlyList<RepairOrderStatus> > GetStatusValuesAsync( System.Threading.CancellationToken cancellationToken )
 		{
-			using( SqlConnection conn = new SqlConnection( this.GetConnectionString() ) )
+			using( SqlConnection conn = new SqlConnection( this.ConnectionString ) )
 			using( SqlCommand    cmd  = conn.CreateCommand() )
 			{
 				await conn.OpenAsync( cancellationToken ).ConfigureAwait( false );
@@ -237,11 +250,11 @@ ORDER BY
 						String pluralNounObj = rdr.IsDBNull( 2 ) ? rdr.GetString( 1 ) : rdr.GetString( 2 );
 						
 						RepairOrderStatus stat = new RepairOrderStatus(
-							guid               : databaseIdentifier,
-							humanReadableLabel : pluralNounObj,
-							recordCount        : rdr.GetInt32( 4 ),
 							databaseIdentifier : databaseIdentifier,
-							isDefault : id == 11 // 11 = "Work Order", 1 = "Invoice"
+							description        : pluralNounObj,
+							count              : rdr.GetInt32( 4 ),
+							configIdentifier   : databaseIdentifier,
+							isDataSourceDefault : id == 11 // 11 = "Work Order", 1 = "Invoice"
 						);
 						
 						results.Add( stat );
@@ -254,7 +267,7 @@ ORDER BY
 
 		public System.Threading.Tasks.Task< DatabaseTestResult > TestDatabaseAsync( System.Threading.CancellationToken cancellationToken )
 		{
-			return SqlServerUtility.TestDatabaseAsync( this.GetConnectionString(), _requiredTables, cancellationToken );
+			return this.sqlUtility.TestSqlServerDatabaseAsync( this.ConnectionString, _requiredTables, cancellationToken );
 		}
 		
 		#endregion
