@@ -28,7 +28,7 @@ public partial class ConfigurationAreaViewModel: MasterBusyViewModel
 	private readonly IServiceControlMainViewModel                      main                            ;
 	private readonly IWindowsServiceControl                            serviceControl                  ;
 	private readonly MahApps.Metro.Controls.Dialogs.IDialogCoordinator dialogService                   ;
-	private readonly ISqlServerUtilityService                          sqlServerUtility                ;
+	private readonly Data.SqlServer.ISqlServerUtilityService            sqlServerUtility                ;
 	private readonly ISqlServerTester                                  sqlServerTester                 ;
 	private readonly IErrorLoggerService                               errorLogger                     ;
 	private readonly VelsaVel.Data.IDataService                   dataService                     ;
@@ -53,7 +53,7 @@ public partial class ConfigurationAreaViewModel: MasterBusyViewModel
             IServiceControlMainViewModel main,
             MahApps.Metro.Controls.Dialogs.IDialogCoordinator dialogService,
             IWindowsServiceControl serviceControl,
-            ISqlServerUtilityService sqlServerUtility,
+            Data.SqlServer.ISqlServerUtilityService sqlServerUtility,
             ISqlServerTester sqlServerTester,
             IErrorLoggerService errorLogger,
             VelsaVel.Data.IDataService dataService,

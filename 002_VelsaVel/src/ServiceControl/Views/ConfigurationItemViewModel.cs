@@ -26,7 +26,7 @@ namespace VelsaVel.ServiceControl.Views
         private string configurationName;
 
         public ConfigurationItemViewModel(ConfigurationAreaViewModel parent,
-                                          ISqlServerUtilityService sqlServerUtility,
+                                          Data.SqlServer.ISqlServerUtilityService sqlServerUtility,
                                           ISqlServerTester sqlServerTester,
                                           DataSession session,
                                           EffectiveConfig effectiveConfig,

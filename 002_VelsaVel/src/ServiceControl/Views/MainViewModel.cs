@@ -34,7 +34,7 @@ namespace VelsaVel.ServiceControl.Views
                              IDialogCoordinator dialogService,
                              IWindowsServiceControl serviceControl,
                              IEventLogService eventLogService,
-                             ISqlServerUtilityService sqlServerUtility,
+                             Data.SqlServer.ISqlServerUtilityService sqlServerUtility,
                              ISqlServerTester sqlServerTester,
                              IErrorLoggerService errorLogger,
                              IConfigurationImporterService configurationImporter)
