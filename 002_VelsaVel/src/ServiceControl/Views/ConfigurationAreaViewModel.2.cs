@@ -47,7 +47,7 @@ partial class ConfigurationAreaViewModel
 		{
 			String msg = "Unable to read configuration file: " + ex.Message;
 
-			errorLogger.SaveException( logToClients: false, msg, ex, $"{nameof(ConfigurationAreaViewModel)}.{nameof(Loaded)}");
+			errorLogger.SaveException( isSerious: false, msg, ex, $"{nameof(ConfigurationAreaViewModel)}.{nameof(Loaded)}");
 		}
 
 		// Saving depends only on whether a target file was determined, even when reading it

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Security;
 using System.Threading.Tasks;
 
+using CommunityToolkit.Mvvm.Input;
+
 using VelsaVel.Config;
 using VelsaVel.Data.SqlServer;
 using VelsaVel.Services;
@@ -193,7 +195,7 @@ public partial class ConfigurationAreaViewModel: MasterBusyViewModel
 			parent          : this,
 			sqlServerUtility: this.sqlServerUtility,
 			sqlServerTester : this.sqlServerTester,
-			dataSession     : dataSession,
+			session         : dataSession,
 			effectiveConfig : effectiveConfig,
 			errorLogger     : this.errorLogger
 		);

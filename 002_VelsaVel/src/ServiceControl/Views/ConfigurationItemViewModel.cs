@@ -61,7 +61,7 @@ namespace VelsaVel.ServiceControl.Views
             switch (e.PropertyName)
             {
                 case nameof(DatabaseSettingsViewModel.SelectedTargetSystem):
-                    RaisePropertyChanged(nameof(this.SelectedTargetSystem));
+                    RaisePropertyChanged(nameof(IFlatSettingsViewModel.SelectedTargetSystem));
                     break;
 
                 case nameof(DatabaseSettingsViewModel.IsChanged):
@@ -211,7 +211,7 @@ namespace VelsaVel.ServiceControl.Views
                 return;
 
             this.isLoaded = true;
-            SetStatus(SettingsViewModelStatus.Loading);
+            SetStatus(SettingsViewModelStatus.Constructed);
 
             // Pull initial data in for the page:
             await this.DatabaseSettingsViewModel.ReloadDatabaseAreaAsync().ContinueOnCapturedContext();
