@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 
 using VelsaVel.Config;
 using VelsaVel.Model;
+using VelsaVel.Services;
 
 namespace VelsaVel.Data;
 
@@ -65,5 +66,14 @@ public sealed class DefaultDataService : IDataService
         }
 
         return await dataSource.TestDatabaseAsync(cancellationToken).ConfigureAwait(false);
+    }
+
+    public DataSession CreateDataSession(string name, EffectiveConfig config)
+    {
+        if (config is null) throw new ArgumentNullException(nameof(config));
+
+        var session = new DataSession(this, name);
+        session.UseDataSource(config.TargetSystem, config.ConnectionString!, config.ShopId);
+        return session;
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using VelsaVel.Config;
+using VelsaVel.Services;
 
 namespace VelsaVel.Data;
 
@@ -22,4 +23,7 @@ public interface IDataService
     IDataSource CreateDataSource(TargetSystem targetSystem, string potentiallyInvalidConnectionString, string shopId, string configurationName = null);
 
     Task<DatabaseTestResult> TestDataSourceAsync(TargetSystem targetSystem, string potentiallyInvalidConnectionString, CancellationToken cancellationToken = default);
+
+    /// <summary>A session named <paramref name="name"/>, reading the source that <paramref name="config"/> names.</summary>
+    DataSession CreateDataSession(string name, EffectiveConfig config);
 }
