@@ -9,6 +9,9 @@ namespace Sfcd.Utility
 		/// <summary>True when the string is neither null, empty nor only white space.</summary>
 		public static Boolean IsSet( [NotNullWhen( true )] this String? value ) => !String.IsNullOrWhiteSpace( value );
 
+		/// <summary>The string itself when it is set (see <see cref="IsSet"/>), otherwise <paramref name="fallback"/>.</summary>
+		public static String Coalesce( this String? value, String fallback ) => value.IsSet() ? value : fallback;
+
 		/// <summary>Ordinal, case-insensitive equality; two nulls are equal.</summary>
 		public static Boolean EqualsIns( this String? value, String? other ) => String.Equals( value, other, StringComparison.OrdinalIgnoreCase );
 
