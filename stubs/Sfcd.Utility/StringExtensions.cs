@@ -15,6 +15,8 @@ namespace Sfcd.Utility
 		/// <summary>Ordinal, case-insensitive equality; two nulls are equal.</summary>
 		public static Boolean EqualsIns( this String? value, String? other ) => String.Equals( value, other, StringComparison.OrdinalIgnoreCase );
 
+		public static Boolean ContainsOrd( this String value, Char c ) => value.IndexOf( c ) >= 0;
+
 		public static Boolean EndsWithOrd( this String value, Char c ) => value.Length > 0 && value[value.Length - 1] == c;
 
 		public static Boolean StartsWith( this String value, Char c ) => value.Length > 0 && value[0] == c;

@@ -54,6 +54,12 @@ namespace VelsaVel.Views
 			return true;
 		}
 
+		/// <summary>
+		/// <see cref="Set{T}(string, ref T, T, bool)"/> for the calling property.
+		/// </summary>
+		protected bool Set<T>(ref T field, T newValue, [CallerMemberName] string? propertyName = null)
+			=> Set(propertyName!, ref field, newValue);
+
 		/// <inheritdoc cref="ObservableRecipient.RaisePropertyChanged{T}(string, T, T, bool)"/>
 		public virtual void RaisePropertyChanged<T>([CallerMemberName] string? propertyName = null,
 			T                         oldValue = default,

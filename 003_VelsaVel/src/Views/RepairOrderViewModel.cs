@@ -4,7 +4,6 @@ namespace VelsaVel.Views
     using System.Collections.Generic;
     using System.Linq;
     using JetBrains.Annotations;
-    using VelsaVel.Caching;
     using VelsaVel.Config;
     using VelsaVel.Model;
     using VelsaVel.Services.ErrorLogging;
