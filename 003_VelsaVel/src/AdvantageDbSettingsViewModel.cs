@@ -168,7 +168,7 @@ namespace VelsaVel
 
 		protected override void BestEffortPopulateFromConnectionStringImpl(TargetSystem targetSystem, string possiblyInvalidConnectionString)
 		{
-			if (targetSystem.GetDatabaseType() != DatabaseType.Advantage)
+			if (targetSystem.GetDatabaseType() != DatabaseType.AdvantageDb)
 			{
 				throw new ArgumentOutOfRangeException(nameof(targetSystem), targetSystem, "TargetSystem must be an AdvantageDB-based CRM.");
 			}

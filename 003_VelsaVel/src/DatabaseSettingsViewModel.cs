@@ -35,6 +35,50 @@ namespace VelsaVel
 
 		private SettingsTargetSystem selectedTargetSystemValue;
 
+		/// <summary>
+		/// <paramref name="flatSettingsViewModel"/> and <paramref name="parentViewModel"/> are the
+		/// settings view model that holds this panel; its busy state is shared. The panel starts on
+		/// the configured target system.
+		/// </summary>
+		public DatabaseSettingsViewModel(
+			IFlatSettingsViewModel flatSettingsViewModel,
+			ISettingsViewModelForDatabaseSettings parentViewModel,
+			EffectiveConfig config,
+			Data.SqlServer.ISqlServerUtilityService sqlServerUtility,
+			Data.SqlServer.ISqlServerTester sqlServerTester,
+			DataSession session)
+			: base((flatSettingsViewModel ?? throw new ArgumentNullException(nameof(flatSettingsViewModel))).AsBusyViewModel)
+		{
+			this.flatSettingsViewModel = flatSettingsViewModel;
+			this.parentViewModel = parentViewModel ?? throw new ArgumentNullException(nameof(parentViewModel));
+			this.Config = config ?? throw new ArgumentNullException(nameof(config));
+			this.Session = session ?? throw new ArgumentNullException(nameof(session));
+
+			this.AutoconfigureTargetSystemCommand = new RelayCommand(this.AutoconfigureTargetSystemWithDiscovery, this.CanAutoconfigureTargetSystem);
+			this.AutoconfigureTargetSystemCancelCommand = new RelayCommand(this.AutoconfigureTargetSystemCancel, this.CanAutoconfigureTargetSystemCancel);
+			this.AutoconfigureList = new ObservableCollection<SettingsAutoconfigure>();
+
+			this.TargetSystems = new ObservableCollection<SettingsTargetSystem>(
+				Enum.GetValues(typeof(TargetSystem)).Cast<TargetSystem>()
+					.Select(ts => new SettingsTargetSystem(ts, ts.GetLocalizedMessage()))
+					.OrderBy(sts => sts.DisplayName, StringComparer.CurrentCultureIgnoreCase));
+			this.settingsForUnsupportedTarget = new SettingsTargetSystem(TargetSystem.NoData, TargetSystem.NoData.GetLocalizedMessage());
+
+			this.NoneSettings = new NoneDbSettingsViewModel(flatSettingsViewModel, session);
+			this.AccessSettings = new AccessDbSettingsViewModel(flatSettingsViewModel, session);
+			this.SqlServerSettings = new SqlServerDbSettingsViewModel(flatSettingsViewModel, session, sqlServerUtility, sqlServerTester);
+			this.WebServiceSettings = new WebServiceSettingsViewModel(flatSettingsViewModel, session);
+			this.ElevateSettings = new ElevateDbSettingsViewModel(flatSettingsViewModel, session);
+			this.XBaseSettings = new XBaseDbSettingsViewModel(flatSettingsViewModel, session);
+			this.AdvantageSettings = new AdvantageDbSettingsViewModel(flatSettingsViewModel, session);
+			this.ProgressSettings = new ProgressDbSettingsViewModel(flatSettingsViewModel, session);
+
+			this.ShowDbSettingsControlForTargetSystem(config.TargetSystem);
+		}
+
+		/// <summary>The holder's flag, named here so the holder can relay this panel's changes.</summary>
+		public bool IsChanged => this.parentViewModel.IsChanged;
+
 		public EffectiveConfig Config { get; }
 
 		public DataSession Session { get; }
@@ -307,33 +351,34 @@ namespace VelsaVel
 		{
 			get
 			{
-				// None and Unsupported both map to NoneSettings; a DatabaseType added later with
-				// no case here makes ExhaustiveMatch throw.
+				// NoDatabase and Firebird (which has no settings panel here) both map to
+				// NoneSettings; a DatabaseType added later with no case here makes ExhaustiveMatch
+				// throw.
 				var dbt = this.SelectedTargetSystem.TargetSystem.GetDatabaseType();
 				switch (dbt)
 				{
-				case DatabaseType.None:
+				case DatabaseType.NoDatabase:
 					return this.NoneSettings;
 
-				case DatabaseType.Microsoft_SqlServer:
+				case DatabaseType.SqlServer:
 					return this.SqlServerSettings;
 
-				case DatabaseType.Microsoft_Access:
+				case DatabaseType.Access:
 					return this.AccessSettings;
 
-				case DatabaseType.Unsupported:
+				case DatabaseType.Firebird:
 					return this.NoneSettings;
 
-				case DatabaseType.SfcWebService:
+				case DatabaseType.WebService:
 					return this.WebServiceSettings;
 
-				case DatabaseType.ElevateDB:
+				case DatabaseType.ElevateDb:
 					return this.ElevateSettings;
 
 				case DatabaseType.XBase:
 					return this.XBaseSettings;
 
-				case DatabaseType.Advantage:
+				case DatabaseType.AdvantageDb:
 					return this.AdvantageSettings;
 
 				case DatabaseType.Progress:

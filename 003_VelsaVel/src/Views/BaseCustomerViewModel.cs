@@ -173,13 +173,13 @@ namespace VelsaVel.Views
 			// Any other PhoneLinkMode does nothing, and the invoked hook is not called.
 			switch(this.effectiveConfig.PhoneLinkMode)
 			{
-				case PhoneLinkMode.Tel:
+				case PhoneLinkMode.DalrevoTexting:
 					VelsaVelApplication.OpenUri(CreateCustomerPhoneUri(number));
 					PhoneCommandHandlerInvoked();
 					break;
-				case PhoneLinkMode.Sip:
-					// Sip mode still opens a "tel:" URI, built only from the number's digits and
-					// not from CreateCustomerPhoneUri.
+				case PhoneLinkMode.TelLinks:
+					// A "tel:" URI, built only from the number's digits and not from
+					// CreateCustomerPhoneUri.
 					VelsaVelApplication.OpenUri("tel:" + number.NumberDigits);
 					PhoneCommandHandlerInvoked();
 					break;

@@ -44,6 +44,19 @@ namespace VelsaVel.Views
             }
         }
 
+        /// <summary>
+        /// Busy state is the settings view model's; tests run through <paramref name="session"/>.
+        /// </summary>
+        protected DbSettingsViewModel(IFlatSettingsViewModel parent, DataSession session)
+            : base((parent ?? throw new ArgumentNullException(nameof(parent))).AsBusyViewModel)
+        {
+            this.SettingsViewModel = parent;
+            this.session = session ?? throw new ArgumentNullException(nameof(session));
+            this.errorLogger = parent.ErrorLogger;
+            this.TestDatabaseCommand = new RelayCommand(BeginTestDatabase, CanTestDatabase);
+            this.CancelTestCommand = new RelayCommand(CancelTest, CanCancelTest);
+        }
+
         protected abstract void BestEffortPopulateFromConnectionStringImpl(TargetSystem targetSystem, string possiblyInvalidConnectionString);
 
         protected abstract void ResetAllParameters();
@@ -422,7 +435,7 @@ namespace VelsaVel.Views
         /// </summary>
         protected override void BestEffortPopulateFromConnectionStringImpl(TargetSystem targetSystem, string possiblyInvalidConnectionString)
         {
-            if (targetSystem.GetDatabaseType() != DatabaseType.None)
+            if (targetSystem.GetDatabaseType() != DatabaseType.NoDatabase)
             {
                 throw new ArgumentOutOfRangeException(nameof(targetSystem), targetSystem, "TargetSystem must not be a database-based CRM");
             }

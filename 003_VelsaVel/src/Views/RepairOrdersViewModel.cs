@@ -471,7 +471,7 @@ namespace VelsaVel.Views
 
         public bool ShowPhoneNumbers => effectiveConfig.ShowPhoneNumbers;
 
-        public bool PhoneLinksEnabled => effectiveConfig.PhoneLinkMode != PhoneMode.None;
+        public bool PhoneLinksEnabled => effectiveConfig.PhoneLinkMode != PhoneLinkMode.NoLinks;
 
         /// <summary>
         /// Raised after the config changes, since these properties read the config directly and

@@ -17,7 +17,6 @@ namespace VelsaVel.Views {
     using MahApps.Metro.Controls.Dialogs;
     using Sfcd.Utility;
     using static global::VelsaVel.Config.AutoRefreshUtility;
-    using static global::VelsaVel.ExceptionUtility;
     public sealed class SettingsFlyoutViewModel : BaseSettingsViewModel, Views.IFlatSettingsViewModel {
         private readonly MainViewModel mainViewModel;
         private readonly IDialogCoordinator metroDialogService;
@@ -697,10 +696,10 @@ namespace VelsaVel.Views {
                     this.Config.Actual.Save(); //Handles any null CS.
                 } catch (InvalidOperationException ex) {
                     SavedExceptionDetails details = this.errorLogger.SaveException(
-                        isAutoCaptured: true,
-                        message: Resources.Settings_SaveError,
-                        ex: ex,
-                        caller: $"{nameof(SettingsFlyoutViewModel)}.{nameof(SaveInnerAsync)}"
+                        isSerious: true,
+                        humanReadableMessage: Resources.Settings_SaveError,
+                        exception: ex,
+                        location: $"{nameof(SettingsFlyoutViewModel)}.{nameof(SaveInnerAsync)}"
                     );
                     await this.errorDisplay.ShowErrorMessageAsync(details).ContinueOnCapturedContext();
                     return;
@@ -733,10 +732,10 @@ namespace VelsaVel.Views {
                     //The connection string is the same as before, or both are null,
                     //so there is no need to re-login.
                     SavedExceptionDetails details = this.errorLogger.SaveException(
-                        isAutoCaptured: true,
-                        message: Resources.Settings_SaveError,
-                        ex: ex,
-                        caller: $"{nameof(SettingsFlyoutViewModel)}.{nameof(SaveInnerAsync)}"
+                        isSerious: true,
+                        humanReadableMessage: Resources.Settings_SaveError,
+                        exception: ex,
+                        location: $"{nameof(SettingsFlyoutViewModel)}.{nameof(SaveInnerAsync)}"
                     );
                     await this.errorDisplay.ShowErrorMessageAsync(details).ContinueOnCapturedContext();
                 }
@@ -926,13 +925,13 @@ namespace VelsaVel.Views {
                 return;
             }
             try {
-                await this.Config.Actual.ExportAsync(iniPath).ContinueOnCapturedContext();
+                await this.Config.Actual.ExportAsync(iniPath, default).ContinueOnCapturedContext();
             } catch (Exception ex) {
                 SavedExceptionDetails details = this.errorLogger.SaveException(
-                    isAutoCaptured: true,
-                    message: Resources.Settings_ExportError,
-                    ex: ex,
-                    caller: $"{nameof(SettingsFlyoutViewModel)}.{nameof(SaveInnerAsync)}"
+                    isSerious: true,
+                    humanReadableMessage: Resources.Settings_ExportError,
+                    exception: ex,
+                    location: $"{nameof(SettingsFlyoutViewModel)}.{nameof(SaveInnerAsync)}"
                 );
                 await this.errorDisplay.ShowErrorMessageAsync(details).ContinueOnCapturedContext();
             }
@@ -961,10 +960,10 @@ namespace VelsaVel.Views {
                 this.IsChanged = true;
             } catch (Exception ex) {
                 SavedExceptionDetails details = this.errorLogger.SaveException(
-                    isAutoCaptured: true,
-                    message: Resources.Settings_ImportError,
-                    ex: ex,
-                    caller: $"{nameof(SettingsFlyoutViewModel)}.{nameof(SaveInnerAsync)}"
+                    isSerious: true,
+                    humanReadableMessage: Resources.Settings_ImportError,
+                    exception: ex,
+                    location: $"{nameof(SettingsFlyoutViewModel)}.{nameof(SaveInnerAsync)}"
                 );
                 await this.errorDisplay.ShowErrorMessageAsync(details).ContinueOnCapturedContext();
             }
@@ -982,9 +981,11 @@ namespace VelsaVel.Views {
         public RelayCommand CheckForUpdatesCommand { get; }
 
         public async void CheckForUpdates() {
+            // Asked for by the user: always checks, offers optional updates and reports "up to date" too.
             await this.mainViewModel.CheckForUpdateAsync(
-                isManualRequest: true,
-                showUpToDateMessage: true
+                verbose: true,
+                promptOptional: true,
+                cancellationToken: default
             ).ContinueOnCapturedContext();
         }
 
