@@ -3,18 +3,15 @@ using System.IO;
 
 namespace VelsaVel.Services.ErrorLogging;
 
-/// <summary>
-/// What an <see cref="IErrorLoggerService"/> saved for one exception: the report it wrote and where,
-/// which an <see cref="IErrorDisplayService"/> then shows.
-/// </summary>
+/// <summary>What an error logger saved for an exception: the report's text and the file it was written to.</summary>
 public sealed class SavedExceptionDetails
 {
     public SavedExceptionDetails(Exception exception, string humanReadableMessage, FileInfo reportFile, string reportText)
     {
         Exception = exception ?? throw new ArgumentNullException(nameof(exception));
-        HumanReadableMessage = humanReadableMessage ?? string.Empty;
+        HumanReadableMessage = humanReadableMessage ?? throw new ArgumentNullException(nameof(humanReadableMessage));
         ReportFile = reportFile ?? throw new ArgumentNullException(nameof(reportFile));
-        ReportText = reportText ?? string.Empty;
+        ReportText = reportText ?? throw new ArgumentNullException(nameof(reportText));
     }
 
     public Exception Exception { get; }
