@@ -15,7 +15,6 @@ using VelsaVel.Data;
 using VelsaVel.Services.ErrorLogging;
 using VelsaVel.Views;
 using Meldanor.Utility;
-using Meldanor.Utility.Processes;
 
 namespace VelsaVel;
 

@@ -19,5 +19,22 @@ namespace Meldanor.Utility
 			}
 			return candidate;
 		}
+	
+		/// <summary>
+		/// True when <paramref name="path"/> is a well-formed, rooted path that names a file or folder (it need not
+		/// exist): not blank, no characters a path can't hold, and a last segment.
+		/// </summary>
+		public static Boolean FilePathIsLikelyValid( String? path )
+		{
+			if( String.IsNullOrWhiteSpace( path ) || path!.IndexOfAny( Path.GetInvalidPathChars() ) >= 0 ) return false;
+			try
+			{
+				return Path.IsPathRooted( path ) && Path.GetFileName( Path.GetFullPath( path ) ).Length > 0;
+			}
+			catch( Exception ex ) when( ex is ArgumentException || ex is NotSupportedException || ex is PathTooLongException || ex is System.Security.SecurityException )
+			{
+				return false;
+			}
+		}
 	}
 }

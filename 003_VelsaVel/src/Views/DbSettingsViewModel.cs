@@ -232,7 +232,7 @@ namespace VelsaVel.Views
         /// that leaves the parameters valid discards any earlier Verified state and drops back to
         /// Valid.
         /// </summary>
-        private void ValidateCurrentParametersAndUpdateStateAndMessages()
+        protected void ValidateCurrentParametersAndUpdateStateAndMessages()
         {
             OneOf<CurrentParametersAreValid, CurrentParametersAreInvalid> validateCurrentParameters = ValidateCurrentParameters();
             if (validateCurrentParameters.TryPickT0(out CurrentParametersAreValid valid, out CurrentParametersAreInvalid invalid))

@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
 using VelsaVel.Services;
-using VelsaVel.Services.DataSource;
 using VelsaVel.Services.ErrorLogging;
 using VelsaVel.Services.RepairOrderTracking;
 using VelsaVel.Services.DalrevoWebServices;
