@@ -9,6 +9,7 @@ namespace VelsaVel
 	using VelsaVel.Data;
 	using VelsaVel.Data.Advantage;
 	using VelsaVel.Services;
+	using VelsaVel.Views;
 	using Sfcd.Utility;
 
 	public class AdvantageDbSettingsViewModel : DbSettingsViewModel
