@@ -6,5 +6,13 @@ namespace Sfcd.Utility
 	{
 		/// <summary><see cref="String.Join(String, IEnumerable{String})"/> as an extension.</summary>
 		public static String StringJoin( this IEnumerable<String?> source, String separator ) => String.Join( separator, source );
+
+		/// <summary>Joins with <paramref name="separator"/>, but the last two items with <paramref name="lastSeparator"/>: "a, b and c".</summary>
+		public static String StringJoin( this IEnumerable<String?> source, String separator, String lastSeparator )
+		{
+			List<String?> items = source.ToList();
+			if( items.Count < 2 ) return String.Join( separator, items );
+			return String.Join( separator, items.Take( items.Count - 1 ) ) + lastSeparator + items[items.Count - 1];
+		}
 	}
 }

@@ -1,6 +1,10 @@
 // Stand-in for Sfcd.Utility's StringExtensions (the Sfcd.Utility library is not served by any registry):
 // only the members this project's files call.
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
+using System.Text;
+
+using Meldanor.Utility.CaseExceptions;
 
 namespace Sfcd.Utility
 {
@@ -11,6 +15,51 @@ namespace Sfcd.Utility
 
 		/// <summary>The string itself when it is set (see <see cref="IsSet"/>), otherwise <paramref name="fallback"/>.</summary>
 		public static String Coalesce( this String? value, String fallback ) => value.IsSet() ? value : fallback;
+
+		/// <summary>The string itself when it is set (see <see cref="IsSet"/>), otherwise null.</summary>
+		public static String? IsSetOrNull( this String? value ) => value.IsSet() ? value : null;
+
+		/// <summary>Title case in the current culture: see <see cref="ToTitleCase2(String, ITitleCaseExceptions?, CultureInfo?)"/>.</summary>
+		public static String ToTitleCase2( this String value ) => value.ToTitleCase2( null, null );
+
+		/// <summary>
+		/// Each word lower-cased with its first letter upper-cased, unless <paramref name="exceptions"/> gives the
+		/// word's casing; white space and punctuation stay as they are.
+		/// </summary>
+		public static String ToTitleCase2( this String value, ITitleCaseExceptions? exceptions, CultureInfo? culture )
+		{
+			culture ??= CultureInfo.CurrentCulture;
+			Int32 lastComma = value.LastIndexOf( ',' );
+			var result = new StringBuilder( value.Length );
+			Boolean afterStop = true;
+			Boolean afterLastComma = lastComma < 0;
+			Int32 i = 0;
+			while( i < value.Length )
+			{
+				if( !Char.IsLetterOrDigit( value[i] ) )
+				{
+					if( value[i] == '.' || value[i] == '!' || value[i] == '?' ) afterStop = true;
+					if( i == lastComma ) afterLastComma = true;
+					result.Append( value[i++] );
+					continue;
+				}
+				Int32 start = i;
+				while( i < value.Length && ( Char.IsLetterOrDigit( value[i] ) || value[i] == '\'' ) ) i++;
+				String word = value.Substring( start, i - start );
+				String? cased = exceptions?.GetTitleCase( word, culture, afterStop, afterLastComma );
+				result.Append( cased ?? culture.TextInfo.ToUpper( word.Substring( 0, 1 ) ) + culture.TextInfo.ToLower( word.Substring( 1 ) ) );
+				afterStop = false;
+				afterLastComma = false;
+			}
+			return result.ToString();
+		}
+
+		/// <summary>
+		/// Replaces each <paramref name="open"/>Name<paramref name="close"/> placeholder with <paramref name="getValue"/>(Name); see
+		/// <see cref="StringPlaceholderNodesFormatter.FormatPlaceholderNodes(String, Char, Char, Func{String, String?}, Boolean)"/>.
+		/// </summary>
+		public static String FormatPlaceholders( this String template, Char open, Char close, Boolean leaveUnresolved, Func<String, String?> getValue )
+			=> StringPlaceholderNodesFormatter.FormatPlaceholderNodes( template, open, close, getValue, leaveUnresolved );
 
 		/// <summary>Ordinal, case-insensitive equality; two nulls are equal.</summary>
 		public static Boolean EqualsIns( this String? value, String? other ) => String.Equals( value, other, StringComparison.OrdinalIgnoreCase );

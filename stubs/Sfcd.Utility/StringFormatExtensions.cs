@@ -17,5 +17,8 @@ namespace Sfcd.Utility
 
 		/// <summary>The value formatted in the invariant culture.</summary>
 		public static String FmtInv<T>( this T value, String? format = null ) where T : IFormattable => value.ToString( format, CultureInfo.InvariantCulture );
+
+		/// <summary>A value known only as <see cref="IConvertible"/>, as text in the invariant culture.</summary>
+		public static String FmtInv( this IConvertible value ) => value.ToString( CultureInfo.InvariantCulture );
 	}
 }

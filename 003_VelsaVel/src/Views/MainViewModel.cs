@@ -378,8 +378,8 @@ namespace VelsaVel.Views
             // Required updates always prompt; optional ones only when promptOptional is set. Other
             // results show a message only when verbose.
             var shouldPrompt = promptOptional
-                ? result.Status == DalrevoUpdateStatus.Optional || result.Status == DalrevoUpdateStatus.Required
-                : result.Status == DalrevoUpdateStatus.Required;
+                ? result.Status == DalrevoUpdateStatus.UpdateAvailableOptional || result.Status == DalrevoUpdateStatus.UpdateAvailable
+                : result.Status == DalrevoUpdateStatus.UpdateAvailable;
 
             if (shouldPrompt)
             {

@@ -743,14 +743,14 @@ namespace VelsaVel.Views {
         }
 
         /// <summary>
-        /// Revert replaces the whole in-memory config with the file on disk, creating the file if
-        /// it does not exist. Unsaved edits from every section are dropped.
+        /// Revert replaces the whole in-memory config with the file on disk (the defaults when there
+        /// is no file). Unsaved edits from every section are dropped.
         /// </summary>
         private async void ReloadConfigurationFromDisk() {
             this.IncrementBusyDepth("Loading configuration...");
             try {
                 ActualConfig newActual = ActualConfig.LoadFromExe(
-                    ActualConfig.EntryAssemblyFileName, canCreateIfNotExists: true
+                    ActualConfig.EntryAssemblyFileName, allowRegistry: true
                 );
                 this.Config.Actual = newActual;
                 await this.DatabaseSettingsViewModel.ReloadDatabaseAreaAsync().ContinueOnCapturedContext();

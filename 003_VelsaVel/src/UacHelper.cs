@@ -1,6 +1,6 @@
 using System.Diagnostics;
 
-namespace VelsaVel.Services.Uac;
+namespace VelsaVel;
 
 /// <summary>
 /// Starting a program elevated: Windows shows the UAC prompt for the "runas" verb.
