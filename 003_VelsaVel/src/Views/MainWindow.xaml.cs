@@ -18,6 +18,16 @@ namespace VelsaVel.Views
             return new DalrevoRegistryWindowPlacementSettings();
         }
 
+        private void MainWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((MainViewModel)DataContext).LoadedEventCommand.Execute(null);
+        }
+
+        private void MainWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            ((MainViewModel)DataContext).ClosingEventCommand.Execute(null);
+        }
+
         private void SettingsButton_Click(object sender, RoutedEventArgs e)
         {
             // Show the Settings Flyout (the first one)

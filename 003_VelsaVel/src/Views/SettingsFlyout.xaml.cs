@@ -7,11 +7,16 @@ namespace VelsaVel.Views
     public partial class SettingsFlyout : Flyout
     {
         /// <summary>
-        /// Code-behind only loads the XAML markup; there is no flyout logic here.
+        /// Loads the XAML markup; once loaded, the view model's Loaded command runs.
         /// </summary>
         public SettingsFlyout()
         {
             InitializeComponent();
+        }
+
+        private void SettingsFlyout_Loaded(object sender, System.Windows.RoutedEventArgs e)
+        {
+            ((SettingsFlyoutViewModel)DataContext).LoadedEventCommand.Execute(null);
         }
     }
 }
