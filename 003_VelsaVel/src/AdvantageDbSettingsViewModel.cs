@@ -7,6 +7,7 @@ namespace VelsaVel
 	using System.Linq;
 	using CommunityToolkit.Mvvm.Input;
 	using VelsaVel.Data;
+	using Advantage.Data.Provider;
 	using VelsaVel.Data.Advantage;
 	using VelsaVel.Services;
 	using VelsaVel.Views;
