@@ -9,6 +9,9 @@ using VelsaVel.Data.Access.ROWriter;
 using VelsaVel.Data.Access.WinWorksAutoShop;
 using VelsaVel.Data.Advantage.FreedomsoftTraction;
 using VelsaVel.Data.NoDb;
+using VelsaVel.Data.WebServices;
+using VelsaVel.Data.WebServices.Omnique;
+using VelsaVel.Data.WebServices.ShopWare;
 using VelsaVel.Data.XBase.FreedomsoftTraction;
 
 namespace VelsaVel.Data;
@@ -41,6 +44,18 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return new NoDataSource();
+
+            case TargetSystem.Omnique:
+                return new OmniqueDataSource(hcf, potentiallyInvalidConnectionString);
+
+            case TargetSystem.ShopWare:
+                return new ShopWareDataSource(hcf, potentiallyInvalidConnectionString);
+
+            case TargetSystem.Protractor:
+                return new ProtractorDataSource { ConnectionString = potentiallyInvalidConnectionString };
+
+            case TargetSystem.MimeRixEnterpriseOData:
+                return new MimeRixEnterpriseODataDataSource(potentiallyInvalidConnectionString);
 
             case TargetSystem.MitchellAccess:
                 return new MitchellAccessDataSource(potentiallyInvalidConnectionString);
@@ -91,6 +106,18 @@ public sealed class DataSourceFactory : IDataSourceFactory
         {
             case TargetSystem.NoData:
                 return NoDataSource.PrototypeConfig;
+
+            case TargetSystem.Omnique:
+                return OmniqueDataSource.PrototypeConfig;
+
+            case TargetSystem.ShopWare:
+                return ShopWareDataSource.PrototypeConfig;
+
+            case TargetSystem.Protractor:
+                return ProtractorDataSource._defaultConfig;
+
+            case TargetSystem.MimeRixEnterpriseOData:
+                return MimeRixEnterpriseODataDataSource.PrototypeConfig;
 
             case TargetSystem.MitchellAccess:
                 return MitchellAccessDataSource.PrototypeConfig;
