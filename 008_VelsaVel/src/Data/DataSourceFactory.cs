@@ -11,7 +11,9 @@ using VelsaVel.Data.Advantage.FreedomsoftTraction;
 using VelsaVel.Data.NoDb;
 using VelsaVel.Data.WebServices;
 using VelsaVel.Data.WebServices.Omnique;
+using VelsaVel.Data.WebServices.ShopMonkey;
 using VelsaVel.Data.WebServices.ShopWare;
+using VelsaVel.Data.WebServices.TekMetric;
 using VelsaVel.Data.XBase.FreedomsoftTraction;
 
 namespace VelsaVel.Data;
@@ -50,6 +52,12 @@ public sealed class DataSourceFactory : IDataSourceFactory
 
             case TargetSystem.ShopWare:
                 return new ShopWareDataSource(hcf, potentiallyInvalidConnectionString);
+
+            case TargetSystem.TekMetric:
+                return new TekMetricDataSource(hcf, potentiallyInvalidConnectionString);
+
+            case TargetSystem.ShopMonkey:
+                return new ShopMonkeyDataSource(hcf, potentiallyInvalidConnectionString);
 
             case TargetSystem.Protractor:
                 return new ProtractorDataSource { ConnectionString = potentiallyInvalidConnectionString };
@@ -112,6 +120,12 @@ public sealed class DataSourceFactory : IDataSourceFactory
 
             case TargetSystem.ShopWare:
                 return ShopWareDataSource.PrototypeConfig;
+
+            case TargetSystem.TekMetric:
+                return TekMetricDataSource.PrototypeConfig;
+
+            case TargetSystem.ShopMonkey:
+                return ShopMonkeyDataSource.PrototypeConfig;
 
             case TargetSystem.Protractor:
                 return ProtractorDataSource._defaultConfig;
