@@ -57,7 +57,7 @@ public class ViewModelLocator
         services.AddSingleton<ISqlServerTester>(_ => DefaultSqlServerTester.Instance);
         services.AddSingleton<ISqlServerEnumerator>(_ => SqlDataSourceEnumerator2.Instance);
 
-        services.AddSingleton<ISqlServerUtilityService, DefaultSqlServerUtilityService>();
+        services.AddSingleton<Data.SqlServer.ISqlServerUtilityService, DefaultSqlServerUtilityService>();
 
         services.AddSingleton<IDalrevoDviWebServiceClient, DalrevoDviServiceClient>();
     }

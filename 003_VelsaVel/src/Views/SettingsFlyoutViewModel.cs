@@ -522,7 +522,7 @@ namespace VelsaVel.Views {
             IDialogCoordinator metroDialogService,
             IFileDialogService fileDialogService,
             ITimerService timerService,
-            ISqlServerUtilityService sqlServerUtility,
+            Data.SqlServer.ISqlServerUtilityService sqlServerUtility,
             ISqlServerTester sqlServerTester,
             IErrorDisplayService errorDisplay,
             IErrorLoggerService errorLogger,
