@@ -36,5 +36,7 @@ namespace Meldanor.Utility
         public static decimal? GetNullableDecimal(this IDataRecord record, string name) => record.GetNullableDecimal(record.GetOrdinal(name));
         public static DateTime? GetNullableDateTime(this IDataRecord record, string name) => record.GetNullableDateTime(record.GetOrdinal(name));
         public static Guid? GetNullableGuid(this IDataRecord record, string name) => record.GetNullableGuid(record.GetOrdinal(name));
+        /// <summary>The date part of the named date/time column.</summary>
+        public static DateTime GetDate(this IDataRecord record, string name) => record.GetDateTime(record.GetOrdinal(name)).Date;
     }
 }

@@ -18,5 +18,10 @@ namespace Meldanor.Utility
 			value = default;
 			return false;
 		}
+
+		/// <summary>Parses a member name of <typeparamref name="TEnum"/>, matching case exactly; an undefined number fails.</summary>
+		public static Boolean TryParse<TEnum>( String? text, out TEnum value )
+			where TEnum : struct, Enum
+			=> TryParse( text, ignoreCase: false, requireDefined: true, out value );
 	}
 }

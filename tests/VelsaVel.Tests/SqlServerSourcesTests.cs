@@ -70,6 +70,14 @@ public class SqlServerSourcesTests
     }
 
     [Fact]
+    public void ROWriter_RO_numbers_lose_their_leading_zeros_for_the_hub_but_keep_the_Q_prefix()
+    {
+        Assert.Equal("Q5", WorkOrdersRow.TrimROWriterRONO("Q0000005"));
+        Assert.Equal("120", WorkOrdersRow.TrimROWriterRONO(" 000120 "));
+        Assert.Throws<ArgumentException>(() => WorkOrdersRow.TrimROWriterRONO(" "));
+    }
+
+    [Fact]
     public void Connection_strings_need_a_server_a_database_and_a_login()
     {
         SqlConnectionParams p = SqlConnectionParams.Parse("Data Source=shop\\SQLEXPRESS;Initial Catalog=ROWriter;User ID=velsavel;Password=pw;Connect Timeout=7");
@@ -104,6 +112,7 @@ public class SqlServerSourcesTests
             [TargetSystem.MaxxTraxx] = typeof(MaxxTraxxDataSource),
             [TargetSystem.TcsTirePower] = typeof(TcsTirePowerDataSource),
             [TargetSystem.Vast] = typeof(VastDataSource),
+            [TargetSystem.ROWriterSql] = typeof(ROWriterSqlDataSource),
         };
         foreach (var pair in expected)
         {
@@ -113,6 +122,9 @@ public class SqlServerSourcesTests
             Assert.Single(factory.GetDiscoveryServicesForTargetSystem(pair.Key));
             Assert.Equal(pair.Key, DataSourceFactory.GetDefaultConfig(pair.Key).TargetSystem);
         }
+
+        // The service's Welnerex loop runs only for sources that are IWelnerexDataSource.
+        Assert.IsAssignableFrom<IWelnerexDataSource>(dataService.CreateDataSource(TargetSystem.ROWriterSql, "Data Source=shop", shopId: ""));
 
         DatabaseTestResult result = await dataService.TestDataSourceAsync(TargetSystem.MitchellSql, "Data Source=shop");
 

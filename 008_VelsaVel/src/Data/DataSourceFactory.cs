@@ -14,6 +14,7 @@ using VelsaVel.Data.SqlServer.AllDataServiceCenter;
 using VelsaVel.Data.SqlServer.MaxxTraxx;
 using VelsaVel.Data.SqlServer.MimeRixEnterprise;
 using VelsaVel.Data.SqlServer.Mitchell;
+using VelsaVel.Data.SqlServer.ROWriter;
 using VelsaVel.Data.SqlServer.TcsTirePower;
 using VelsaVel.Data.SqlServer.VastOffice;
 using VelsaVel.Data.WebServices;
@@ -48,6 +49,7 @@ public sealed class DataSourceFactory : IDataSourceFactory
             new MaxxTraxxDiscovery(this.sqlUtility),
             new TcsTirePowerDiscovery(this.sqlUtility),
             new VastDiscovery(this.sqlUtility),
+            new ROWriterSqlDiscovery(this.sqlUtility),
             new TractionDiscovery(),
             new TractionAdvantageDiscovery(),
             new ROWriterAccessDiscovery(),
@@ -80,6 +82,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
 
             case TargetSystem.Vast:
                 return new VastDataSource(sqlUtility, potentiallyInvalidConnectionString);
+
+            case TargetSystem.ROWriterSql:
+                return new ROWriterSqlDataSource(sqlUtility, potentiallyInvalidConnectionString);
 
             case TargetSystem.Omnique:
                 return new OmniqueDataSource(hcf, potentiallyInvalidConnectionString);
@@ -166,6 +171,9 @@ public sealed class DataSourceFactory : IDataSourceFactory
 
             case TargetSystem.Vast:
                 return VastDataSource.PrototypeConfig;
+
+            case TargetSystem.ROWriterSql:
+                return ROWriterSqlDataSource.PrototypeConfig;
 
             case TargetSystem.Omnique:
                 return OmniqueDataSource.PrototypeConfig;

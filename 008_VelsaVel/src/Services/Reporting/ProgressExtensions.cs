@@ -13,4 +13,12 @@ public static class ProgressExtensions
 
         progress.Report(args.Length == 0 ? format : string.Format(CultureInfo.CurrentCulture, format, args));
     }
+
+    /// <summary>Reports that the named step has begun.</summary>
+    public static void ReportEnter(this IProgress<string> progress, string name)
+    {
+        if (progress == null) throw new ArgumentNullException(nameof(progress));
+
+        progress.Report("Entering " + name + ".");
+    }
 }

@@ -39,9 +39,9 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 				operationId				: newAppointment.OperationId,
 				welnerexAppointmentId		: newAppointment.WelnerexAppointmentId,
 				welnerexAppointmentVersion	: newAppointment.WelnerexAppointmentVersion,
-				durationMs				: null,
+				timeTakenMS				: null,
 				error					: null,
-				forROWriter				: receipt
+				fromROWriter				: receipt
 			);
 			return result;
 		}
@@ -93,8 +93,8 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			var appointment		= new WelnerexAppointment_ROWriter_UpDto(
 				custNo				: rdr.GetString( "Appoint_CUST_NO"				),	//	nvarchar(6)	, @custNo
 				vehNo				: rdr.GetString( "Appoint_VEH_NO"				),	//	nvarchar(6)	, @vehNo
-				customerCSGuid		: rdr.GetGuid( "Appoint_CSGUID"					),	//	uniqueidentifier
-				customerLicNo		: rdr.GetInt32( "Appoint_LICNO"					),	//	int
+				csGuid		: rdr.GetGuid( "Appoint_CSGUID"					),	//	uniqueidentifier
+				licNo		: rdr.GetInt32( "Appoint_LICNO"					),	//	int
 				rowGuid				: rdr.GetGuid( "Appoint_row_GUID"				),	//	uniqueidentifier
 				roVersion			: rdr.GetInt64( "RowVersion_New_Int64"			),	//	timestamp					( timestamp converted to bigint via ::CONVERT( bigint, col ) )
 				date				: (DateTime)rdr.GetDate( "Appoint_DATE"			),	//	datetime	, @date
@@ -106,7 +106,7 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			);
 
 			var result			= new WelnerexAppointmentInsert_ROWriter_ReceiptDto(
-				appointment			: appointment
+				current			: appointment
 			);
 			return result;
 
@@ -156,17 +156,17 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			catch ( SqlException sqlEx )
 			{
 				var error		= new WelnerexEntityUpdate_ReceiptErrorDto(
-					kind				: UpdateErrorKind.ConnectionOrTimeout,
-					message				: sqlEx.Message + $" (SqlException.Number: { sqlEx.Number }, LineNumber: { sqlEx.LineNumber }, Class: { sqlEx.Class })",
-					hasInnerException	: true
+					errorKind				: UpdateErrorKind.CrmUnavailable,
+					errorDetails				: sqlEx.Message + $" (SqlException.Number: { sqlEx.Number }, LineNumber: { sqlEx.LineNumber }, Class: { sqlEx.Class })",
+					didRollback	: false
 				);
 
 				var result		= new WelnerexLaborItem_ReceiptDto(
 					welnerexLaborItemId		: newLaborItem.WelnerexLaborItemId,
 					welnerexLaborItemVersion: newLaborItem.WelnerexLaborItemVersion,
-					durationMs			: null,
+					timeTakenMS			: null,
 					error				: error,
-					forROWriter			: null
+					fromROWriter			: null
 				);
 				return result;
 			}
@@ -262,9 +262,9 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 					var result		= new WelnerexLaborItem_ReceiptDto(
 						welnerexLaborItemId		: newLaborItem.WelnerexLaborItemId,
 						welnerexLaborItemVersion: newLaborItem.WelnerexLaborItemVersion,
-						durationMs			: null,
+						timeTakenMS			: null,
 						error				: null,
-						forROWriter			: forROWriter
+						fromROWriter			: forROWriter
 					);
 					return result;
 				}
@@ -272,33 +272,33 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			catch ( SqlException sqlEx )
 			when ( IsLaborItemInsertError( sqlEx, out var laborItemError ) )
 			{
-				// Missing rows map to NotFound, and a closed or unexpected RO state maps to
-				// Conflict. Option, item-number and validity failures map to FailedUnexpectedly.
+				// Missing rows map to ConflictGone, and a closed or unexpected RO state maps to
+				// NontransientConflict. Option, item-number and validity failures map to Other.
 				// Each message keeps the enum name as a prefix.
 				var ( updateErrorKind, errorMessage ) = laborItemError switch
 				{
-					LaborItemInsertError.DboRONotFound			=> (	UpdateErrorKind.NotFound				,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.DboRONotFound       )}: {sqlEx.Message}"	),
-					LaborItemInsertError.DboROIsClosed			=> (	UpdateErrorKind.Conflict				,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.DboROIsClosed       )}: {sqlEx.Message}"	),
-					LaborItemInsertError.OptionsInvalid			=> (	UpdateErrorKind.FailedUnexpectedly		,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.OptionsInvalid      )}: {sqlEx.Message}"	),
-					LaborItemInsertError.DboLaborOpNotFound		=> (	UpdateErrorKind.NotFound				,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.DboLaborOpNotFound  )}: {sqlEx.Message}"	),
-					LaborItemInsertError.ItemNoGenFailed		=> (	UpdateErrorKind.FailedUnexpectedly		,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.ItemNoGenFailed     )}: {sqlEx.Message}"	),
-					LaborItemInsertError.DboROUnexpected		=> (	UpdateErrorKind.Conflict				,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.DboROUnexpected     )}: {sqlEx.Message}"	),
-					LaborItemInsertError.DboROIsInvalid			=> (	UpdateErrorKind.FailedUnexpectedly		,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.DboROIsInvalid      )}: {sqlEx.Message}"	),
+					LaborItemInsertError.DboRONotFound			=> (	UpdateErrorKind.ConflictGone				,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.DboRONotFound       )}: {sqlEx.Message}"	),
+					LaborItemInsertError.DboROIsClosed			=> (	UpdateErrorKind.NontransientConflict				,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.DboROIsClosed       )}: {sqlEx.Message}"	),
+					LaborItemInsertError.OptionsInvalid			=> (	UpdateErrorKind.Other		,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.OptionsInvalid      )}: {sqlEx.Message}"	),
+					LaborItemInsertError.DboLaborOpNotFound		=> (	UpdateErrorKind.ConflictGone				,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.DboLaborOpNotFound  )}: {sqlEx.Message}"	),
+					LaborItemInsertError.ItemNoGenFailed		=> (	UpdateErrorKind.Other		,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.ItemNoGenFailed     )}: {sqlEx.Message}"	),
+					LaborItemInsertError.DboROUnexpected		=> (	UpdateErrorKind.NontransientConflict				,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.DboROUnexpected     )}: {sqlEx.Message}"	),
+					LaborItemInsertError.DboROIsInvalid			=> (	UpdateErrorKind.Other		,	$"{nameof( LaborItemInsertError )}.{nameof( LaborItemInsertError.DboROIsInvalid      )}: {sqlEx.Message}"	),
 															_	=> throw ExhaustiveMatching.ExhaustiveMatch.Failed( laborItemError )
 				};
 
 				var error		= new WelnerexEntityUpdate_ReceiptErrorDto(
-					kind				: updateErrorKind,
-					message				: errorMessage,
-					hasInnerException	: true
+					errorKind				: updateErrorKind,
+					errorDetails				: errorMessage,
+					didRollback	: false
 				);
 
 				var result		= new WelnerexLaborItem_ReceiptDto(
 					welnerexLaborItemId		: newLaborItem.WelnerexLaborItemId,
 					welnerexLaborItemVersion: newLaborItem.WelnerexLaborItemVersion,
-					durationMs			: null,
+					timeTakenMS			: null,
 					error				: error,
-					forROWriter			: null
+					fromROWriter			: null
 				);
 				return result;
 			}
@@ -343,8 +343,8 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 				;
 
 			var result			= new WelnerexLaborOpsGraph_UpDto(
-				opCategories		: opCategories,
-				ops					: laborOps
+				laborCategories		: opCategories,
+				laborOps					: laborOps
 			);
 
 			return result;
@@ -356,15 +356,15 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 					.Distinct()
 					.Select( t =>
 						new WelnerexLaborOpCategory_UpDto(
-							description		: t.Item5,
-							code			: t.LaboropCatagory,
-							forROWriter		: new(
-								laborOpCatagory		: t.LaboropCatagory,
-								laborOpDescript		: t.Item5,
-								laborOpInactive		: t.Item6,
-								laborOpRowGuid		: t.CategoryRowGuid,
-								laborOpCsguid		: t.CategoryCsguid,
-								laborOpLicno		: t.CategoryLicno
+							displayName		: t.Item5,
+							displayCode			: t.LaboropCatagory,
+							fromROWriter		: new(
+								catagory			: t.LaboropCatagory,
+								description			: t.Item5,
+								inactive			: t.Item6,
+								rowGuid				: t.CategoryRowGuid,
+								csGuid				: t.CategoryCsguid,
+								licNo				: t.CategoryLicno
 							)
 						)
 					)
@@ -391,7 +391,7 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			cmd.CommandText	= ROWriterWelnerexQueries.GetUpdateROWriterNoteSql(
 				fieldName		: workOrderNote.FieldName,
 				editMode		: workOrderNote.EditMode,
-				targetEntity	: "RO"
+				dboTableName	: "RO"
 			);
 
 			cmd.AddInParameter( "@newValue"			, workOrderNote.Text	);
@@ -401,19 +401,18 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			var ( oldValue, oldRowVersion, newValue, newRowVersion )	= await cmd.ReadSingleAsync( ReadUpdatedNote, cancellationToken ).ConfigureAwait( continueOnCapturedContext: false );
 
 			// The old version reported is the one the caller sent, not the one the database
-			// returned. The field named oldValue carries the new text, and an empty string stands
-			// in for null.
+			// returned. The text carries the new value, and an empty string stands in for null.
 			var forROWriter		= new WelnerexWorkOrderNote_ROWriter_ReceiptDto(
-				oldRowVersion		: roWorkOrderDto.RowVersion,
-				newRowVersion		: newRowVersion,
-				oldValue			: newValue ?? string.Empty
+				rowVersionDown		: roWorkOrderDto.RowVersion,
+				rowVersionUp		: newRowVersion,
+				text			: newValue ?? string.Empty
 			);
 			var receipt			= new WelnerexWorkOrderNote_ReceiptDto(
 				welnerexWorkOrderNoteId		: workOrderNote.WelnerexWorkOrderNoteId,
 				welnerexWorkOrderNoteVersion: workOrderNote.WelnerexWorkOrderNoteVersion,
-				durationMs				: null,
+				timeTakenMS				: null,
 				error					: null,
-				forROWriter				: forROWriter
+				fromROWriter				: forROWriter
 			);
 			return receipt;
 		}
@@ -439,7 +438,7 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			cmd.CommandText	= ROWriterWelnerexQueries.GetUpdateROWriterNoteSql(
 				fieldName		: "VNOTES",
 				editMode		: vehicleNote.EditMode,
-				targetEntity	: "Vehicle"
+				dboTableName	: "Vehicle"
 			);
 
 			cmd.AddInParameter( "@newValue"			, vehicleNote.Text	);
@@ -449,16 +448,16 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			var ( oldValue, oldRowVersion, newValue, newRowVersion )	= await cmd.ReadSingleAsync( ReadUpdatedNote, cancellationToken ).ConfigureAwait( continueOnCapturedContext: false );
 
 			var forROWriter		= new WelnerexVehicleNote_ROWriter_ReceiptDto(
-				oldRowVersion		: vehicleNote.ForROWriter.RowVersion,
-				newRowVersion		: newRowVersion,
-				oldValue			: newValue ?? string.Empty
+				rowVersionDown		: vehicleNote.ForROWriter.RowVersion,
+				rowVersionUp		: newRowVersion,
+				text			: newValue ?? string.Empty
 			);
 			var receipt			= new WelnerexVehicleNote_ReceiptDto(
 				welnerexVehicleNoteId		: vehicleNote.WelnerexVehicleNoteId,
 				welnerexVehicleNoteVersion	: vehicleNote.WelnerexVehicleNoteVersion,
-				durationMs				: null,
+				timeTakenMS				: null,
 				error					: null,
-				forROWriter				: forROWriter
+				fromROWriter				: forROWriter
 			);
 			return receipt;
 		}
@@ -484,7 +483,7 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			cmd.CommandText	= ROWriterWelnerexQueries.GetUpdateROWriterNoteSql(
 				fieldName		: "CNOTES",
 				editMode		: customerNote.EditMode,
-				targetEntity	: "Customer"
+				dboTableName	: "Customer"
 			);
 
 			cmd.AddInParameter( "@newValue"			, customerNote.Text	);
@@ -494,16 +493,16 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			var ( oldValue, oldRowVersion, newValue, newRowVersion )	= await cmd.ReadSingleAsync( ReadUpdatedNote, cancellationToken ).ConfigureAwait( continueOnCapturedContext: false );
 
 			var forROWriter		= new WelnerexCustomerNote_ROWriter_ReceiptDto(
-				oldRowVersion		: customerNote.ForROWriter.RowVersion,
-				newRowVersion		: newRowVersion,
-				oldValue			: newValue ?? string.Empty
+				rowVersionDown		: customerNote.ForROWriter.RowVersion,
+				rowVersionUp		: newRowVersion,
+				text			: newValue ?? string.Empty
 			);
 			var receipt			= new WelnerexCustomerNote_ReceiptDto(
 				welnerexCustomerNoteId		: customerNote.WelnerexCustomerNoteId,
 				welnerexCustomerNoteVersion	: customerNote.WelnerexCustomerNoteVersion,
-				durationMs				: null,
+				timeTakenMS				: null,
 				error					: null,
-				forROWriter				: forROWriter
+				fromROWriter				: forROWriter
 			);
 			return receipt;
 		}
@@ -537,11 +536,11 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			progress?.ReportFmt( "Got ShopDbFields values." );
 
 			var result			= new WelnerexShopDbContext_UpDto(
-				asOf					: DateTimeOffset.Now,
-				forROWriter				: new(
-					statuses				: statList,
+				localTime					: DateTimeOffset.Now,
+				fromROWriter				: new(
+					fields					: dbFields,
 					users					: users,
-					dbFields				: dbFields
+					workOrderStatus			: statList
 				)
 			);
 			return result;
@@ -605,9 +604,9 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 				mileage					: row1_Entity.Mileage,
 				inspection				: row1_Entity.Inspection,
 				summaryBreakout			: row1_Entity.Summarybreakout,
-				options					: row2_S2.OptionsString,
-				askMileageOpen			: row2_S2.AskMileageopen,
-				askMileageClose			: row2_S2.AskMileageclose
+				optionsString					: row2_S2.OptionsString,
+				mileageAskOnOpen			: row2_S2.AskMileageopen,
+				mileageAskOnClose			: row2_S2.AskMileageclose
 			);
 			return result;
 		}
@@ -630,15 +629,15 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 				var receipt	= await UpdateVehicleImplAsync( vehicleUpdate, cancellationToken ).ConfigureAwait( continueOnCapturedContext: false );
 
 				// The elapsed time is computed but not put into the receipt on success; only the
-				// failure path reports durationMs.
+				// failure path reports timeTakenMS.
 				var _		= sw.Stop2().TotalMilliseconds.ToInt32Floor();
 
 				var result	= new WelnerexVehicleUpdate_ReceiptDto(
 					welnerexVehicleId		: vehicleUpdate.WelnerexVehicleId,
 					welnerexVehicleVersion	: vehicleUpdate.WelnerexVehicleVersion,
-					durationMs			: null,
+					timeTakenMS			: null,
 					error				: null,
-					forROWriter			: receipt
+					fromROWriter			: receipt
 				);
 				return result;
 			}
@@ -648,9 +647,9 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 				var result	= new WelnerexVehicleUpdate_ReceiptDto(
 					welnerexVehicleId		: vehicleUpdate.WelnerexVehicleId,
 					welnerexVehicleVersion	: vehicleUpdate.WelnerexVehicleVersion,
-					durationMs			: millis,
+					timeTakenMS			: millis,
 					error				: ToErrorReceipt( sqlEx ),
-					forROWriter			: null
+					fromROWriter			: null
 				);
 				return result;
 			}
@@ -769,28 +768,28 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 		private static WelnerexVehicleUpdate_ROWriter_ReceiptDto ReadVehicleUpdateReceipt( SqlDataReader rdr )
 		{
 			var forVehicle			= new WelnerexVehicle_ROWriter_UpDto(
-				vehicleNo			: rdr.GetString( "Vehicle_VEH_NO" ),			//	nvarchar(6)
-				customerNo			: rdr.GetNullableString( "Vehicle_CUST_NO" ),	//	nvarchar(6)
+				vehNo			: rdr.GetString( "Vehicle_VEH_NO" ),			//	nvarchar(6)
+				custNo			: rdr.GetNullableString( "Vehicle_CUST_NO" ),	//	nvarchar(6)
 				fleetNo				: rdr.GetNullableString( "Vehicle_FLEET_NO" ),	//	nvarchar(6)
 
-				makeCode			: rdr.GetString( "Vehicle_MAKE" ),				//	nvarchar(6)
+				make			: rdr.GetString( "Vehicle_MAKE" ),				//	nvarchar(6)
 				makeDesc			: null,
-				makeDescSql			: rdr.GetString( "Vehicle_MAKEDESC" ),			//	nvarchar(30)	( from dbo.MakeName.DESC )
+				makeNameDesc			: rdr.GetString( "Vehicle_MAKEDESC" ),			//	nvarchar(30)	( from dbo.MakeName.DESC )
 				engine				: rdr.GetNullableString( "Vehicle_ENGINE" ),	//	nvarchar(30)
 				trans				: rdr.GetNullableString( "Vehicle_TRANS" ),		//	nvarchar(30)
 
-				customerCSGuid		: rdr.GetGuid( "Vehicle_CSGUID" ),				//	uniqueidentifier
-				customerLicNo		: rdr.GetInt32( "Vehicle_LICNO" ),				//	int
+				csGuid		: rdr.GetGuid( "Vehicle_CSGUID" ),				//	uniqueidentifier
+				licNo		: rdr.GetInt32( "Vehicle_LICNO" ),				//	int
 				rowGuid				: rdr.GetGuid( "Vehicle_row_GUID" ),			//	uniqueidentifier
-				roVersion			: rdr.GetInt64( "RowVersion_New_Int64" ),		//	timestamp				( timestamp converted to bigint via ::CONVERT( bigint, col ) )
+				rowVersion			: rdr.GetInt64( "RowVersion_New_Int64" ),		//	timestamp				( timestamp converted to bigint via ::CONVERT( bigint, col ) )
 
-				vehnotes			: rdr.GetNullableString( "Vehicle_VNOTES" )		//	nvarchar(max)
+				vNotes			: rdr.GetNullableString( "Vehicle_VNOTES" )		//	nvarchar(max)
 			);
 
 			var result		= new WelnerexVehicleUpdate_ROWriter_ReceiptDto(
-				oldRowVersion	: rdr.GetInt64( "RowVersion_Dto"		),	//	bigint
-				oldRoVersion	: rdr.GetInt64( "RowVersion_Old_Int64"	),	//	timestamp	( timestamp converted to bigint via ::CONVERT( bigint, col ) )
-				forVehicle		: forVehicle
+				rowVersionDown	: rdr.GetInt64( "RowVersion_Dto"		),	//	bigint
+				rowVersionBefore	: rdr.GetInt64( "RowVersion_Old_Int64"	),	//	timestamp	( timestamp converted to bigint via ::CONVERT( bigint, col ) )
+				current		: forVehicle
 			);
 			return result;
 		}
@@ -877,8 +876,8 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			);
 
 			var result			= new WorkOrderGraph(
-				asOf				: null,
-				forROWriter			: forROWriter
+				qpcToken				: null,
+				inner			: forROWriter
 			);
 			return result;
 		}
@@ -905,9 +904,9 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 				var result	= new WelnerexWorkOrderUpdate_ReceiptDto(
 					welnerexWorkOrderId		: workOrderUpdate.WelnerexWorkOrderId,
 					welnerexWorkOrderVersion: workOrderUpdate.WelnerexWorkOrderVersion,
-					durationMs			: millis,
+					timeTakenMS			: millis,
 					error				: null,
-					forROWriter			: receipt
+					fromROWriter			: receipt
 				);
 				return result;
 			}
@@ -917,9 +916,9 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 				var result	= new WelnerexWorkOrderUpdate_ReceiptDto(
 					welnerexWorkOrderId		: workOrderUpdate.WelnerexWorkOrderId,
 					welnerexWorkOrderVersion: workOrderUpdate.WelnerexWorkOrderVersion,
-					durationMs			: millis,
+					timeTakenMS			: millis,
 					error				: ToErrorReceipt( sqlEx ),
-					forROWriter			: null
+					fromROWriter			: null
 				);
 				return result;
 			}
@@ -976,7 +975,7 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 				recommends			: rdr.GetNullableString( "RO_RECOMENDS" ),
 				comments			: rdr.GetNullableString( "RO_COMMENTS" ),
 				concerns			: rdr.GetNullableString( "RO_CONCERNS" ),
-				fTNotes				: rdr.GetNullableString( "RO_FTNotes" )
+				ftNotes				: rdr.GetNullableString( "RO_FTNotes" )
 			).ToList();
 
 			var recNo				= rdr.GetString( "RO_RO_NO" );
@@ -991,12 +990,12 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			var recMileageIn		= rdr.GetNullableString( "RO_MileageIn" );
 
 			var forROWriter			= new WelnerexWorkOrder_ROWriter_UpDto(
-				customerCSGuid		: recCsGuid,
-				customerLicNo		: recLicNo,
+				csGuid		: recCsGuid,
+				licNo		: recLicNo,
 				rowGuid				: recRowGuid,
 
-				recNo				: recNo,
-				roVersion			: recReceived,
+				roNo				: recNo,
+				rowVersion			: recReceived,
 
 				custNo				: recCustomer,
 				vehNo				: recVehicle,
@@ -1005,7 +1004,7 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 				primaryTech			: recTech,
 
 				status				: recStatus,
-				active				: recActive,
+				rEC_Status				: recActive,
 
 				milage				: recMilage,
 				mileageIn			: recMileageIn,
@@ -1013,15 +1012,15 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			);
 
 			var result				= new WelnerexWorkOrderUpdate_ROWriter_ReceiptDto(
-				statusOld				: statusOld,
-				oldRowVersion			: rowVersionDto,
-				oldRoVersion			: rowVersionOld,
-				forWorkOrder			: forROWriter
+				statusBefore				: statusOld,
+				rowVersionDown			: rowVersionDto,
+				rowVersionBefore			: rowVersionOld,
+				current			: forROWriter
 			);
 			return result;
 		}
 
-		public WelnerexTargetSystem WelnerexTargetSystem => WelnerexTargetSystem.ROWriterSql;
+		public WelnerexTargetSystem WelnerexTargetSystem => WelnerexTargetSystem.ROWriterSqlServer;
 
 		private async Task<SqlConnection> OpenConnectionAsync( CancellationToken cancellationToken )
 		{
@@ -1031,33 +1030,33 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 
 		/// <summary>
 		/// Classification is tried in a fixed order, connection errors first and then transient
-		/// errors, so an error matching both is reported as ConnectionOrTimeout. Anything else
-		/// becomes FailedUnexpectedly.
+		/// errors, so an error matching both is reported as CrmUnavailable. Anything else
+		/// becomes Other.
 		/// </summary>
 		private static WelnerexEntityUpdate_ReceiptErrorDto ToErrorReceipt( SqlException sqlEx )
 		{
 			if ( SqlErrorClassifier.IsConnectionError( sqlEx ) )
 			{
 				return new WelnerexEntityUpdate_ReceiptErrorDto(
-					kind				: UpdateErrorKind.ConnectionOrTimeout,
-					message				: sqlEx.WriteTo(),
-					hasInnerException	: false
+					errorKind				: UpdateErrorKind.CrmUnavailable,
+					errorDetails				: sqlEx.WriteTo(),
+					didRollback	: false
 				);
 			}
 			else if ( SqlErrorClassifier.IsTransient( sqlEx ) )
 			{
 				return new WelnerexEntityUpdate_ReceiptErrorDto(
-					kind				: UpdateErrorKind.Transient,
-					message				: sqlEx.WriteTo(),
-					hasInnerException	: false
+					errorKind				: UpdateErrorKind.OtherTransient,
+					errorDetails				: sqlEx.WriteTo(),
+					didRollback	: false
 				);
 			}
 			else
 			{
 				return new WelnerexEntityUpdate_ReceiptErrorDto(
-					kind				: UpdateErrorKind.FailedUnexpectedly,
-					message				: sqlEx.WriteTo(),
-					hasInnerException	: false
+					errorKind				: UpdateErrorKind.Other,
+					errorDetails				: sqlEx.WriteTo(),
+					didRollback	: false
 				);
 			}
 		}
@@ -1089,14 +1088,14 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			var result			= await GetShopDbIdentsImplAsync( cancellationToken ).ConfigureAwait( continueOnCapturedContext: false );
 
 			var dto				= new WelnerexShopDbIdents(
-				forROWriter			: new(
+				fromROWriter			: new(
 					licNo						: result.licNo,
-					created						: result.created,
-					dalrevoShopDbTag				: result.dalrevoShopDbTag,
+					dbCreated					: result.created,
+					dalrevoTagExtendedProperty	: result.dalrevoShopDbTag,
 					serviceBrokerGuid			: result.serviceBrokerGuid,
-					serverName					: result.serverName,
-					versionRelease				: result.rec.ReleaseVer,
-					versionDate					: result.rec.ReleaseDate
+					serverNameProperty			: result.serverName,
+					appSchemaReleaseVersion		: result.rec.ReleaseVer,
+					appSchemaReleaseDate		: result.rec.ReleaseDate
 				)
 			);
 
@@ -1266,15 +1265,15 @@ WHERE
 			var licNo				= rdr.GetInt32( "LICNO" );
 
 			var userDto				= new WelnerexUser_ROWriter_UpDto(
-				userTable				: tableName,
-				userIdent				: identifier,
-				userDescription			: displayName,
-				userInactive			: inactive,
-				userHidden				: hidden,
+				tableName				: tableName,
+				identifier				: identifier,
+				displayName			: displayName,
+				inactive			: inactive,
+				hidden				: hidden,
 				rowGuid					: rowGuid,
-				roVersion				: roVersion,
-				shopCsGuid				: csGuid,
-				shopLicNo				: licNo
+				rowVersion				: roVersion,
+				csGuid				: csGuid,
+				licNo				: licNo
 			);
 			return userDto;
 		}
@@ -1344,11 +1343,11 @@ FROM
 			var linqList	= tempList
 				.OrderBy( r => r.PhysLoc )
 				.Select( ( r, idx ) => new WelnerexWorkOrderStatusValue_ROWriter_UpDto(
-					index				: idx,
-					status				: r.Status,
+					implicitNumber				: idx,
+					statusDesc				: r.Status,
 					hidden				: r.Hidden,
 					rowGuid				: r.RowGuid,
-					roVersion			: r.RoVersion,
+					rowVersion			: r.RoVersion,
 					csGuid				: r.CsGuid,
 					licNo				: r.LicNo
 				) )
@@ -1473,7 +1472,7 @@ FROM
 		/// </summary>
 		public Task<IReadOnlyList<DataSourceDefaultConfig>> GetConfigDefaultsAsync( long token, bool networkDiscovery, CancellationToken cancellationToken )
 		{
-			var result = this.sqlUtility.GetSqlServerConfigDefaultsAsync( token, networkDiscovery, prototypeConfig: ROWriterSqlDataSource.PrototypeConfig, requiredTables: ROWriterSqlDataSource.RequiredTables, cancellationToken: cancellationToken );
+			var result = this.sqlUtility.GetSqlServerConfigDefaultsAsync( token, networkDiscovery, defaultConfig: ROWriterSqlDataSource.PrototypeConfig, requiredTables: ROWriterSqlDataSource.RequiredTables, cancellationToken: cancellationToken );
 			return result;
 		}
 
@@ -1547,7 +1546,7 @@ FROM
 			var result		= RepairOrderStatus.FromEnum(
 				value,
 				row.Count,
-				isModifiable: value == ROWriterStatus.ROWip
+				isDataSourceDefault: value == ROWriterStatus.ROWip
 			);
 			return result;
 		}

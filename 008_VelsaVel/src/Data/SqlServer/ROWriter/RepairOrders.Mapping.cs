@@ -75,9 +75,9 @@ namespace VelsaVel.Data.SqlServer.ROWriter {
             var vehicleStateU = @this.VehicleState;
             var vehicleLicenseU = @this.VehicleLicense;
             var vehicleVinU = @this.VehicleVin;
-            // Promised range, closed-on, started-on, deductible, estimated cost and total sale
-            // price are always null here. The promised date goes in repairOrderPromisedDate, and
-            // RoPayDate goes in as the closed date.
+            // The model has no promised range, started-on date, deductible, estimated cost or
+            // total sale price. RoRodate goes in as the finished (delivered) date, and RoPayDate as
+            // the paid (closed) date.
             return new RepairOrder(
                 repairOrderId,
                 repairOrderPkPrefix,
@@ -92,25 +92,18 @@ namespace VelsaVel.Data.SqlServer.ROWriter {
                 vehicleModelYearU,
                 vehicleOdometerU,
                 customerPhoneNumbersU,
-                promisedOnEarliest: null,
-                promisedOnLatest: null,
-                repairOrderCreatedU,
-                repairOrderClosedOn: null,
-                repairOrderDeliveredOn,
-                repairOrderArrivedOn,
-                repairOrderStartedOn: null,
-                repairOrderClosedDate,
-                repairOrderPromisedDate,
-                deductible: null,
-                estimatedCost: null,
-                totalSalePrice: null,
-                customerNumber,
-                customerBusinessName,
-                customerEmailAddress,
-                vehicleNumber,
-                vehicleStateU,
-                vehicleLicenseU,
-                vehicleVinU);
+                dateCreated: repairOrderCreatedU,
+                dateFinished: repairOrderDeliveredOn,
+                dateArrived: repairOrderArrivedOn,
+                datePaid: repairOrderClosedDate,
+                datePromised: repairOrderPromisedDate,
+                customerReference: customerNumber,
+                customerBusiness: customerBusinessName,
+                customerEmail: customerEmailAddress,
+                vehicleReference: vehicleNumber,
+                vehiclePlateIssuer: vehicleStateU,
+                vehiclePlate: vehicleLicenseU,
+                vehicleVin: vehicleVinU);
         }
 
         /// <summary>

@@ -102,7 +102,7 @@ public class WorkOrdersRow
         }
     }
 
-    public (WelnerexWorkOrder_UpDto woDto, WelnerexCustomer_UpDto? cDto, WelnerexVehicle_UpDto? vDto)
+    public (WelnerexWorkOrder_UpDto WorkOrder, WelnerexCustomer_UpDto? Customer, WelnerexVehicle_UpDto? Vehicle)
         To_ExpandedWelnerexWorkOrder_UpDto(PhoneFields phoneFields, HashSet<Guid> seenEntitiesCSGUID)
     {
         // Both arguments are checked up front, because the shared set is changed by the customer
