@@ -70,6 +70,20 @@ public class SqlServerSourcesTests
     }
 
     [Fact]
+    public async Task Discovery_without_a_reachable_server_offers_the_sources_default_settings()
+    {
+        var services = new ServiceCollection();
+        services.AddHttpClient();
+        var dataService = new DefaultDataService(new DataSourceFactory(services.BuildServiceProvider().GetRequiredService<IHttpClientFactory>()));
+
+        // The data service's first discovery token is 1.
+        IReadOnlyList<VelsaVel.Config.DataSourceDefaultConfig> configs = await dataService.AutodiscoverAsync(TargetSystem.ROWriterSql);
+
+        var config = Assert.Single(configs);
+        Assert.Equal(TargetSystem.ROWriterSql, config.TargetSystem);
+    }
+
+    [Fact]
     public void ROWriter_RO_numbers_lose_their_leading_zeros_for_the_hub_but_keep_the_Q_prefix()
     {
         Assert.Equal("Q5", WorkOrdersRow.TrimROWriterRONO("Q0000005"));

@@ -37,8 +37,8 @@ namespace VelsaVel.Data.SqlServer
             // The lock makes the token check and the task swap atomic across threads.
             lock( _currentDiscoveryLock )
             {
-                // The token field starts at 1 with no task, so a first call with token 1 hits the
-                // null check and throws.
+                // The token field starts at 0, below any valid token, so the first call always
+                // starts a scan.
                 if ( token != _currentDiscoveryTaskToken )
                 {
                     _currentDiscoveryTaskToken = token;
@@ -141,7 +141,7 @@ namespace VelsaVel.Data.SqlServer
         #endregion
 
         private static readonly object _currentDiscoveryLock = new object();
-        private static long _currentDiscoveryTaskToken = 1;
+        private static long _currentDiscoveryTaskToken = 0;
         private static Task<IReadOnlyList<string>> _currentDiscoveryTask;
     }
 }

@@ -7,7 +7,6 @@ using Meldanor.Utility;
 using Microsoft.Data.SqlClient;
 
 using VelsaVel.Data;
-//RDC using static VelsaVel.Data.RelationalDbConstants;
 
 #if WINDOWS
 using VelsaVel.ElevateDbUtility.Models;

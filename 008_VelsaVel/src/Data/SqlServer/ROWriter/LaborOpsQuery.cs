@@ -8,7 +8,6 @@ using Microsoft.Data.SqlClient;
 
 using VelsaVel.Data;
 
-//RDC using static VelsaVel.Data.RelationalDbConstants;
 
 #if WINDOWS
 using VelsaVel.ElevateDbUtility.Models;

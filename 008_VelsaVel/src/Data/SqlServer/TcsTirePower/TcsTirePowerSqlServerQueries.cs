@@ -8,7 +8,6 @@ using Sfcd.Utility;
 
 using VelsaVel.Model;
 
-//CMN using VelsaVel.Data.Common.TcsTirePower;
 
 namespace VelsaVel.Data.SqlServer.TcsTirePower {
 	/// <summary>

@@ -9,7 +9,6 @@ using Sfcd.Utility;
 
 using VelsaVel.Model;
 
-//CMN using VelsaVel.Data.Common.VastOffice;
 
 namespace VelsaVel.Data.SqlServer.VastOffice {
 	/// <summary>
