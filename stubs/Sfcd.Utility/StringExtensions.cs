@@ -13,9 +13,6 @@ namespace Sfcd.Utility
 		/// <summary>True when the string is neither null, empty nor only white space.</summary>
 		public static Boolean IsSet( [NotNullWhen( true )] this String? value ) => !String.IsNullOrWhiteSpace( value );
 
-		/// <summary>The string itself when it is set (see <see cref="IsSet"/>), otherwise <paramref name="fallback"/>.</summary>
-		public static String Coalesce( this String? value, String fallback ) => value.IsSet() ? value : fallback;
-
 		/// <summary>The string itself when it is set (see <see cref="IsSet"/>), otherwise null.</summary>
 		public static String? IsSetOrNull( this String? value ) => value.IsSet() ? value : null;
 
@@ -95,6 +92,14 @@ namespace Sfcd.Utility
 			return to < 0 ? value.Substring( from ) : value.Substring( from, to - from );
 		}
 
+		/// <summary>True, with the exception to throw, when the value is null, empty or only white space.</summary>
+		public static Boolean IsInvalid( this String? value, String paramName, out ArgumentException? exception ) => ArgEx.IsInvalid( value, paramName, out exception );
+
+		/// <summary>True when <paramref name="word"/> stands in the text as a whole word, compared without regard to case.</summary>
+		public static Boolean ContainsWordIns( this String value, String word ) => System.Text.RegularExpressions.Regex.IsMatch( value, @"\b" + System.Text.RegularExpressions.Regex.Escape( word ) + @"\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.CultureInvariant );
+
+		/// <summary>string.Format with the current culture.</summary>
+		public static String FormatCurrent( this String format, params Object?[] args ) => String.Format( System.Globalization.CultureInfo.CurrentCulture, format, args );
 		public static Boolean EqualsOrd( this String? value, String? other ) => String.Equals( value, other, StringComparison.Ordinal );
 
 		public static Boolean StartsWithOrd( this String value, String prefix ) => value.StartsWith( prefix, StringComparison.Ordinal );
@@ -112,5 +117,12 @@ namespace Sfcd.Utility
 
 		/// <summary>The value with its first character in lower case: "CreatedDate" gives "createdDate".</summary>
 		public static String ToCamelCase( this String value ) => value.Length == 0 ? value : Char.ToLowerInvariant( value[0] ) + value.Substring( 1 );
+
+		public static Boolean StartsWithOrd( this String value, Char c ) => value.Length > 0 && value[0] == c;
+
+		public static Boolean IsNullOrWhiteSpace( [NotNullWhen( false )] this String? value ) => String.IsNullOrWhiteSpace( value );
+
+		/// <summary>The value when it holds text, else <paramref name="other"/>.</summary>
+		public static String? Coalesce( this String? value, String? other ) => String.IsNullOrWhiteSpace( value ) ? other : value;
 	}
 }

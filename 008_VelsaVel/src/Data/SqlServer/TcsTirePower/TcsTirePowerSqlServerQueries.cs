@@ -8,7 +8,6 @@ using Sfcd.Utility;
 
 using VelsaVel.Model;
 
-using VelsaVel.Data.Common.TcsTirePower;
 
 namespace VelsaVel.Data.SqlServer.TcsTirePower {
 	/// <summary>

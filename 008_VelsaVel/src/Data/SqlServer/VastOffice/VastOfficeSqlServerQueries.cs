@@ -9,7 +9,6 @@ using Sfcd.Utility;
 
 using VelsaVel.Model;
 
-using VelsaVel.Data.Common.VastOffice;
 
 namespace VelsaVel.Data.SqlServer.VastOffice {
 	/// <summary>
