@@ -7,8 +7,10 @@ namespace VelsaVel
 	using System.Linq;
 	using CommunityToolkit.Mvvm.Input;
 	using VelsaVel.Data;
+	using Advantage.Data.Provider;
 	using VelsaVel.Data.Advantage;
 	using VelsaVel.Services;
+	using VelsaVel.Views;
 	using Sfcd.Utility;
 
 	public class AdvantageDbSettingsViewModel : DbSettingsViewModel
@@ -168,7 +170,7 @@ namespace VelsaVel
 
 		protected override void BestEffortPopulateFromConnectionStringImpl(TargetSystem targetSystem, string possiblyInvalidConnectionString)
 		{
-			if (targetSystem.GetDatabaseType() != DatabaseType.Advantage)
+			if (targetSystem.GetDatabaseType() != DatabaseType.AdvantageDb)
 			{
 				throw new ArgumentOutOfRangeException(nameof(targetSystem), targetSystem, "TargetSystem must be an AdvantageDB-based CRM.");
 			}

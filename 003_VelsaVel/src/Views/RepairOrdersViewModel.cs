@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Input;
 using VelsaVel.Services;
-using VelsaVel.Services.DataSource;
 using VelsaVel.Services.ErrorLogging;
 using VelsaVel.Services.RepairOrderTracking;
 using VelsaVel.Services.DalrevoWebServices;
@@ -471,7 +470,7 @@ namespace VelsaVel.Views
 
         public bool ShowPhoneNumbers => effectiveConfig.ShowPhoneNumbers;
 
-        public bool PhoneLinksEnabled => effectiveConfig.PhoneLinkMode != PhoneMode.None;
+        public bool PhoneLinksEnabled => effectiveConfig.PhoneLinkMode != PhoneLinkMode.NoLinks;
 
         /// <summary>
         /// Raised after the config changes, since these properties read the config directly and
