@@ -4,7 +4,7 @@ namespace VelsaVel
     /// Marks a private constructor's first parameter, so its signature stays apart from the public
     /// overloads (e.g. RepairOrderLinks).
     /// </summary>
-    internal readonly struct Private
+    public readonly struct Private
     {
     }
 }

@@ -77,6 +77,9 @@ namespace Sfcd.Utility
 			return value.Substring( 0, Math.Max( 0, maxLength - ellipsis.Length ) ) + ellipsis;
 		}
 
+		/// <summary>The words of a search text: split at white space, empty parts dropped.</summary>
+		public static IReadOnlyList<String> SplitTerms( this String value ) => value.Split( (Char[]?)null, StringSplitOptions.RemoveEmptyEntries );
+
 		public static String Left( this String value, Int32 length ) => value.Length <= length ? value : value.Substring( 0, Math.Max( 0, length ) );
 
 		/// <summary>The last <paramref name="length"/> characters (all of a shorter string).</summary>

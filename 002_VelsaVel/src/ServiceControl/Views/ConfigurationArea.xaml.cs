@@ -12,4 +12,9 @@ public partial class ConfigurationArea : UserControl
     {
         InitializeComponent();
     }
+
+    private void ConfigurationArea_Loaded(object sender, RoutedEventArgs e)
+    {
+        ((ConfigurationAreaViewModel)DataContext).LoadedCommand.Execute(null);
+    }
 }

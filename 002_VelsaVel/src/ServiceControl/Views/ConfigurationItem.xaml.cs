@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace VelsaVel.ServiceControl.Views;
@@ -10,5 +11,10 @@ public partial class ConfigurationItem : UserControl
 	public ConfigurationItem()
 	{
 		InitializeComponent();
+	}
+
+	private void ConfigurationItem_Loaded(object sender, RoutedEventArgs e)
+	{
+		((ConfigurationItemViewModel)DataContext).LoadedCommand.Execute(null);
 	}
 }

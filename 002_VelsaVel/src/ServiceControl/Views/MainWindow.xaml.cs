@@ -1,3 +1,5 @@
+using System.ComponentModel;
+using System.Windows;
 using MahApps.Metro.Controls;
 
 namespace VelsaVel.ServiceControl.Views
@@ -11,5 +13,15 @@ namespace VelsaVel.ServiceControl.Views
         /// Builds the window declared in MainWindow.xaml.
         /// </summary>
         public MainWindow() => this.InitializeComponent();
+
+        private void MainWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((MainViewModel)this.DataContext).LoadedCommand.Execute(null);
+        }
+
+        private void MainWindow_Closing(object sender, CancelEventArgs e)
+        {
+            ((MainViewModel)this.DataContext).ClosingCommand.Execute(null);
+        }
     }
 }
