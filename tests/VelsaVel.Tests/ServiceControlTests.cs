@@ -13,8 +13,12 @@ namespace VelsaVel.Tests;
 /// The service-control app's rules that run without WPF and Windows. Event logs are Mono's local
 /// ones (MONO_EVENTLOG_TYPE=local:DIR), which EventLog reads back as real entries.
 /// </summary>
-public class ServiceControlTests
+public class ServiceControlTests : IDisposable
 {
+    private readonly string? eventLogTypeBefore = Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE");
+
+    public void Dispose() => Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", this.eventLogTypeBefore);
+
     private static void UseLocalEventLogs()
     {
         var dir = Path.Combine(Path.GetTempPath(), "VelsaVelServiceControlTests", Guid.NewGuid().ToString("N"));
