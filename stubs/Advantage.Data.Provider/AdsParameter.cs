@@ -1,27 +1,9 @@
 // Stand-in for Advantage.Data.Provider.AdsParameter (Advantage .NET Data Provider): a named command parameter.
-using System.Data;
-using System.Data.Common;
+using Stubs.Common;
 
 namespace Advantage.Data.Provider
 {
-    public sealed class AdsParameter : DbParameter
+    public sealed class AdsParameter : ProviderParameter
     {
-        public override DbType DbType { get; set; } = DbType.String;
-
-        public override ParameterDirection Direction { get; set; } = ParameterDirection.Input;
-
-        public override bool IsNullable { get; set; }
-
-        public override string ParameterName { get; set; } = string.Empty;
-
-        public override int Size { get; set; }
-
-        public override string SourceColumn { get; set; } = string.Empty;
-
-        public override bool SourceColumnNullMapping { get; set; }
-
-        public override object? Value { get; set; }
-
-        public override void ResetDbType() => this.DbType = DbType.String;
     }
 }
