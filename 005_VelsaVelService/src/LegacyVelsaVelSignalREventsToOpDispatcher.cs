@@ -81,7 +81,7 @@ namespace VelsaVel.Service
             // both handlers must be kept in step with their senders.
             if (itemType.EqualsIns("WorkOrder"))
             {
-                // itemId is parsed as an identifier, not as id text.
+                // itemId is parsed as a number, a GUID or text; "0" and "null" give no identifier.
                 var dalrevoId = DalrevoIdentifier.FromText(itemId, allowZero: false);
                 var singlePushOp = new PushLegacyRepairOrderOp(dalrevoId);
                 mainOpLoop.TryEnqueue(singlePushOp, reporting);

@@ -75,10 +75,10 @@ namespace VelsaVel.Service
             {
                 progressScope.Failed(e, "Unexpected exception caught in DoOpAsync");
                 var policy = context.OpErrPolicy;
-                // LogOnly logs and continues, FailFast ends the process at once without running
+                // Default logs and continues, FailFast ends the process at once without running
                 // finally blocks, and any other policy re-throws so the loop task faults and the
                 // service stops.
-                if (policy == OpErrPolicy.LogOnly)
+                if (policy == OpErrPolicy.Default)
                 {
                     //Swallow the exception and carry on with the next op.
                 }

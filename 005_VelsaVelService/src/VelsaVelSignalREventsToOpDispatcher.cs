@@ -89,7 +89,7 @@ namespace VelsaVel.Service
             {
                 // FromText with allowNull false rejects a missing item id; the exception then goes
                 // back to the SignalR caller instead of queuing an op.
-                var pushRepairOrderWelnerexShopDbOp = new PushRepairOrderWelnerexShopDbOp(DalrevoIdentifier.FromText(itemId, allowZero: false));
+                var pushRepairOrderWelnerexShopDbOp = new PushRepairOrderWelnerexShopDbOp(DalrevoIdentifier.FromText(itemId, allowNull: false));
                 if (!shopDbOpLoop.TryEnqueue(pushRepairOrderWelnerexShopDbOp))
                 {
                     reporting.LogNonfatal("Failed to enque PushRepairOrderWelnerexShopDbOp.");
@@ -115,7 +115,7 @@ namespace VelsaVel.Service
 
             if (StringExtensions.EqualsIns(itemType, "order") )
             {
-                var pushRepairOrderWelnerexShopDbOp = new PushRepairOrderWelnerexShopDbOp(DalrevoIdentifier.FromText(itemId, allowZero: false));
+                var pushRepairOrderWelnerexShopDbOp = new PushRepairOrderWelnerexShopDbOp(DalrevoIdentifier.FromText(itemId, allowNull: false));
                 if (!shopDbOpLoop.TryEnqueue(pushRepairOrderWelnerexShopDbOp))
                 {
                     reporting.LogNonfatal("Failed to enque PushRepairOrderWelnerexShopDbOp.");

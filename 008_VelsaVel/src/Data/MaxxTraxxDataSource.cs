@@ -124,7 +124,7 @@ namespace VelsaVel.Data
 			{
 				await c.OpenAsync( cancellationToken ).ConfigureAwait( continueOnCapturedContext: false );
 
-				// Only the StatusOpen and StatusAll keys put @status into the SQL. The parameter
+				// Only the ByStatusOpen and ByStatusAll keys put @status into the SQL. The parameter
 				// is still always added, so the command text can vary while the parameters stay
 				// the same.
 				cmd.Parameters.Add( "@status", SqlDbType.VarChar ).Value = status.DatabaseIdentifier;
@@ -350,7 +350,7 @@ WHERE
 			{
 				await c.OpenAsync( cancellationToken ).ConfigureAwait( continueOnCapturedContext: false );
 
-				// Each UNION branch carries a StatusKey that is cast straight back to
+				// Each UNION branch carries a StatusKey that _statusKeysBySqlKey maps to a
 				// MaxxTraxxStatusKey when read. Keys 0 to 3 are the fixed filters, and key 4 is
 				// one row per status value. The rows at key 4 list every value found in Schedule
 				// or in the Status table, with a count of 0 where no open appointment uses it.

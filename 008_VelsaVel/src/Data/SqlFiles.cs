@@ -7,8 +7,9 @@ namespace VelsaVel.Data
 	{
 		/// <summary>
 		/// Creates the folder if needed, then writes every bundled query and DML file into it.
-		/// AutogenceLankar has no queries, and the MaxxTraxx and VastOffice repair-order SQL is built
-		/// in code with no override file, so none of those is exported.
+		/// No query class exists for AutogenceLankar (no data source), for MaxxTraxx (its repair-order
+		/// and status SQL is written in MaxxTraxxDataSource) or for VastOffice repair orders (built by
+		/// VastOfficeSqlServerQueries); none reads an override file, so none is exported.
 		/// </summary>
 		public static void ExportInternalSqlFilesTo(DirectoryInfo outputDir)
 		{

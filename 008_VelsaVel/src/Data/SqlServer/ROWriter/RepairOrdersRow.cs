@@ -64,7 +64,7 @@ namespace VelsaVel.Data.SqlServer.ROWriter
 			// The vehicle in-service slot is filled from the order's creation time, which is never
 			// null here because Created is a non-nullable DateTime.
 			var vehInServiceDate = createdOn;
-			var vehId = DalrevoIdentifier.FromText( VehNo );
+			var vehId = DalrevoIdentifier.FromText( VehNo, trimAndToUpper: false );
 			var vehLicenseState = State;
 			var vehLicenseTag = License;
 			var vehVin = Vin;
