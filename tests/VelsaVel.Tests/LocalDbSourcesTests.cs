@@ -25,12 +25,12 @@ namespace VelsaVel.Tests
         public async Task MimeRixReadsRepairOrdersOfOneStatus()
         {
             string database = CreateFirebirdDatabase(withVehicles: true,
-                "INSERT INTO CUSTOMER (CUSTID, CUSTNAME, FIRSTNAME, LASTNAME, EMAIL, CELLNUM) VALUES (7, 'Doe, Jane', 'Jane', 'Doe', 'jane@example.com', '555-0100')",
-                "INSERT INTO CUSTOMER (CUSTID, CUSTNAME) VALUES (8, 'Cash customer')",
-                "INSERT INTO VEH (VEHID, CUSTID, MAKE, MODEL, MODELYEAR, LICENSENUM, VIN) VALUES (3, 7, 'Ford', 'F-150', 2015, 'ABC123', '1FTEW1E80FFA00001')",
-                "INSERT INTO ROH (ROID, ROSTATUS, CUSTID, VEHID, ODOMETERIN, PROMISEDDATE) VALUES (101, 'Repair Order', 7, 3, 90500, '2026-12-15 10:00:00')",
-                "INSERT INTO ROH (ROID, ROSTATUS, CUSTID, VEHID) VALUES (102, 'Repair Order', 8, NULL)",
-                "INSERT INTO ROH (ROID, ROSTATUS, CUSTID, VEHID) VALUES (103, 'Invoice', 7, 3)");
+                ("INSERT INTO CUSTOMER (CUSTID, CUSTNAME, FIRSTNAME, LASTNAME, EMAIL, CELLNUM) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)", new object[] { 7, "Doe, Jane", "Jane", "Doe", "jane@example.com", "555-0100" }),
+                ("INSERT INTO CUSTOMER (CUSTID, CUSTNAME) VALUES (@p0, @p1)", new object[] { 8, "Cash customer" }),
+                ("INSERT INTO VEH (VEHID, CUSTID, MAKE, MODEL, MODELYEAR, LICENSENUM, VIN) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6)", new object[] { 3, 7, "Ford", "F-150", 2015, "ABC123", "1FTEW1E80FFA00001" }),
+                ("INSERT INTO ROH (ROID, ROSTATUS, CUSTID, VEHID, ODOMETERIN, PROMISEDDATE) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)", new object[] { 101, "Repair Order", 7, 3, 90500, new DateTime(2026, 12, 15, 10, 0, 0) }),
+                ("INSERT INTO ROH (ROID, ROSTATUS, CUSTID, VEHID) VALUES (@p0, @p1, @p2, @p3)", new object[] { 102, "Repair Order", 8, DBNull.Value }),
+                ("INSERT INTO ROH (ROID, ROSTATUS, CUSTID, VEHID) VALUES (@p0, @p1, @p2, @p3)", new object[] { 103, "Invoice", 7, 3 }));
             try
             {
                 IDataSource source = _dataService.CreateDataSource(TargetSystem.MimeRix, MimeRixConnectionString(database), shopId: null);
@@ -151,7 +151,7 @@ namespace VelsaVel.Tests
             return new FbConnectionStringBuilder { DataSource = "127.0.0.1", Port = 3050, Database = database, UserID = "SYSDBA", Password = password, Pooling = false }.ToString();
         }
 
-        private static string CreateFirebirdDatabase(bool withVehicles, params string[] inserts)
+        private static string CreateFirebirdDatabase(bool withVehicles, params (string Sql, object[] Values)[] inserts)
         {
             string database = Path.Combine(Path.GetTempPath(), "velsavel-mimerix-" + Guid.NewGuid().ToString("N") + ".fdb");
             FbConnection.CreateDatabase(SysdbaConnectionString(database), 4096, false, true);
@@ -172,9 +172,16 @@ namespace VelsaVel.Tests
 
             using var connection = new FbConnection(SysdbaConnectionString(database));
             connection.Open();
-            foreach (string sql in ddl.Concat(inserts))
+            foreach (string sql in ddl)
             {
                 using var command = new FbCommand(sql, connection);
+                command.ExecuteNonQuery();
+            }
+            foreach (var (sql, values) in inserts)
+            {
+                using var command = new FbCommand(sql, connection);
+                for (int i = 0; i < values.Length; i++)
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
                 command.ExecuteNonQuery();
             }
 

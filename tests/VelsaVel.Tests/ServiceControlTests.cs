@@ -40,6 +40,7 @@ public class ServiceControlTests : IDisposable
         Write("Application", "OtherApp", "velsavel service failed to read", EventLogEntryType.Error);
         Write("Application", "OtherApp", "Backup done", EventLogEntryType.Information, Encoding.UTF8.GetBytes("from DALREVO Connector Service"));
         Write("DALREVO Connector", "VelsaVelService", "Pushed 3 repair orders", EventLogEntryType.Warning);
+        Write("Application", "VelsaVelSetup", "Started", EventLogEntryType.Information);
 
         var items = await new EventLogService().GetEventsAsync(EventLogPredicate.KnownPredicates, DateTime.Today.AddDays(-2), DateTime.Today.AddDays(1), CancellationToken.None);
 
@@ -47,20 +48,12 @@ public class ServiceControlTests : IDisposable
             new[] { "Application|Backup done|Informational", "Application|velsavel service failed to read|Error", "DALREVO Connector|Pushed 3 repair orders|Warning" },
             items.Select(i => $"{i.LogName}|{i.FormattedMessage}|{i.Level}").OrderBy(s => s, StringComparer.Ordinal).ToArray());
         Assert.True(items.Single(i => i.Level == EventLevel.Error).IsError);
-    }
 
-    [Fact]
-    public void Predicate_with_sources_takes_only_those_sources_ignoring_case()
-    {
-        UseLocalEventLogs();
-        Write("Application", "VelsaVelService", "Started", EventLogEntryType.Information);
-        Write("Application", "OtherApp", "VelsaVel mentioned", EventLogEntryType.Information);
-        var predicate = new EventLogPredicate("Application", new[] { "velsavelservice" }, substrings: null);
-
+        // A predicate with sources takes only those sources, ignoring case.
+        var predicate = new EventLogPredicate("Application", new[] { "velsavelsetup" }, substrings: null);
         using var log = new EventLog("Application");
         var matched = log.Entries.Cast<EventLogEntry>().Where(predicate.Match).Select(e => e.Source).ToArray();
-
-        Assert.Equal(new[] { "VelsaVelService" }, matched);
+        Assert.Equal(new[] { "VelsaVelSetup" }, matched);
     }
 
     [Fact]
