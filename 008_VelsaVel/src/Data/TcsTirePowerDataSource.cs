@@ -17,9 +17,13 @@ namespace VelsaVel.Data
 	{
 		private static readonly DataSourceDefaultConfig _defaultConfig = new DataSourceDefaultConfig(
 			TargetSystem.TcsTirePower,
-			discoveryWasSuccessful: false,
-			allNameComponents: false,
-			lastNameFirst: false
+			false,
+			allNameComponents: false, autoRefreshEnabled: null, autoRefreshInterval: null, defaultStatus: null, lastNameFirst: false, phoneColumnWidth: null, phoneLinkMode: null, quickListStatuses: null, shopId: null,
+			// The one date column is now one per date; the appointment date is the one this source reads.
+			showActionsColumn: null, showDateAppointmentColumn: true, showEstimateColumn: false, showInvoiceColumn: true, showPhoneColumn: null, showPhoneNumbers: true, showPrimaryKeyColumn: null, showStatusColumn: false,
+			themeAccent: null, themeBase: null,
+			titleCaseCustomers: true, titleCaseVehicles: false,
+			connectionString: null
 		);
 		
 		/// <summary>
