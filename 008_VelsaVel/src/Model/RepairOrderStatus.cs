@@ -44,10 +44,17 @@ namespace VelsaVel.Model
         public static RepairOrderStatus FromEnumText(string value, string description, int count, bool isDataSourceDefault = false)
             => new RepairOrderStatus(value, description, count, value, isDataSourceDefault);
 
+        /// <summary>Whether the orders of this status are closed ones.</summary>
+        public bool IsClosed { get; private set; }
+
         /// <summary>A status keyed and described by an enum member's name.</summary>
-        public static RepairOrderStatus FromEnum<TEnum>(TEnum value, int count, bool isDataSourceDefault = false)
+        public static RepairOrderStatus FromEnum<TEnum>(TEnum value, int count, bool isDataSourceDefault = false, bool isClosed = false)
             where TEnum : struct, Enum
-            => FromEnumText(value.ToString(), value.ToString(), count, isDataSourceDefault);
+        {
+            var status = FromEnumText(value.ToString(), value.ToString(), count, isDataSourceDefault);
+            status.IsClosed = isClosed;
+            return status;
+        }
 
         /// <summary>
         /// Where no status of the list is the default, adds the one named by

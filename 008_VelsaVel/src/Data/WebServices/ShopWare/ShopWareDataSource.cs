@@ -371,7 +371,7 @@ public sealed class ShopWareDataSource : IDataSource, IRepairOrdersDataSource, I
         return [
             RepairOrderStatus.FromEnum(SWRepairOrderStatus.Estimate, cnt_Estimate),
             RepairOrderStatus.FromEnum(SWRepairOrderStatus.InProgress, cnt_InShop),
-            RepairOrderStatus.FromEnum(SWRepairOrderStatus.Invoice, cnt_Invoice)
+            RepairOrderStatus.FromEnum(SWRepairOrderStatus.Invoice, cnt_Invoice, isClosed: true)
         ];
     }
 
