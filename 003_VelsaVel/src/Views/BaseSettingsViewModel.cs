@@ -21,8 +21,8 @@ namespace VelsaVel.Views;
 /// <summary>
 /// Base view model for the settings screen. Every load step reports through SetStatus, and that
 /// status decides which controls are enabled and which messages show. Derived types must move the
-/// status from New to Constructed before any other transition, because SetStatus rejects every
-/// other move out of New.
+/// status from New to Constructed (directly or through Loading) before any other transition,
+/// because SetStatus rejects every other move out of New and Loading.
 /// </summary>
 public abstract class BaseSettingsViewModel : MasterBusyViewModel {
 
@@ -312,6 +312,7 @@ public abstract class BaseSettingsViewModel : MasterBusyViewModel {
         switch (status)
         {
         case SettingsViewModelStatus.New:
+        case SettingsViewModelStatus.Loading:
         case SettingsViewModelStatus.Constructed:
             return false;
         case SettingsViewModelStatus.ShopsLoading:
@@ -470,8 +471,12 @@ public abstract class BaseSettingsViewModel : MasterBusyViewModel {
         switch (status)
         {
         case SettingsViewModelStatus.New:
-            if (newStatus is not SettingsViewModelStatus.Constructed)
+            if (newStatus is not (SettingsViewModelStatus.Constructed or SettingsViewModelStatus.Loading))
                 throw new InvalidOperationException("Cannot transition from New to " + newStatus);
+            break;
+        case SettingsViewModelStatus.Loading:
+            if (newStatus is not SettingsViewModelStatus.Constructed)
+                throw new InvalidOperationException("Cannot transition from Loading to " + newStatus);
             break;
         case SettingsViewModelStatus.Constructed:
             switch (newStatus)

@@ -7,6 +7,7 @@ namespace VelsaVel.Views
     public enum SettingsViewModelStatus
     {
         New,
+        Loading,
         Constructed,
         SavedDatabaseSettingsLoaded,
         ShopsLoading,

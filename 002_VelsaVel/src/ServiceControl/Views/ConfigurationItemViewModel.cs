@@ -211,7 +211,7 @@ namespace VelsaVel.ServiceControl.Views
                 return;
 
             this.isLoaded = true;
-            SetStatus(SettingsViewModelStatus.Constructed);
+            SetStatus(SettingsViewModelStatus.Loading);
 
             // Pull initial data in for the page:
             await this.DatabaseSettingsViewModel.ReloadDatabaseAreaAsync().ContinueOnCapturedContext();
