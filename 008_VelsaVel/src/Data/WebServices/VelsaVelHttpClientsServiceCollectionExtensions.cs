@@ -3,7 +3,9 @@ using System.Net.Http;
 
 using Microsoft.Extensions.DependencyInjection;
 
+using VelsaVel.Data.WebServices.Omnique;
 using VelsaVel.Data.WebServices.ShopMonkey;
+using VelsaVel.Data.WebServices.ShopWare;
 using VelsaVel.Data.WebServices.TekMetric;
 using VelsaVel.Services.DalrevoWebServices;
 using VelsaVel.Services.UpdateChecker;
@@ -23,13 +25,15 @@ public static class VelsaVelHttpClientsServiceCollectionExtensions
         services.AddHttpClient(VelsaVelWelnerexWebServiceClient.HttpClientName, c => c.AddDefaultRequestHeaders());
         services.AddHttpClient(AzureBlobStorageUpdateCheckerClient.HttpClientName, c => c.AddDefaultRequestHeaders());
 
-        // The vendors' clients: requests go through the vendor's rate limiter, sign-ins do not.
+        // The vendors' clients: requests go through the vendor's rate limiter where it has one, sign-ins do not.
         services.AddTaggedHttpClient<TekMetricTag>(TekMetricClient.MainHttpClientName)
             .AddHttpMessageHandler(() => new TekmetricRateLimitHandler(TekmetricRateLimitConfig.Load()));
         services.AddTaggedHttpClient<TekMetricTag>(TekMetricClient.TokenHttpClientName);
         services.AddTaggedHttpClient<ShopMonkeyTag>(ShopMonkeyClient.MainHttpClientName)
             .AddHttpMessageHandler(() => new ShopMonkeyRateLimitHandler(ShopMonkeyRateLimitConfig.Load()));
         services.AddTaggedHttpClient<ShopMonkeyTag>(ShopMonkeyClient.TokenHttpClientName);
+        services.AddTaggedHttpClient<OmniqueTag>(OmniqueClient.HttpClientName);
+        services.AddTaggedHttpClient<ShopwareTag>(ShopWareClient.HttpClientName);
 
         return services;
     }
