@@ -1,21 +1,11 @@
-// Stands in for Sfcd.Utility's CultureInfo2: the invariant culture with ISO 8601 date and time patterns.
+// Stands in for Sfcd.Utility's CultureInfo2: the invariant culture with ISO 8601 date and time patterns (the same
+// culture as Meldanor.Utility's, which this stand-in hands on to).
 using System.Globalization;
 
 namespace Sfcd.Utility
 {
     public static class CultureInfo2
     {
-        public static CultureInfo InvariantCultureWithIso8601 { get; } = Create();
-
-        private static CultureInfo Create()
-        {
-            var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
-            culture.DateTimeFormat.ShortDatePattern = "yyyy-MM-dd";
-            culture.DateTimeFormat.LongDatePattern = "yyyy-MM-dd";
-            culture.DateTimeFormat.ShortTimePattern = "HH:mm";
-            culture.DateTimeFormat.LongTimePattern = "HH:mm:ss";
-            culture.DateTimeFormat.FullDateTimePattern = "yyyy-MM-dd'T'HH:mm:ss";
-            return CultureInfo.ReadOnly(culture);
-        }
+        public static CultureInfo InvariantCultureWithIso8601 => Meldanor.Utility.CultureInfo2.InvariantCultureWithIso8601;
     }
 }
